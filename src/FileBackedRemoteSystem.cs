@@ -7,6 +7,7 @@ using NationalInstruments.Core.IO;
 using NationalInstruments.Remote.SystemManagement.Software;
 using NationalInstruments.Restricted.FeatureToggles;
 using NationalInstruments.Restricted.Remote.Resources;
+using NationalInstruments.SystemConfiguration;
 using NationalInstruments.SystemManagement;
 
 namespace NationalInstruments.Remote.SystemManagement

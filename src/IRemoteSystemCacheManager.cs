@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using NationalInstruments.Remote.SystemManagement.Software;
+using NationalInstruments.SystemConfiguration;
 
 namespace NationalInstruments.Remote.SystemManagement
 {

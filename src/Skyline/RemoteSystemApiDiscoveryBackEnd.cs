@@ -143,7 +143,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
         }
 
         /// <inheritdoc/>
-        public override T? ResolveResourceToData<T>(IDiscoveryResource resource)
+        public override T? ResolveResourceToData<T>(IDiscoveryResource resource) where T : class
         {
             if (typeof(T) == typeof(IRemoteSystemSoftware))
             {

@@ -1,0 +1,6 @@
+namespace NationalInstruments.Restricted.Remote.Resources
+{
+    internal class RemoteSystemCompilerErrors
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace NationalInstruments.Remote.SystemManagement
+{
+    internal class RemoteSystemsSupportChecker
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace NationalInstruments.Remote.SystemManagement.Software.Model
+{
+    internal interface ISshSession
+    {
+    }
+}

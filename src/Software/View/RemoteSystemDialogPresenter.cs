@@ -1,0 +1,6 @@
+namespace NationalInstruments.Remote.SystemManagement.Software.View
+{
+    internal class RemoteSystemDialogPresenter
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
+{
+    internal interface ISessionCreationInteractionStrategy
+    {
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for the host's ExposeFeatureToggle attribute: declares a toggle on a toggles provider.
+using System;
+
+namespace NationalInstruments.FeatureToggles
+{
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class ExposeFeatureToggleAttribute : Attribute
+    {
+        public ExposeFeatureToggleAttribute(string category, string description, string name, CodeReadiness readiness)
+        {
+            Category = category;
+            Description = description;
+            Name = name;
+            Readiness = readiness;
+        }
+
+        public string Category { get; }
+
+        public string Description { get; }
+
+        public string Name { get; }
+
+        public CodeReadiness Readiness { get; }
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the host's ExportSymbols export: a symbols class for the named namespace.
+using System;
+using System.ComponentModel.Composition;
+
+namespace NationalInstruments.SourceModel
+{
+    [MetadataAttribute]
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ExportSymbolsAttribute : ExportAttribute
+    {
+        public ExportSymbolsAttribute(string namespaceName)
+            : base(typeof(SymbolsExport))
+        {
+            NamespaceName = namespaceName;
+        }
+
+        /// <summary>Gets the namespace of the exported symbols.</summary>
+        public string NamespaceName { get; }
+    }
+}

@@ -1,0 +1,20 @@
+// Stand-in for the host's ProcessServiceBuilder export: a builder of services for the named namespaces.
+using System;
+using System.ComponentModel.Composition;
+
+namespace NationalInstruments.SourceModel
+{
+    [MetadataAttribute]
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ProcessServiceBuilderAttribute : ExportAttribute
+    {
+        public ProcessServiceBuilderAttribute(params string[] namespaceNames)
+            : base(typeof(IProcessServiceBuilder))
+        {
+            NamespaceNames = namespaceNames;
+        }
+
+        /// <summary>Gets the namespaces the builder serves.</summary>
+        public string[] NamespaceNames { get; }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the host's SystemApiResourceChangeService: moves values between a System API bag and the model.
+using NationalInstruments.SourceModel;
+
+namespace NationalInstruments.SystemApi.SystemManagement
+{
+    public abstract class SystemApiResourceChangeService
+    {
+        /// <summary>Updates model content from a resource's bag.</summary>
+        protected abstract void UpdateContentFromBag(ISystemApiBackEnd backEnd, ISystemModelContent content, IReadOnlyPropertyBag bag, IDiscoveryModificationContext context);
+
+        /// <summary>Applies a change to a resource's bag.</summary>
+        protected abstract void ApplyChangeToBag(ISystemApiBackEnd backEnd, ResourceChangeDescriptor changeDescriptor, PropertyBag bag, IResourceChangeContext context);
+
+        /// <summary>Indicates whether changes of the given mode are applied.</summary>
+        protected abstract bool SupportsChangeModeForDeployment(ResourceChangeMode mode);
+    }
+}
