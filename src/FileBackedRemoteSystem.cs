@@ -117,6 +117,9 @@ namespace NationalInstruments.Remote.SystemManagement
                     continue;
                 }
 
+                // A file entry may come without an entry for its folder, so the folder is created
+                // here.
+                LongPathDirectory.CreateDirectory(LongPath.GetDirectoryName(destinationPath));
                 using var entrySource = archiveEntry.Open();
                 // FileMode.Create overwrites a file that a duplicate entry name already wrote.
                 using var entryDestination = LongPathFile.Open(destinationPath, System.IO.FileMode.Create, System.IO.FileAccess.Write);

@@ -1,3 +1,4 @@
+using NationalInstruments.Remote.SystemManagement.Skyline;
 using NationalInstruments.Restricted.Remote.Resources;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SystemManagement;

@@ -24,11 +24,14 @@ namespace NationalInstruments.Remote.SystemManagement
             var systemApiService = new RemoteSystemResourceChangeService();
             // Registers the service to be used for "System API" attributes on the hardware target.
             helper.RegisterSystemApiResourceChangeService<HardwareKind>(systemApiService);
+            helper.RegisterService<global::NationalInstruments.SystemDiagram.Design.CommandContentService, HardwareKind>(new SystemDiagram.Design.RemoteControllerCommandContentService());
+            helper.RegisterService<ErrorDetector, HardwareKind>(new RemoteSystemControllerErrorChecker());
+            helper.RegisterService<ErrorDetector, HardwareKind>(new TargetHasBlankPasswordChecker());
 
             // Network adapters and controllers use separate services that share the same network
             // back-end contract.
             helper.RegisterService<ResourceChangeService<INetworkHardwareConfigurationBackEnd>,
-                NetworkInterfaceKind>(new NetworkHardwareAdapterResourceChangeService());
+                NetworkInterfaceKind>(new NetworkHardwareNetworkAdapterResourceChangeService());
             helper.RegisterService<ResourceChangeService<INetworkHardwareConfigurationBackEnd>,
                 NetworkControllerKind>(new NetworkHardwareControllerResourceChangeService());
         }

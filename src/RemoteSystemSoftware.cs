@@ -11,13 +11,13 @@ namespace NationalInstruments.Remote.SystemManagement
         {
             InstalledPackages = installedPackages;
             // An empty dictionary means the target reported nothing, so it becomes
-            // TargetHasNoInstallationInformation rather than Successful; no system image is set on
+            // TargetHasNoInstallationInformation rather than Succeeded; no system image is set on
             // this path.
-            QueryStatus = installedPackages.Any() ? InstalledSoftwareQueryStatus.Successful : InstalledSoftwareQueryStatus.TargetHasNoInstallationInformation;
+            QueryStatus = installedPackages.Any() ? InstalledSoftwareQueryStatus.Succeeded : InstalledSoftwareQueryStatus.TargetHasNoInstallationInformation;
         }
 
         /// <summary>
-        /// Takes the status as given, so a caller may pair an empty package set with Successful or
+        /// Takes the status as given, so a caller may pair an empty package set with Succeeded or
         /// a non-empty one with a failure status.
         /// </summary>
         public RemoteSystemSoftware(IReadOnlyDictionary<string, Package> installedPackages, InstalledSoftwareQueryStatus queryStatus, Package systemImage)
@@ -29,7 +29,7 @@ namespace NationalInstruments.Remote.SystemManagement
 
         public IReadOnlyDictionary<string, Package> InstalledPackages { get; }
 
-        public InstalledSoftwareQueryStatus QueryStatus { get; } = InstalledSoftwareQueryStatus.Successful;
+        public InstalledSoftwareQueryStatus QueryStatus { get; } = InstalledSoftwareQueryStatus.Succeeded;
 
         public Package InstalledSystemImage { get; }
 

@@ -1,15 +1,76 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
 using NationalInstruments.Core;
 using NationalInstruments.SystemConfiguration;
 using NationalInstruments.SystemManagement;
 
 namespace NationalInstruments.Remote.SystemManagement
 {
-    internal abstract class SystemConfigurationRemoteSystem : Disposable
+    /// <summary>
+    /// A remote system described by an open System Configuration session; the instance owns the
+    /// session and disposes it with itself.
+    /// </summary>
+    internal abstract class SystemConfigurationRemoteSystem : Disposable, IRemoteSystem
     {
-        protected SystemConfigurationRemoteSystem(IRemoteSystemAccessInformation accessInformation, object unused, ISystemConfigurationSession session)
+        /// <summary>
+        /// A null <paramref name="sources"/> means the system is known only through the given
+        /// session.
+        /// </summary>
+        protected SystemConfigurationRemoteSystem(
+            IRemoteSystemAccessInformation accessInformation,
+            RemoteTargetSources? sources,
+            ISystemConfigurationSession session)
         {
+            AccessInformation = accessInformation;
+            Sources = sources ?? RemoteTargetSources.Session;
+            Session = session;
         }
 
-        public virtual string PersistentSystemId => null;
+        public IRemoteSystemAccessInformation AccessInformation { get; }
+
+        public RemoteTargetSources Sources { get; }
+
+        public ISystemConfigurationSession Session { get; }
+
+        public string HostName => Session.Hostname;
+
+        /// <summary>
+        /// An address the session does not report as an IP address gives an empty sequence.
+        /// </summary>
+        public IEnumerable<IPAddress> IPAddresses =>
+            IPAddress.TryParse(Session.IpAddress, out var address) ? address.ToEnumerable() : Enumerable.Empty<IPAddress>();
+
+        public string UserComment => Session.SystemComment;
+
+        public int ProductId => Session.ProductId;
+
+        public string ProductName => Session.ProductName;
+
+        public string SerialNumber => Session.SerialNumber;
+
+        public string DeviceClass => Session.DeviceClass;
+
+        public string OperatingSystemArchitecture => Session.OperatingSystemArchitecture;
+
+        public string VendorName => Session.VendorName;
+
+        /// <summary>
+        /// The session is open for this process, so the system counts as registered here and
+        /// connected until it is disposed.
+        /// </summary>
+        public RegistrationState RegistrationState => RegistrationState.Registered;
+
+        public RemoteSystemConnectionState ConnectionState => IsDisposed ? RemoteSystemConnectionState.Disconnected : RemoteSystemConnectionState.Connected;
+
+        public string RegisteredMaster => string.Empty;
+
+        public virtual string PersistentSystemId => Session.Hostname;
+
+        protected override void DisposeManagedResources()
+        {
+            Session.Dispose();
+            base.DisposeManagedResources();
+        }
     }
 }

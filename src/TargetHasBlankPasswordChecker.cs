@@ -1,3 +1,4 @@
+using NationalInstruments.Remote.SystemManagement.Skyline;
 using NationalInstruments.SourceModel;
 
 namespace NationalInstruments.Remote.SystemManagement

@@ -24,6 +24,8 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
         /// </summary>
         public static readonly MessageDescriptor TargetHasBlankPasswordWarning = CreateMessageDescriptor(nameof(TargetHasBlankPasswordWarning));
 
+        public static readonly MessageDescriptor SafeModeWarning = CreateMessageDescriptor(nameof(SafeModeWarning));
+
         private static MessageDescriptor CreateMessageDescriptor(string messageKey)
         {
             return new MessageDescriptor(ResourceDictionaryName, messageKey);

@@ -22,10 +22,11 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
 {
    [Export(typeof(IRemoteSystemsManager))]
    [Export(typeof(ISuppressRemoteSystemStateChange))]
+   [Export(typeof(IRemoteSystemStateCoordinator))]
    [PartMetadata("ExcludedIfFeatureToggle", "RemoteManagement.FeatureToggle.UseSystemConfiguration")]
    [PartCreationPolicy(CreationPolicy.Shared)]
    [Preserve(AllMembers = true)]
-   class RemoteSystemsManager : Disposable, IRemoteSystemsManager, IRemoteSystemsManagerNotification, ISuppressRemoteSystemStateChange, IMinionManagerAsyncObserver
+   class RemoteSystemsManager : Disposable, IRemoteSystemsManager, IRemoteSystemsManagerNotification, ISuppressRemoteSystemStateChange, IMinionManagerAsyncObserver, IRemoteSystemStateCoordinator
    {
       private readonly IMinionManagerProvider _minionManagerProvider;
       private readonly RemoteSystemsSupportChecker _remoteSystemsSupportChecker;
@@ -39,6 +40,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
 
       private readonly Dictionary<string, SkylineRemoteSystem> _registeredSystems = new Dictionary<string, SkylineRemoteSystem>();
       private readonly Dictionary<string, SkylineRemoteSystem> _discoveredSystems = new Dictionary<string, SkylineRemoteSystem>();
+      private readonly Dictionary<string, IRemoteSystem> _ephemeralSystems = new Dictionary<string, IRemoteSystem>();
       private readonly IList<Func<IRemoteSystem, Task>> _unregistrationCallbacks = new List<Func<IRemoteSystem, Task>>();
       private IMinionManager _minionManager;
       private IDisposable _minionManagerObserverRegistration;
@@ -244,6 +246,10 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
       protected override void DisposeManagedResources()
       {
          CleanupSystemsManager();
+         foreach (var ephemeralSystem in _ephemeralSystems.Values)
+         {
+            (ephemeralSystem as IDisposable)?.Dispose();
+         }
 
          // Failed is used as the disposed state so InitializeIfNeededAsync returns without
          // restarting, and ThrowIfNotInitialized rejects further calls.
@@ -825,6 +831,56 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
                // Completed or Cancelled
             }
          }
+
+         token.ThrowIfCancellationRequested();
+      }
+
+      #endregion
+
+      #region Ephemeral Systems
+
+      /// <summary>
+      /// Lists a system that exists only in this process, such as an opened technical support
+      /// report, so it can be found by its persistent ID. The manager owns it from here on and
+      /// disposes it when its connection is lost or the manager is disposed.
+      /// </summary>
+      public void RegisterEphemeralSystem(IRemoteSystem remoteSystem)
+      {
+         lock (_lock)
+         {
+            // An ID the management service knows belongs to a real system, not an ephemeral one.
+            if (_registeredSystems.ContainsKey(remoteSystem.PersistentSystemId)
+               || _discoveredSystems.ContainsKey(remoteSystem.PersistentSystemId))
+            {
+               throw new ArgumentException("The system is not an ephemeral system.", nameof(remoteSystem));
+            }
+
+            _ephemeralSystems[remoteSystem.PersistentSystemId] = remoteSystem;
+            RemoteSystems.Add(remoteSystem);
+         }
+      }
+
+      /// <summary>
+      /// An ephemeral system cannot reconnect, so it is removed from the list and disposed. For
+      /// other systems the service reports the connection state itself, so the listed record is
+      /// refreshed.
+      /// </summary>
+      public Task NotifyConnectionLostAsync(string persistentSystemId)
+      {
+         IRemoteSystem lostSystem;
+         lock (_lock)
+         {
+            if (!_ephemeralSystems.Remove(persistentSystemId, out lostSystem))
+            {
+               UpdateRemoteSystemWithId(persistentSystemId, true);
+               return Task.CompletedTask;
+            }
+
+            RemoteSystems.Remove(lostSystem);
+         }
+
+         (lostSystem as IDisposable)?.Dispose();
+         return Task.CompletedTask;
       }
 
       #endregion
@@ -927,10 +983,10 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
             LastUpdated = system.LastUpdatedTimestamp;
             ConnectionState = RemoteSystemConnectionState.Unknown;
             // A discovered system with any master is taken as registered with some other host;
-            // only minion records mark RegisteredWithHost.
+            // only minion records mark Registered.
             RegistrationState = string.IsNullOrEmpty(RegisteredMaster)
                ? RegistrationState.Discovered
-               : RegistrationState.RegisteredWithOtherHost;
+               : RegistrationState.RegisteredToOtherSystem;
             DiscoveredRegistrationState = RegistrationState;
          }
 
@@ -955,7 +1011,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
             DiscoveredRegistrationState = discoveredSystem.RegistrationState;
 
             RegistrationState = registeredSystem.RegistrationState;
-            ConnectionState = RegistrationState == RegistrationState.RegisteredWithHost ? registeredSystem.ConnectionState : RemoteSystemConnectionState.Unknown;
+            ConnectionState = RegistrationState == RegistrationState.Registered ? registeredSystem.ConnectionState : RemoteSystemConnectionState.Unknown;
          }
 
          public SkylineRemoteSystem(SmsMinion system)
@@ -994,7 +1050,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
                UserComment = (string)comments;
             }
 
-            RegistrationState = RegistrationState.RegisteredWithHost;
+            RegistrationState = RegistrationState.Registered;
             ConnectionState = ConvertToRemoteSystemConnectionState(system.ConnectionInformation.State);
             PersistentSystemId = system.Id;
             LastUpdated = system.LastUpdatedTimeStamp;
@@ -1017,7 +1073,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
                   return RemoteSystemConnectionState.Connected;
 
                case NationalInstruments.SystemsManagement.ConnectionState.Failed:
-                  return RemoteSystemConnectionState.Failed;
+                  return RemoteSystemConnectionState.ConnectionError;
 
                case NationalInstruments.SystemsManagement.ConnectionState.Connecting:
                   return RemoteSystemConnectionState.Connecting;

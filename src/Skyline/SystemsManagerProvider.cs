@@ -28,18 +28,22 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
 
         /// <summary>
         /// Idempotent until disposed: the first call starts initialization and every later call
-        /// gets back that same task, including a faulted one, because a failure is never retried
-        /// here.
+        /// gets back that same task, unless it faulted: then the call starts a new attempt.
         /// </summary>
         public Task<ISystemsManager> InitializeLocalServerInstanceAsync()
         {
             ThrowIfDisposed();
             lock (_lock)
             {
-                if (_initializeTask == null)
+                if (_initializeTask == null || _initializeTask.IsFaulted)
                 {
-                    // The scheduler manager is acquired only on the first call, so the one
+                    // The scheduler manager is held by one attempt at a time, so the one
                     // ReleaseManager call in disposal balances it.
+                    if (_initializeTask != null)
+                    {
+                        PrioritizedTaskSchedulerManager.ReleaseManager();
+                    }
+
                     var schedulerManager = PrioritizedTaskSchedulerManager.InitializeManager();
                     var taskScheduler = schedulerManager.GetTaskScheduler(AsyncTaskPriorityToken.WorkerNormal, nameof(InitializeLocalServerInstanceAsync));
                     // Passing the scheduler both to StartNew and into GetSystemsManager makes

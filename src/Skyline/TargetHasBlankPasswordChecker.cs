@@ -11,7 +11,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
         /// </summary>
         protected override void CheckCore(IProcess process, IErrorReporter reporter)
         {
-            if (process.TryGetValue(RemoteSystemControllerSymbols.HasAdministratorPassword, out bool hasAdministratorPassword)
+            if (process.TryGetValue(NationalInstruments.Skyline.SystemManagement.RemoteSystemControllerSymbols.HasAdministratorPassword, out bool hasAdministratorPassword)
                 && !hasAdministratorPassword)
             {
                 reporter.SetWarningOnResource(process, RemoteSystemErrorProvider.TargetHasBlankPasswordWarning);

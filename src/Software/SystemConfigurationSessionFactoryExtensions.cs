@@ -19,7 +19,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software
         /// <param name="overridePassword">The system password for the session.</param>
         /// <param name="cancellationToken">A token to cancel the operation.</param>
         /// <returns>A task that will produce a new system session.</returns>
-        public static async Task<NationalInstruments.SystemConfiguration.ISystemConfigurationSession> CreateSessionAndUpdateAccessPasswordAsync(this NationalInstruments.SystemConfiguration.ISystemConfigurationSessionFactory factory, IRemoteSystemAccessInformation accessInformation, string overridePassword, CancellationToken cancellationToken)
+        public static async Task<NationalInstruments.SystemConfiguration.ISystemConfigurationSession> CreateSessionAndUpdateAccessPasswordAsync(this NationalInstruments.SystemConfiguration.ISystemConfigurationSessionFactory factory, IRemoteSystemAccessInformation accessInformation, string overridePassword, CancellationToken cancellationToken = default)
         {
             // Create a copy of the access information but use the override
             // password instead of the cached password.

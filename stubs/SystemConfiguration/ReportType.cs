@@ -1,7 +1,9 @@
-// Stand-in for the host's ReportType: only the members this plug-in calls.
+// Stand-in for the host's ReportType: the formats of a technical report.
 namespace NationalInstruments.SystemConfiguration
 {
     public enum ReportType
     {
+        Zip,
+        BasicHtml,
     }
 }

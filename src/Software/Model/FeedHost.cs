@@ -145,16 +145,20 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
       int pid;
       try
       {
-        pid = _systemUtilities.StartServerProcess(ConfigurationFilePath, isInteractive);
+        pid = _systemUtilities.StartServerProcess(ConfigurationFilePath, false);
       }
       catch (System.ComponentModel.Win32Exception)
       {
         throw new FeedHostException(FeedHostReturnCode.UnableToStartWebServer);
       }
 
-      // wait for the server PID to be written to its PID file to determine when the server is ready
+      // wait for the server PID to be written to its PID file to determine when the server is ready, unless it dies first
       while (!TryGetPidFromFile(out int pidFromFile) || pidFromFile != pid)
+      {
+        if (!_systemUtilities.IsProcessRunning(pid))
+          throw new FeedHostException(FeedHostReturnCode.UnableToStartWebServer);
         await Task.Delay(WaitForServerStartupDelay);
+      }
     }
 
     /// <summary>
@@ -307,8 +311,8 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
     public PortRestrictions GetPortStatus(IPEndPoint serverAddress)
     {
       // Both restrictions can be set at once since the flags are combined with bitwise or.
-      return (_systemUtilities.IsPortInUse(serverAddress.Port) ? PortRestrictions.PortInUse : PortRestrictions.None)
-        | (_systemUtilities.IsPortBlocked(serverAddress) ? PortRestrictions.PortBlockedByFirewall : PortRestrictions.None);
+      return (_systemUtilities.IsPortInUse(serverAddress.Port) ? PortRestrictions.InUse : PortRestrictions.None)
+        | (_systemUtilities.IsPortBlocked(serverAddress) ? PortRestrictions.Blocked : PortRestrictions.None);
     }
 
     /// <summary>
@@ -337,7 +341,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
         {
           //start a new process to enable port in firewall
           FeedHostReturnCode result = _systemUtilities.AllowPortInFirewallFromAdminProcess(serverAddress.Port);
-          if (result != FeedHostReturnCode.EnablePortInFirewallSuccessful)
+          if (result != FeedHostReturnCode.Success)
             throw new FeedHostException(result);
         }
         else

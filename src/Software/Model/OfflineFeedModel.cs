@@ -74,7 +74,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
                     ? FeedConnectionSources.HostRepository
                     : FeedConnectionSources.None;
                 PossibleFeedConnectionSources |= CalculateCanInstallUsingProxy(inaccessibleFeedsUsingHost)
-                    ? FeedConnectionSources.Proxy
+                    ? FeedConnectionSources.HostProxy
                     : FeedConnectionSources.None;
                 // With a web server, a feed counts as unreachable only if the device cannot reach
                 // it even through the host; without one, only its active feed matters.
@@ -135,7 +135,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
             // Assumes a running server was started for these feeds and that both proxy and
             // repository sources may be active.
             IsHostingFeeds = _feedHost.IsWebServerRunning;
-            FeedConnectionSource = _feedHost.IsWebServerRunning ? FeedConnectionSources.Proxy | FeedConnectionSources.HostRepository : FeedConnectionSources.None;
+            FeedConnectionSource = _feedHost.IsWebServerRunning ? FeedConnectionSources.HostProxy | FeedConnectionSources.HostRepository : FeedConnectionSources.None;
         }
 
         public void UpdateInstalledFeedConfiguration(string baseSystemImageVersion, string currentProgrammingEnvironmentFeedName)

@@ -59,7 +59,9 @@ namespace NationalInstruments.Remote.SystemManagement.Software.View
 
         private void OnCloseRequested(object sender, BooleanResultEventArgs e)
         {
-            // Setting DialogResult closes the dialog, which runs OnClosing again.
+            // Setting DialogResult closes the dialog, which runs OnClosing again; AllowClose lets
+            // that close through instead of cancelling it.
+            AllowClose = true;
             DialogResult = e.Result;
         }
 

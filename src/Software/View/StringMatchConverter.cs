@@ -29,6 +29,8 @@ namespace NationalInstruments.Remote.SystemManagement.Software.View
 
         public object ConvertBack(object value, Type targetType, object? parameter, CultureInfo culture)
         {
+            if (value is false)
+                return Binding.DoNothing;
             try
             {
                 // The parameter is parsed as a member name of the target enum type; a missing or

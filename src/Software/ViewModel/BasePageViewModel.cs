@@ -118,7 +118,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         {
             NavigateBackCommand.CanExecute = false;
             NavigateNextCommand.CanExecute = false;
-            PageNavigator.RequestClose(success: false);
+            PageNavigator.RequestClose(succeeded: false);
         }
     }
 }

@@ -21,7 +21,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         /// <param name="canHideDialog">
         /// Whether the hosting dialog should allow hiding the dialog while displaying this message.
         /// </param>
-        void ShowProgress(string message, bool canHideDialog);
+        void ShowProgress(string message, bool canHideDialog = false);
 
         /// <summary>
         /// Request that a progress page should be displayed by the host.
@@ -33,7 +33,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         /// </param>
         /// <param name="percentComplete"> A progress percentage completed so far. </param>
         /// <param name="showAnimatedEllipsis"> Whether to show an animated ellipsis on the progress bar. </param>
-        void ShowProgress(string message, string operationDescription, bool canHideDialog, int percentComplete, bool showAnimatedEllipsis);
+        void ShowProgress(string message, string operationDescription, bool canHideDialog = false, int percentComplete = 0, bool showAnimatedEllipsis = false);
 
         /// <summary>
         /// Requests that the dialog host remove this view model from the collection and apply any new changes.

@@ -142,7 +142,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         /// <inheritdoc/>
         public override async Task PerformSystemOperationAsync()
         {
-            DialogState = MultistageDialogState.RunningOperation;
+            DialogState = MultistageDialogState.ShowingOperationProgress;
 
             // Get the system controller system model content.
             ISystemModelContent controller = DialogOptions.Facade.RootTree.SelfAndDescendantContent.First(c => c.CheckValueIsTrue(DiscoverySymbols.IsSystemController));
@@ -183,12 +183,21 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             // the chosen target's.
             string systemUniqueName = DiscoveryUtilities.GetPersistentSystemIdForContent(controller);
 
-            // An exception thrown here skips the Success state, so DialogState stays at
-            // RunningOperation.
-            await PerformImportAsync(dlgOptions, logger, target, systemUniqueName);
+            // A failed import sets the error text and the Failed state, so the dialog shows the
+            // error and can be closed.
+            try
+            {
+                await PerformImportAsync(dlgOptions, logger, target, systemUniqueName);
+            }
+            catch (Exception ex) when (ExceptionHelper.ShouldExceptionBeCaught(ex))
+            {
+                ExceptionMessage = string.Format(System.Globalization.CultureInfo.CurrentCulture, LocalizedStrings.SystemFileOperationDialog_ErrorMessage, ex.Message);
+                DialogState = MultistageDialogState.Failed;
+                return;
+            }
 
-            // The operation succeeded. Set the dialog state to "Success" so that the finish button will be shown.
-            DialogState = MultistageDialogState.Success;
+            // The operation succeeded. Set the dialog state to "Succeeded" so that the finish button will be shown.
+            DialogState = MultistageDialogState.Succeeded;
         }
 
         /// <summary>

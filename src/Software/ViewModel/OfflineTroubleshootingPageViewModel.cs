@@ -15,7 +15,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
 		/// Protected so derived pages can reuse this layout under a different SoftwareDialogPage
 		/// while keeping the close-only navigation.
 		/// </summary>
-		protected OfflineTroubleshootingPageViewModel(IPageNavigator pageNavigator, SoftwareDialogPage page) : base(pageNavigator, page, SystemDiagram.Design.MultistageDialogState.LastProgressPage)
+		protected OfflineTroubleshootingPageViewModel(IPageNavigator pageNavigator, SoftwareDialogPage page) : base(pageNavigator, page, NationalInstruments.SystemDiagram.Design.MultistageDialogState.LastProgressPage)
 		{
 			// This is the final page: back and next are both hidden, leaving Close as the only way
 			// out of the dialog.

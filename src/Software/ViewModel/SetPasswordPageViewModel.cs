@@ -10,14 +10,14 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         private readonly Model.SoftwareManagementModel _softwareManagementModel;
 
         public SetPasswordPageViewModel(IPageNavigator pageNavigator, Model.SoftwareManagementModel softwareManagementModel, string operationDescription)
-            : base(pageNavigator, SoftwareDialogPage.SetAdministratorPassword, SystemDiagram.Design.MultistageDialogState.Set)
+            : base(pageNavigator, SoftwareDialogPage.SetAdministratorPassword, NationalInstruments.SystemDiagram.Design.MultistageDialogState.Set)
         {
             _softwareManagementModel = softwareManagementModel;
             OperationDescription = operationDescription;
 
             // Setup runs against a system with no existing password to verify, so the old password
             // is never requested.
-            var options = new SystemDiagram.Design.SetPasswordDialogOptions { IncludeOldPassword = false };
+            var options = new NationalInstruments.SystemDiagram.Design.SetPasswordDialogOptions { IncludeOldPassword = false };
             SetPasswordViewModel = new SetPasswordViewModel(_softwareManagementModel, options);
             SetPasswordViewModel.PropertyChanged += SetPasswordViewModel_PropertyChanged;
             NavigateNextCommand.Text = LocalizedStrings.Dialog_NextButton;

@@ -108,7 +108,8 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         }
 
         /// <summary>
-        /// Once OperationException is set, this remains true, because nothing shown here clears it.
+        /// An OperationException counts until ResetPasswordErrorIndicators clears it for the next
+        /// try.
         /// </summary>
         public bool HasErrors => OldPasswordState == ErrorState || NewPasswordsState == ErrorState || OperationException != null;
 
@@ -116,6 +117,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         {
             OldPasswordState = string.Empty;
             NewPasswordsState = string.Empty;
+            OperationException = null;
         }
 
         public async Task<bool> TrySetPasswordAsync()

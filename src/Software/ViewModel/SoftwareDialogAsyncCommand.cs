@@ -11,7 +11,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
     internal sealed class SoftwareDialogAsyncCommand : SoftwareDialogCommand
     {
         private readonly Func<Task> _executeOperationAsync;
-        public SoftwareDialogAsyncCommand(Func<Task> executeOperationAsync, string text, System.Windows.Visibility visibility, bool canExecute)
+        public SoftwareDialogAsyncCommand(Func<Task> executeOperationAsync, string text, System.Windows.Visibility visibility, bool canExecute = true)
            : base (null, text, visibility, canExecute)
         {
             _executeOperationAsync = executeOperationAsync;

@@ -17,15 +17,17 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         {
         }
 
-        public SoftwareDialogCommand(Action executeAction, string text, System.Windows.Visibility visibility, bool canExecute)
+        public SoftwareDialogCommand(Action executeAction, string text, System.Windows.Visibility visibility = System.Windows.Visibility.Visible, bool canExecute = true, bool isCancelButton = false)
         {
             _executeAction = executeAction;
             _canExecute = canExecute;
             _visibility = visibility;
             _text = text;
+            IsCancelButton = isCancelButton;
         }
 
         public event EventHandler CanExecuteChanged;
+        public bool IsCancelButton { get; }
         public bool CanExecute
         {
             get { return _canExecute; }
@@ -86,7 +88,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         /// <summary>
         /// Sets the enabled state and the visibility together so the two are updated at once.
         /// </summary>
-        public void SetCanExecute(bool canExecute, System.Windows.Visibility visibility)
+        public void SetCanExecute(bool canExecute, System.Windows.Visibility visibility = System.Windows.Visibility.Visible)
         {
             CanExecute = canExecute;
             Visibility = visibility;

@@ -330,7 +330,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         /// <summary>
         /// Indicates whether the file system dialog is closable.
         /// </summary>
-        public bool CanClose => DialogState == MultistageDialogState.WaitingForUserInput || DialogState == MultistageDialogState.OperationError || DialogState == MultistageDialogState.OperationSuccessful;
+        public bool CanClose => DialogState == MultistageDialogState.WaitingForUserInput || DialogState == MultistageDialogState.Failed || DialogState == MultistageDialogState.Succeeded;
 
         #endregion
 

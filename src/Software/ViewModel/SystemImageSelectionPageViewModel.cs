@@ -37,7 +37,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             IPageNavigator pageNavigator,
             Model.SoftwareManagementModel softwareManagementModel,
             SoftwareDialogPage nextPageIfNothingChanged)
-            : base(pageNavigator, SoftwareDialogPage.SystemImageSelection, SystemDiagram.Design.MultistageDialogState.Normal)
+            : base(pageNavigator, SoftwareDialogPage.SystemImageSelection, NationalInstruments.SystemDiagram.Design.MultistageDialogState.Normal)
         {
             SoftwareManagementModel = softwareManagementModel;
             _nextPageIfNothingChanged = nextPageIfNothingChanged;

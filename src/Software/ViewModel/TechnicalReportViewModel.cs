@@ -114,8 +114,8 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             // FilePath holds the generated default here, before the user can change it.
             _defaultFilePath = FilePath;
             // A new dialog starts by waiting for user input; PerformSystemOperationAsync moves it
-            // on to Running and then to Succeeded or Failed.
-            DialogState = MultistageDialogState.UserInput;
+            // on to ShowingOperationProgress and then to Succeeded or Failed.
+            DialogState = MultistageDialogState.WaitingForUserInput;
         }
 
         /// <summary>
@@ -269,7 +269,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         /// <returns>A task that contains the asynchronous operation and can be awaited.</returns>
         public override async Task PerformSystemOperationAsync()
         {
-            DialogState = MultistageDialogState.Running;
+            DialogState = MultistageDialogState.ShowingOperationProgress;
             try
             {
                 var filePath = FilePath.ToCurrentPlatformPath();
@@ -293,7 +293,8 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             catch (SystemConfigurationException ex)
             {
                 // Only SystemConfigurationException is turned into a Failed state with a message;
-                // any other exception leaves the dialog in Running and propagates to the caller.
+                // any other exception leaves the dialog in ShowingOperationProgress and propagates
+                // to the caller.
                 ExceptionMessage = string.Format(CultureInfo.CurrentCulture, LocalizedStrings.SystemFileOperationDialog_ErrorMessage, ex.Message);
                 DialogState = MultistageDialogState.Failed;
             }

@@ -1,7 +1,17 @@
-// Stand-in for the host's IStringResourceProvider: only the members this plug-in calls.
+// Stand-in for the host's IStringResourceProvider: a string dictionary that message descriptors name
+// (exported with "ResourceDictionary" metadata).
+using System;
+using System.Resources;
+
 namespace NationalInstruments.CommonModel
 {
     public interface IStringResourceProvider
     {
+        /// <summary>Gets the message texts, by message key.</summary>
+        ResourceManager Descriptions { get; }
+
+        ResourceManager AttributeTitles { get; }
+
+        Func<string, object, string> AttributeValuesTranslator { get; }
     }
 }

@@ -1,7 +1,9 @@
-// Stand-in for the host's SpinningImageState: only the members this plug-in calls.
+// Stand-in for the host's SpinningImageState: whether a progress spinner turns.
 namespace NationalInstruments.Controls
 {
     public enum SpinningImageState
     {
+        Off,
+        On,
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the host's task helpers, schedulers and background activities.
 using System;
+using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 
@@ -8,12 +9,31 @@ namespace NationalInstruments.Core
     /// <summary>Task helpers.</summary>
     public static class AsyncHelpers
     {
+        private static readonly List<Task> _ignoredTasks = new List<Task>();
+
         /// <summary>Lets a task run on without awaiting it; a failure is logged.</summary>
         public static void IgnoreAwait(this Task task, string name = null)
         {
+            lock (_ignoredTasks)
+            {
+                _ignoredTasks.RemoveAll(t => t.IsCompleted);
+                if (task != null)
+                {
+                    _ignoredTasks.Add(task);
+                }
+            }
             task?.ContinueWith(
                 t => Log.ReportErrorInternal(0, t.Exception, name ?? t.Exception?.GetBaseException().Message),
                 TaskContinuationOptions.OnlyOnFaulted);
+        }
+
+        /// <summary>Waits until the tasks let run on so far have ended, however they end (the host's way to wait for them).</summary>
+        public static Task WhenIgnoredTasksCompleteAsync()
+        {
+            lock (_ignoredTasks)
+            {
+                return Task.WhenAll(_ignoredTasks.ToArray()).ContinueWith(t => { }, TaskScheduler.Default);
+            }
         }
 
         /// <summary>Gets the task's result if it has completed successfully, else the default.</summary>

@@ -20,10 +20,10 @@ namespace NationalInstruments.Core
             SizeToContent = SizeToContent.WidthAndHeight;
         }
 
-        /// <summary>Shows the window modally over the given owner.</summary>
-        public bool? ShowModal(Window owner)
+        /// <summary>Shows the window modally over the given owner window (null for none).</summary>
+        public bool? ShowModal(object owner)
         {
-            Owner = owner;
+            Owner = owner as Window;
             return ShowDialog();
         }
 

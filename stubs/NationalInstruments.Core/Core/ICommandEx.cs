@@ -1,7 +1,12 @@
-// Stand-in for the host's ICommandEx: only the members this plug-in calls.
+// Stand-in for the host's ICommandEx: a command the host's panes and menus show, with its label and id.
+using System.Windows.Input;
+
 namespace NationalInstruments.Core
 {
-    public interface ICommandEx
+    public interface ICommandEx : ICommand
     {
+        string LabelTitle { get; }
+
+        string UniqueId { get; }
     }
 }

@@ -17,6 +17,15 @@ namespace NationalInstruments.FeatureToggles
             }
         }
 
+        /// <summary>Turns the named toggles off.</summary>
+        public static void Disable(IEnumerable<string> names)
+        {
+            lock (_enabled)
+            {
+                _enabled.ExceptWith(names);
+            }
+        }
+
         /// <summary>Gets whether the named toggle is on.</summary>
         public static bool IsEnabled(string name)
         {

@@ -1,7 +1,15 @@
-// Stand-in for the host's ImportLogger: only the members this plug-in calls.
+// Stand-in for the host's ImportLogger: collects the lines an import logs.
+using System.Collections.Generic;
+
 namespace NationalInstruments.ImportHardwareConfiguration
 {
     public class ImportLogger
     {
+        public ImportLogger(bool logToFile)
+        {
+        }
+
+        /// <summary>Gets the lines logged.</summary>
+        public List<string> Lines { get; } = new List<string>();
     }
 }

@@ -1,7 +1,8 @@
-// Stand-in for the host's IProcessServiceBuilder: only the members this plug-in calls.
+// Stand-in for the host's IProcessServiceBuilder: registers services for kinds of process.
 namespace NationalInstruments.SourceModel
 {
     public interface IProcessServiceBuilder
     {
+        void Build(IProcessServiceBuilderHelper helper);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the host's IResourceChangeContext: only the members this plug-in calls.
+// Stand-in for the host's IResourceChangeContext: the context of a resource change (no member is called).
 namespace NationalInstruments.SourceModel
 {
     public interface IResourceChangeContext

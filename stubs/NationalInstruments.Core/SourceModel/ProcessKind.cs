@@ -1,7 +1,8 @@
-// Stand-in for the host's ProcessKind: only the members this plug-in calls.
+// Stand-in for the host's ProcessKind: the kind of a process in the system model.
 namespace NationalInstruments.SourceModel
 {
     public abstract class ProcessKind
     {
+        public override string ToString() => GetType().Name;
     }
 }

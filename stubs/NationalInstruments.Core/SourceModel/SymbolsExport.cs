@@ -1,4 +1,4 @@
-// Stand-in for the host's SymbolsExport: only the members this plug-in calls.
+// Stand-in for the host's SymbolsExport: the base of a class that exports model symbols.
 namespace NationalInstruments.SourceModel
 {
     public abstract class SymbolsExport

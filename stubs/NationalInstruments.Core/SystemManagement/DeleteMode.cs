@@ -1,7 +1,9 @@
-// Stand-in for the host's DeleteMode: only the members this plug-in calls.
+// Stand-in for the host's DeleteMode: how a resource is deleted.
 namespace NationalInstruments.SystemManagement
 {
     public enum DeleteMode
     {
+        Normal,
+        Force,
     }
 }

@@ -1,7 +1,8 @@
-// Stand-in for the host's IErrorCodeResolver: only the members this plug-in calls.
+// Stand-in for the host's IErrorCodeResolver: turns an error code into text.
 namespace NationalInstruments.SystemManagement
 {
     public interface IErrorCodeResolver
     {
+        string ResolveErrorCodeToString(int errorCode);
     }
 }

@@ -1,7 +1,11 @@
-// Stand-in for the host's InstalledSoftwareQueryStatus: only the members this plug-in calls.
+// Stand-in for the host's InstalledSoftwareQueryStatus: how a query of installed software ended.
 namespace NationalInstruments.SystemManagement
 {
     public enum InstalledSoftwareQueryStatus
     {
+        NotExecuted,
+        Succeeded,
+        Failed,
+        TargetHasNoInstallationInformation,
     }
 }

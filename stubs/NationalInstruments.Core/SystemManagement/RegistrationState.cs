@@ -1,7 +1,12 @@
-// Stand-in for the host's RegistrationState: only the members this plug-in calls.
+// Stand-in for the host's RegistrationState.
 namespace NationalInstruments.SystemManagement
 {
     public enum RegistrationState
     {
+        Discovered,
+        Registered,
+        RegisteredToOtherSystem,
+        CanRegister,
+        Unsupported,
     }
 }

@@ -1,7 +1,13 @@
-// Stand-in for the host's RemoteSystemConnectionState: only the members this plug-in calls.
+// Stand-in for the host's RemoteSystemConnectionState.
 namespace NationalInstruments.SystemManagement
 {
     public enum RemoteSystemConnectionState
     {
+        Unknown,
+        Disconnected,
+        Connected,
+        Connecting,
+        ConnectionError,
+        Offline,
     }
 }

@@ -1,7 +1,11 @@
-// Stand-in for the host's RemoteSystemsManagerState: only the members this plug-in calls.
+// Stand-in for the host's RemoteSystemsManagerState.
 namespace NationalInstruments.SystemManagement
 {
     public enum RemoteSystemsManagerState
     {
+        NotInitialized,
+        Initializing,
+        Initialized,
+        Failed,
     }
 }

@@ -1,7 +1,9 @@
-// Stand-in for the host's ResetMode: only the members this plug-in calls.
+// Stand-in for the host's ResetMode: how a device is reset.
 namespace NationalInstruments.SystemManagement
 {
     public enum ResetMode
     {
+        Soft,
+        Hard,
     }
 }

@@ -1,7 +1,9 @@
-// Stand-in for the host's SelfTestMode: only the members this plug-in calls.
+// Stand-in for the host's SelfTestMode: how a device tests itself.
 namespace NationalInstruments.SystemManagement
 {
     public enum SelfTestMode
     {
+        Normal,
+        Full,
     }
 }

@@ -1,7 +1,8 @@
-// Stand-in for the host's IFunctionArgs: only the members this plug-in calls.
+// Stand-in for the host's IFunctionArgs: a function's arguments as a JSON array.
 namespace NationalInstruments.SystemsManagement
 {
     public interface IFunctionArgs
     {
+        string SerializedArgs { get; }
     }
 }

@@ -1,7 +1,10 @@
-// Stand-in for the host's IFunctionRequest: only the members this plug-in calls.
+// Stand-in for the host's IFunctionRequest: a named function to run on a minion.
 namespace NationalInstruments.SystemsManagement
 {
     public interface IFunctionRequest
     {
+        string Name { get; }
+
+        IFunctionArgs Arguments { get; }
     }
 }

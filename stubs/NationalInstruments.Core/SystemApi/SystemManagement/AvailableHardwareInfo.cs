@@ -1,7 +1,9 @@
-// Stand-in for the host's AvailableHardwareInfo: only the members this plug-in calls.
+// Stand-in for the host's AvailableHardwareInfo: hardware the user can add.
 namespace NationalInstruments.SystemApi.SystemManagement
 {
-    public class AvailableHardwareInfo
+    public abstract class AvailableHardwareInfo
     {
+        /// <summary>Gets the address the hardware is reached at.</summary>
+        public abstract string NetworkConnectionAddress { get; }
     }
 }

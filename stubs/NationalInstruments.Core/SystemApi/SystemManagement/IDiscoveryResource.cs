@@ -1,4 +1,4 @@
-// Stand-in for the host's IDiscoveryResource: only the members this plug-in calls.
+// Stand-in for the host's IDiscoveryResource: a resource a discovery back end found.
 namespace NationalInstruments.SystemApi.SystemManagement
 {
     public interface IDiscoveryResource

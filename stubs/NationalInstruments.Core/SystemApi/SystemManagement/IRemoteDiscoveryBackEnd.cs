@@ -1,7 +1,16 @@
-// Stand-in for the host's IRemoteDiscoveryBackEnd: only the members this plug-in calls.
+// Stand-in for the host's IRemoteDiscoveryBackEnd: the discovery back end of one registered remote system.
+using System;
+using System.Threading.Tasks;
+using NationalInstruments.SystemManagement;
+
 namespace NationalInstruments.SystemApi.SystemManagement
 {
-    public interface IRemoteDiscoveryBackEnd
+    public interface IRemoteDiscoveryBackEnd : IDiscoveryBackEnd, IDisposable
     {
+        string PersistentSystemId { get; }
+
+        Task InitializeAsync(IRemoteSystem remoteSystem);
+
+        Task PreUnregisterAsync();
     }
 }

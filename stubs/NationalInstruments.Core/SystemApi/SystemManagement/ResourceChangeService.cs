@@ -1,4 +1,5 @@
-// Stand-in for the host's ResourceChangeService: moves values between a discovery resource and the model.
+// Stand-in for the host's ResourceChangeService: moves values between a discovery resource and the
+// model. The public members are the host's way in.
 using NationalInstruments.SourceModel;
 
 namespace NationalInstruments.SystemApi.SystemManagement
@@ -10,13 +11,15 @@ namespace NationalInstruments.SystemApi.SystemManagement
         {
         }
 
-        /// <summary>Applies a change to a resource when the service supports its mode.</summary>
-        public void ApplyChangeToResource(TBackEnd backEnd, ResourceChangeDescriptor changeDescriptor, IDiscoveryResource resource, IResourceChangeContext context)
+        /// <summary>Applies a change to a resource when the service supports its mode; returns whether it did.</summary>
+        public bool ApplyChangeToResource(TBackEnd backEnd, ResourceChangeDescriptor changeDescriptor, IDiscoveryResource resource, IResourceChangeContext context)
         {
-            if (SupportsChangeModeForDeployment(changeDescriptor.Mode))
+            if (!SupportsChangeModeForDeployment(changeDescriptor.Mode))
             {
-                ApplyChangeToResourceCore(backEnd, changeDescriptor, resource, context);
+                return false;
             }
+            ApplyChangeToResourceCore(backEnd, changeDescriptor, resource, context);
+            return true;
         }
 
         /// <summary>Indicates whether changes of the given mode are applied.</summary>

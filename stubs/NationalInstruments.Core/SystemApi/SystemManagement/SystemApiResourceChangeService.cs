@@ -3,8 +3,19 @@ using NationalInstruments.SourceModel;
 
 namespace NationalInstruments.SystemApi.SystemManagement
 {
-    public abstract class SystemApiResourceChangeService
+    public abstract class SystemApiResourceChangeService : ResourceChangeService<ISystemApiBackEnd>
     {
+        /// <summary>Updates model content from the resource's bag.</summary>
+        public override void UpdateContentFromResource(ISystemApiBackEnd backEnd, ISystemModelContent content, IDiscoveryResource resource, IDiscoveryModificationContext context)
+        {
+            UpdateContentFromBag(backEnd, content, ((SystemApiResource)resource).Bag, context);
+        }
+
+        protected override void ApplyChangeToResourceCore(ISystemApiBackEnd backEnd, ResourceChangeDescriptor changeDescriptor, IDiscoveryResource resource, IResourceChangeContext context)
+        {
+            ApplyChangeToBag(backEnd, changeDescriptor, ((SystemApiResource)resource).Bag, context);
+        }
+
         /// <summary>Updates model content from a resource's bag.</summary>
         protected abstract void UpdateContentFromBag(ISystemApiBackEnd backEnd, ISystemModelContent content, IReadOnlyPropertyBag bag, IDiscoveryModificationContext context);
 
@@ -12,6 +23,6 @@ namespace NationalInstruments.SystemApi.SystemManagement
         protected abstract void ApplyChangeToBag(ISystemApiBackEnd backEnd, ResourceChangeDescriptor changeDescriptor, PropertyBag bag, IResourceChangeContext context);
 
         /// <summary>Indicates whether changes of the given mode are applied.</summary>
-        protected abstract bool SupportsChangeModeForDeployment(ResourceChangeMode mode);
+        protected abstract override bool SupportsChangeModeForDeployment(ResourceChangeMode mode);
     }
 }

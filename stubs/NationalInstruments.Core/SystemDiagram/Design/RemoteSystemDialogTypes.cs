@@ -11,7 +11,6 @@ namespace NationalInstruments.SystemDiagram.Design
         FormatDisk = 1 << 1,
         FirmwareUpdate = 1 << 2,
         SetPassword = 1 << 3,
-        GenerateTechnicalReport = 1 << 4,
         TechnicalReport = 1 << 5,
         ExportConfiguration = 1 << 6,
         ImportConfiguration = 1 << 7,

@@ -1,7 +1,11 @@
-// Stand-in for the host's DeleteResourceFunctionResult: only the members this plug-in calls.
+// Stand-in for the host's DeleteResourceFunctionResult.
 namespace NationalInstruments.SystemsManagement.Sms
 {
-    public class DeleteResourceFunctionResult
+    public class DeleteResourceFunctionResult : SmsFunctionResult
     {
+        public DeleteResourceFunctionResult(FunctionResult result)
+            : base(result)
+        {
+        }
     }
 }

@@ -1,7 +1,11 @@
-// Stand-in for the host's ResetResourceFunctionResult: only the members this plug-in calls.
+// Stand-in for the host's ResetResourceFunctionResult.
 namespace NationalInstruments.SystemsManagement.Sms
 {
-    public class ResetResourceFunctionResult
+    public class ResetResourceFunctionResult : SmsFunctionResult
     {
+        public ResetResourceFunctionResult(FunctionResult result)
+            : base(result)
+        {
+        }
     }
 }

@@ -1,7 +1,11 @@
-// Stand-in for the host's SelfCalibrateResourceFunctionResult: only the members this plug-in calls.
+// Stand-in for the host's SelfCalibrateResourceFunctionResult.
 namespace NationalInstruments.SystemsManagement.Sms
 {
-    public class SelfCalibrateResourceFunctionResult
+    public class SelfCalibrateResourceFunctionResult : SmsFunctionResult
     {
+        public SelfCalibrateResourceFunctionResult(FunctionResult result)
+            : base(result)
+        {
+        }
     }
 }

@@ -1,7 +1,11 @@
-// Stand-in for the host's SelfTestResourceFunctionResult: only the members this plug-in calls.
+// Stand-in for the host's SelfTestResourceFunctionResult.
 namespace NationalInstruments.SystemsManagement.Sms
 {
-    public class SelfTestResourceFunctionResult
+    public class SelfTestResourceFunctionResult : SmsFunctionResult
     {
+        public SelfTestResourceFunctionResult(FunctionResult result)
+            : base(result)
+        {
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Windows.Media;
 using NationalInstruments.Core;
 using NationalInstruments.Design;
 using NationalInstruments.Remote.SystemManagement;
+using NationalInstruments.Remote.SystemManagement.Skyline;
 using NationalInstruments.Shell;
 using NationalInstruments.SystemDiagram.Design;
 

@@ -5,6 +5,7 @@ using NationalInstruments.Design;
 using NationalInstruments.MetaDiagram.Design;
 using NationalInstruments.Restricted.Remote;
 using NationalInstruments.Restricted.SystemDiagram.Design;
+using NationalInstruments.Remote.SystemManagement;
 using NationalInstruments.Restricted.SystemManagement;
 using NationalInstruments.Shell;
 using NationalInstruments.SourceModel;
@@ -196,24 +197,32 @@ namespace NationalInstruments.Remote.SystemDiagram.Design
             // Cancel or close leaves DialogResult false or null, and nothing is deployed.
             if (dialog.DialogResult.HasValue && dialog.DialogResult.Value)
             {
-                // Immediate mode applies the change set as soon as it is deployed rather than
-                // staging it.
-                var builder = ResourceChangeDescriptor.CreateBuilder()
-                    .WithContent(discoveryController)
-                    .WithMode(ResourceChangeMode.Immediate);
-
-                AddSymbolValueChangeIfNeeded(builder, discoveryController, UserDirectedSafeMode, viewModel.ForceSafeMode);
-                AddSymbolValueChangeIfNeeded(builder, discoveryController, RemoteSystemControllerSymbols.EnableConsoleOut, viewModel.EnableConsoleOut);
-                AddSymbolValueChangeIfNeeded(builder, discoveryController, RemoteSystemControllerSymbols.DisableRTStartupApp, viewModel.DisableRTStartupApp);
-                AddSymbolValueChangeIfNeeded(builder, discoveryController, RemoteSystemControllerSymbols.DisableFpgaStartupApp, viewModel.DisableFpgaStartupApp);
-                AddSymbolValueChangeIfNeeded(builder, discoveryController, RemoteSystemControllerSymbols.LabVIEWProjectAccess, viewModel.LabVIEWProjectAccess);
-                AddSymbolValueChangeIfNeeded(builder, discoveryController, RemoteSystemControllerSymbols.EnableEmbeddedUI, viewModel.EnableEmbeddedUI);
-
                 // The deployment runs without being awaited so the command returns at once;
                 // progress, results and any needed restart are reported by the helper in
                 // DeployChangesAsync.
-                DeployChangesAsync(builder.Build(), site).IgnoreAwait();
+                DeployStartupSettingsAsync(discoveryController, viewModel, site).IgnoreAwait();
             }
+        }
+
+        /// <summary>
+        /// Deploys the flags the dialog changed to the controller.
+        /// </summary>
+        internal static Task DeployStartupSettingsAsync(ISystemModelContent discoveryController, EditStartupSettingsViewModel viewModel, DocumentEditSite? site)
+        {
+            // Request mode applies the change set to the controller as soon as it is deployed
+            // rather than staging it.
+            var builder = ResourceChangeDescriptor.CreateBuilder()
+                .WithContent(discoveryController)
+                .WithMode(ResourceChangeMode.Request);
+
+            AddSymbolValueChangeIfNeeded(builder, discoveryController, UserDirectedSafeMode, viewModel.ForceSafeMode);
+            AddSymbolValueChangeIfNeeded(builder, discoveryController, RemoteSystemControllerSymbols.EnableConsoleOut, viewModel.EnableConsoleOut);
+            AddSymbolValueChangeIfNeeded(builder, discoveryController, RemoteSystemControllerSymbols.DisableRTStartupApp, viewModel.DisableRTStartupApp);
+            AddSymbolValueChangeIfNeeded(builder, discoveryController, RemoteSystemControllerSymbols.DisableFpgaStartupApp, viewModel.DisableFpgaStartupApp);
+            AddSymbolValueChangeIfNeeded(builder, discoveryController, RemoteSystemControllerSymbols.LabVIEWProjectAccess, viewModel.LabVIEWProjectAccess);
+            AddSymbolValueChangeIfNeeded(builder, discoveryController, RemoteSystemControllerSymbols.EnableEmbeddedUI, viewModel.EnableEmbeddedUI);
+
+            return DeployChangesAsync(builder.Build(), site);
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace NationalInstruments.Remote.SystemDiagram.Design
         /// be reopened later, listed by TryGetInProgressOperations, or swept by
         /// CleanupCompletedOperations.
         /// </summary>
-        private const RemoteSystemDialogTypes DialogTypesThatCanBeHidden =
+        internal const RemoteSystemDialogTypes DialogTypesThatCanBeHidden =
             RemoteSystemDialogTypes.ManageSoftware |
             RemoteSystemDialogTypes.FormatDisk |
             RemoteSystemDialogTypes.FirmwareUpdate;
@@ -144,7 +144,7 @@ namespace NationalInstruments.Remote.SystemDiagram.Design
         public async Task<MultistageDialogOperation> LaunchGenerateReportDialogAsync(IRemoteSystemAccessInformation accessInformation)
         {
             var dialogPresenter = await GetOrCreatePresenterAsync<SystemManagement.Software.ViewModel.TechnicalReportViewModel>(
-                RemoteSystemDialogTypes.GenerateTechnicalReport,
+                RemoteSystemDialogTypes.TechnicalReport,
                 accessInformation,
                 null);
 

@@ -10,6 +10,7 @@ using NationalInstruments.Shell;
 using NationalInstruments.PackageManagement;
 using NationalInstruments.PackageManagement.Design;
 using NationalInstruments.SourceModel.Envoys;
+using NationalInstruments.SystemConfiguration;
 using NationalInstruments.SystemDiagram.Design;
 using NationalInstruments.SystemDiagram.SourceModel;
 using NationalInstruments.Remote.SystemManagement;

@@ -1,0 +1,268 @@
+// Commands of the local machine and network hardware part: this computer's installed software, error
+// code text, caching a system's connection, what the localhost builder publishes, opening a technical
+// support report, hardware found without the systems-management service, what the builders register
+// and write for a controller, the software a real-time target requires, and the feature toggles.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using NationalInstruments.CommonModel;
+using NationalInstruments.Controls.Shell;
+using NationalInstruments.Core;
+using NationalInstruments.FeatureToggles;
+using NationalInstruments.PackageManagement;
+using NationalInstruments.Remote.SystemDiagram.Design;
+using NationalInstruments.Remote.SystemManagement;
+using NationalInstruments.Restricted.FeatureToggles;
+using NationalInstruments.Shell;
+using NationalInstruments.SourceModel;
+using NationalInstruments.SystemApi.SystemManagement;
+using NationalInstruments.SystemConfiguration;
+using NationalInstruments.SystemDiagram.SourceModel;
+using NationalInstruments.SystemManagement;
+using NationalInstruments.SystemManagement.Catalog;
+using NationalInstruments.SystemModel;
+using Newtonsoft.Json.Linq;
+
+namespace Example
+{
+    internal static class LocalAndHardwareCommands
+    {
+        [Command("local-software", "- lists the software installed on this computer")]
+        private static async Task LocalSoftware(Session session, string[] args)
+        {
+            var (status, packages) = await session.Get<ILocalSoftwarePackageAccessor>().GetInstalledSoftwarePackagesAsync();
+            Console.WriteLine($"  query: {status}");
+            foreach (var package in packages)
+            {
+                Console.WriteLine($"  {package.Name} {package.PackageVersion} - {package.ShortDescription}");
+            }
+        }
+
+        [Command("error-text", "<code> - the text of a System Configuration error code (decimal or 0x hex)")]
+        private static Task ErrorText(Session session, string[] args)
+        {
+            var code = args[0].StartsWith("0x", StringComparison.OrdinalIgnoreCase)
+                ? unchecked((int)uint.Parse(args[0].Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture))
+                : int.Parse(args[0], CultureInfo.InvariantCulture);
+            Console.WriteLine("  " + session.Get<IErrorCodeResolver>().ResolveErrorCodeToString(code));
+            return Task.CompletedTask;
+        }
+
+        [Command("cache-system", "<address> <user> [password] - caches how to reach the system on this computer")]
+        private static async Task CacheSystem(Session session, string[] args)
+        {
+            var access = new SimpleRemoteSystemAccessInformation(args[0], args[1], args.Length > 2 ? args[2] : string.Empty, RemoteSystemAccessIdentifier.NoSystem);
+            using var remoteSession = await session.Get<ISystemConfigurationSessionFactory>().CreateSystemSessionAsync(access);
+            await session.Get<IRemoteSystemCacheManager>().AddOrUpdateCachedSystemAsync(remoteSession);
+            PrintCachedSystems(session);
+        }
+
+        [Command("forget-system", "<host name> - removes the cached system from this computer")]
+        private static async Task ForgetSystem(Session session, string[] args)
+        {
+            await session.Get<IRemoteSystemCacheManager>().RemoveCachedSystemAsync(args[0]);
+            PrintCachedSystems(session);
+        }
+
+        [Command("localhost-model", "- shows what the localhost builder registers and publishes on this computer's controller")]
+        private static async Task LocalhostModel(Session session, string[] args)
+        {
+            var helper = Build<LocalhostProcessServiceBuilder>(session);
+            var controller = Controller(DiscoveryUtilities.LocalSystemId);
+            var backEnd = new StandInSystemApiBackEnd(session.Network.ThisComputer, controller);
+            await backEnd.QueryInstalledSoftwareAsync(session.Get<ILocalSoftwarePackageAccessor>());
+            var context = new DiscoveryModificationContext();
+            foreach (var service in helper.GetServices<SystemApiResourceChangeService>(controller.Kind))
+            {
+                service.UpdateContentFromResource(backEnd, controller, backEnd.SystemResource, context);
+            }
+            PrintWrites(context);
+        }
+
+        [Command("view-report", "- runs Tools > View Technical Support Report (the file dialog reads the .zip path from the next line)")]
+        private static async Task ViewReport(Session session, string[] args)
+        {
+            ((ShellRelayCommand)ToolsMenuCommands.ViewTechnicalSupportReport).Execute(null, session.Host, new DocumentEditSite());
+            await AsyncHelpers.WhenIgnoredTasksCompleteAsync();
+            var selected = LiveSystemUtilities.FindLiveSystemDefinition(session.Host).SelectedSystem;
+            Console.WriteLine(selected == null ? "  no system selected" : $"  selected {selected.PersistentSystemId}: {selected.HostName}, {selected.ProductName}, {selected.OperatingSystemArchitecture}, {selected.ConnectionState}");
+            if (selected is FileBackedRemoteSystem report)
+            {
+                Console.WriteLine($"  expanded into {report.Directory}: {string.Join(", ", System.IO.Directory.GetFiles(report.Directory, "*", System.IO.SearchOption.AllDirectories).Select(f => System.IO.Path.GetRelativePath(report.Directory, f)))}");
+                Console.WriteLine($"  installed software in the report: {string.Join(", ", await report.Session.GetInstalledSoftwareComponentsAsync())}");
+            }
+        }
+
+        [Command("close-report", "- tells the coordinator the selected report's connection is lost, which disposes it")]
+        private static async Task CloseReport(Session session, string[] args)
+        {
+            var definition = LiveSystemUtilities.FindLiveSystemDefinition(session.Host);
+            var report = (FileBackedRemoteSystem)definition.SelectedSystem;
+            await session.Get<IRemoteSystemStateCoordinator>().NotifyConnectionLostAsync(report.PersistentSystemId);
+            Console.WriteLine($"  {report.PersistentSystemId}: listed {session.Get<IRemoteSystemsManager>().RemoteSystems.Contains(report)}, folder exists {System.IO.Directory.Exists(report.Directory)}, operation running {DeploymentOperationStatusTracker.Instance.IsOperationInProgress(report.PersistentSystemId)}");
+        }
+
+        [Command("discovered-hardware", "[refresh] - lists the network hardware found without the systems-management service")]
+        private static async Task DiscoveredHardware(Session session, string[] args)
+        {
+            await session.Get<IRemoteSystemsManager>().InitializeIfNeededAsync();
+            var discovery = session.Get<INetworkHardwareDiscovery>();
+            if (args.FirstOrDefault() == "refresh")
+            {
+                await session.Get<IReadOnlyLocalHardwareManager>().RefreshAllAsync(true);
+            }
+            else
+            {
+                discovery.UnsubscribeFromDiscoveryEvents();
+                discovery.SubscribeToDiscoveryEvents();
+            }
+            foreach (var hardware in discovery.DiscoveredHardware)
+            {
+                Console.WriteLine("  " + hardware);
+            }
+        }
+
+        [Command("hardware-at", "<address> <user> [password] - looks for hardware at the address")]
+        private static async Task HardwareAt(Session session, string[] args)
+        {
+            var found = await session.Get<INetworkHardwareDiscovery>().GetHardwareAtAddressAsync(args[0], args[1], args.Length > 2 ? args[2] : string.Empty);
+            foreach (var hardware in found)
+            {
+                Console.WriteLine("  " + hardware);
+            }
+        }
+
+        [Command("hardware-model", "<system> [<mode> <Switch>=<true|false>...] - what the builders register and write for the system's controller; with a mode, deploys startup switch changes in it")]
+        private static async Task HardwareModel(Session session, string[] args)
+        {
+            var target = session.Network.FindSystem(args[0]) ?? throw new ArgumentException("no system " + args[0]);
+            var helper = Build<IProcessServiceBuilder>(session);
+            var controller = Controller((string)target["id"]);
+            controller.SetValue(SystemControllerSymbols.IsSystemBootSafeMode, (bool?)target["safeMode"] ?? false);
+            controller.SetValue(SystemControllerSymbols.SystemBootDetails, (string)target["bootDetails"]);
+            var ethernet = controller.Add(new SystemModelContent("ethernet", new EthernetConnectorKind()));
+            controller.Add(new SystemModelContent("network controller", new NetworkControllerKind()));
+            var backEnd = new StandInSystemApiBackEnd(target, controller);
+
+            var creationContext = new DiscoveryCreationContext(name => name == NetworkInterfaceCatalogItem.Name ? new NetworkInterfaceKind() : null);
+            var creation = session.Get<IDiscoveryCreationService<INetworkHardwareConfigurationBackEnd>>();
+            var context = new DiscoveryModificationContext();
+            foreach (var resource in backEnd.Resources)
+            {
+                creation.CreateContentForResource(backEnd, resource, creationContext);
+            }
+            foreach (var (resource, content) in creationContext.Associations)
+            {
+                Console.WriteLine($"  resource {resource} is placed at {content}");
+                foreach (var service in helper.GetServices<ResourceChangeService<INetworkHardwareConfigurationBackEnd>>(content.Kind))
+                {
+                    service.UpdateContentFromResource(backEnd, content, resource, context);
+                }
+            }
+            foreach (var service in helper.GetServices<SystemApiResourceChangeService>(controller.Kind))
+            {
+                service.UpdateContentFromResource(backEnd, controller, backEnd.SystemResource, context);
+            }
+            PrintWrites(context);
+
+            var reporter = new RecordingErrorReporter();
+            foreach (var process in controller.SelfAndDescendantProcesses)
+            {
+                foreach (var detector in helper.GetServices<ErrorDetector>(process.Kind))
+                {
+                    detector.Check(process, reporter);
+                }
+            }
+            foreach (var warning in reporter.Warnings)
+            {
+                Console.WriteLine($"  warning on {warning.Process}: {warning.Message} {string.Join(" ", warning.Arguments)}");
+            }
+
+            if (args.Length > 1)
+            {
+                var builder = ResourceChangeDescriptor.CreateBuilder().WithContent(controller).WithMode(Enum.Parse<ResourceChangeMode>(args[1]));
+                foreach (var change in args.Skip(2).Select(a => a.Split('=')))
+                {
+                    var symbol = (DynamicPropertySymbol<bool>)typeof(RemoteSystemControllerSymbols).GetField(change[0]).GetValue(null);
+                    builder.WithSymbolValueChange(symbol, controller.TryGetValue(symbol, out var old) ? old : (object)null, bool.Parse(change[1]));
+                }
+                var result = await session.Get<IDeploymentManager>().DeployResourceChangesAsync((string)target["id"], builder.Build(), ResourceDependencyMode.Move);
+                Console.WriteLine($"  deploy in {args[1]} mode: {result}");
+            }
+        }
+
+        [Command("realtime-software", "- the packages RegisterRealTimeRequiredSoftwareService declares for a real-time target")]
+        private static Task RealTimeSoftware(Session session, string[] args)
+        {
+            var helper = new ProcessServiceBuilderHelper();
+            RemoteTargetSoftwareUtilities.RegisterRealTimeRequiredSoftwareService<HardwareKind>(helper);
+            PrintRegistrations(helper);
+            foreach (var package in helper.GetServices<RequiredSoftwareService>(new HardwareKind()).SelectMany(s => s.Packages))
+            {
+                Console.WriteLine("  " + package);
+            }
+            return Task.CompletedTask;
+        }
+
+        [Command("toggles", "- the feature toggles and the parts they keep out of the composition")]
+        private static Task Toggles(Session session, string[] args)
+        {
+            Console.WriteLine($"  {RemoteManagementFeatureToggles.UseSystemConfiguration}: {RemoteManagementFeatureToggles.IsUseSystemConfigurationEnabled}");
+            Console.WriteLine($"  {SystemDiagramFeatureToggles.TechnicalSupportFileView}: {SystemDiagramFeatureToggles.IsTechnicalSupportFileViewEnabled}");
+            Console.WriteLine($"  systems-management remote systems manager composed: {session.Container.GetExports<IRemoteSystemsManager>().Any()}");
+            Console.WriteLine($"  hardware discovery without the service composed: {session.Container.GetExports<INetworkHardwareDiscovery>().Any()}");
+            return Task.CompletedTask;
+        }
+
+        /// <summary>Builds the exported builders of the type into a recording helper and prints what they register.</summary>
+        private static ProcessServiceBuilderHelper Build<TBuilder>(Session session)
+        {
+            var helper = new ProcessServiceBuilderHelper();
+            foreach (var builder in session.Container.GetExportedValues<IProcessServiceBuilder>().OfType<TBuilder>().Cast<IProcessServiceBuilder>())
+            {
+                builder.Build(helper);
+            }
+            PrintRegistrations(helper);
+            return helper;
+        }
+
+        /// <summary>Makes a system's controller as the host's model holds it: the root of its catalog item.</summary>
+        private static SystemModelContent Controller(string persistentSystemId)
+        {
+            var controller = new SystemModelContent(persistentSystemId, new HardwareKind()) { IsCatalogItemRoot = true };
+            controller.SetValue(DiscoverySymbols.PersistentSystemId, persistentSystemId);
+            controller.SetValue(DiscoverySymbols.IsSystemController, true);
+            return controller;
+        }
+
+        private static void PrintRegistrations(ProcessServiceBuilderHelper helper)
+        {
+            foreach (var registration in helper.Registrations)
+            {
+                Console.WriteLine($"  registered {registration.Service.GetType().Name} as {registration.ServiceType.Name} for {registration.KindType.Name}");
+            }
+        }
+
+        private static void PrintWrites(DiscoveryModificationContext context)
+        {
+            foreach (var write in context.Writes)
+            {
+                var value = write.Value switch
+                {
+                    IReadOnlyDictionary<string, Package> packages => "[" + string.Join(", ", packages.Values) + "]",
+                    IEnumerable<string> names => "[" + string.Join(", ", names) + "]",
+                    _ => write.Value,
+                };
+                Console.WriteLine($"  wrote {write.Symbol} = {value} on {write.Content}");
+            }
+        }
+
+        private static void PrintCachedSystems(Session session)
+        {
+            var cached = session.Network.ThisComputer["cachedSystems"] as JArray ?? new JArray();
+            Console.WriteLine("  cached systems: " + (cached.Count == 0 ? "none" : string.Join(", ", cached.Select(s => $"{s["hostName"]} ({s["ipAddress"]})"))));
+        }
+    }
+}

@@ -1,6 +1,0 @@
-namespace NationalInstruments.Remote.SystemManagement.Software.Model
-{
-    internal enum ProgrammingEnvironmentType
-    {
-    }
-}

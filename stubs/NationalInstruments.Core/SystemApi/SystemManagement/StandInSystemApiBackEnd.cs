@@ -1,0 +1,63 @@
+// Stand-in for the host's System API back end of one system (a target of the stand-in network or
+// "thisComputer"): its resources are the bags the systems-management stand-in builds for it, its
+// failed experts come from the key "failedExperts" [{displayName, productVersion}], its platform
+// from "osFamily" (NILinuxRT = LinuxRT), and its installed software from a query through an
+// ILocalSoftwarePackageAccessor. It serves the System API and the network configuration services.
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using NationalInstruments.PackageManagement;
+using NationalInstruments.SourceModel;
+using NationalInstruments.SystemApi.Hardware;
+using NationalInstruments.SystemManagement;
+using NationalInstruments.SystemsManagement;
+using Newtonsoft.Json.Linq;
+
+namespace NationalInstruments.SystemApi.SystemManagement
+{
+    public sealed class StandInSystemApiBackEnd : ISystemApiBackEnd, IDiscoveryBackEnd, INetworkHardwareConfigurationBackEnd
+    {
+        private readonly JObject _system;
+        private InstalledSoftwareQueryStatus _softwareQueryStatus = InstalledSoftwareQueryStatus.NotExecuted;
+        private IReadOnlyDictionary<string, Package> _installedSoftware = new Dictionary<string, Package>();
+
+        public StandInSystemApiBackEnd(JObject system, ISystemModelContent deviceContent)
+        {
+            _system = system;
+            DeviceContent = deviceContent;
+            Resources = SystemsManager.Bags(system).Select(b => new SystemApiResource(b.ResourceUri, b.Bag)).ToList();
+        }
+
+        public IReadOnlyList<SystemApiResource> Resources { get; }
+
+        public IDiscoveryResource SystemResource => Resources.First(r => r.ResourceId == "system");
+
+        public ISystemModelContent DeviceContent { get; }
+
+        public IEnumerable<ExpertDetails> FailedExperts =>
+            (_system["failedExperts"] as JArray ?? new JArray()).Select(e => new ExpertDetails((string)e["displayName"], (string)e["productVersion"]));
+
+        public PlatformSupportType PlatformType => (string)_system["osFamily"] == "NILinuxRT" ? PlatformSupportType.LinuxRT : PlatformSupportType.None;
+
+        /// <summary>Queries the installed software, as the host does before publishing it.</summary>
+        public async Task QueryInstalledSoftwareAsync(ILocalSoftwarePackageAccessor accessor)
+        {
+            var (status, packages) = await accessor.GetInstalledSoftwarePackagesAsync();
+            _softwareQueryStatus = status;
+            _installedSoftware = packages.ToDictionary(p => p.Name);
+        }
+
+        public InstalledSoftwareQueryStatus GetInstalledSoftwareQueryResult(out IReadOnlyDictionary<string, Package> installedSoftware)
+        {
+            installedSoftware = _installedSoftware;
+            return _softwareQueryStatus;
+        }
+
+        public T ResolveResourceToData<T>(IDiscoveryResource resource)
+            where T : class => resource as T;
+
+        public IReadOnlyPropertyBag GetBagForResource(IDiscoveryResource resource) => (resource as SystemApiResource)?.Bag;
+
+        public PropertyBag GetWritableBagForResource(IDiscoveryResource resource) => ((SystemApiResource)resource).Bag;
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the host's AvailableHardwareNotFoundException: no hardware answered at the address.
+using System;
+
+namespace NationalInstruments.SystemManagement
+{
+    public class AvailableHardwareNotFoundException : RegistrationException
+    {
+        public AvailableHardwareNotFoundException()
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for the host's InvalidCredentialsRegistrationException: the user name or password was refused.
+using System;
+
+namespace NationalInstruments.SystemManagement
+{
+    public class InvalidCredentialsRegistrationException : RegistrationException
+    {
+        public InvalidCredentialsRegistrationException()
+        {
+        }
+
+        public InvalidCredentialsRegistrationException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+    }
+}

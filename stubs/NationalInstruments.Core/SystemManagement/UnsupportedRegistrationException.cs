@@ -1,0 +1,12 @@
+// Stand-in for the host's UnsupportedRegistrationException: the target is not supported.
+using System;
+
+namespace NationalInstruments.SystemManagement
+{
+    public class UnsupportedRegistrationException : RegistrationException
+    {
+        public UnsupportedRegistrationException()
+        {
+        }
+    }
+}

@@ -1,0 +1,387 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.Linq;
+using System.Threading.Tasks;
+using NationalInstruments.Remote.SystemManagement.Skyline;
+using NationalInstruments.Restricted.Remote.Resources;
+using NationalInstruments.SourceModel;
+using NationalInstruments.StandIn;
+using NationalInstruments.SystemApi;
+using NationalInstruments.SystemApi.SystemManagement;
+using NationalInstruments.SystemManagement;
+using NationalInstruments.SystemModel;
+using NationalInstruments.SystemsManagement;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace NationalInstruments.Remote.SystemManagement.Tests
+{
+    /// <summary>
+    /// Jobs 1 to 6: the remote systems list and registration (RemoteSystemsManager), a registered
+    /// target's resources, attributes and device operations (RemoteSystemApiDiscoveryBackEnd over
+    /// SmsExecutionModule), and what SkylineServiceBuilder's services publish, composed with MEF over
+    /// the stand-in systems-management service. The functions each job sends are recorded.
+    /// </summary>
+    [Collection("StandIn")]
+    public sealed class SkylineTests : IDisposable
+    {
+        private const string Network = @"{
+            'thisComputer': { 'hostName': 'dev-pc' },
+            'systems': [
+                { 'id': 'crio-lab', 'hostName': 'crio-lab', 'ipAddresses': ['10.0.0.5'], 'userName': 'admin', 'password': 'secret', 'comment': 'Rack 1',
+                  'productName': 'cRIO-9045', 'productId': 30541, 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'dev-pc',
+                  'timeZone': 'Europe/Berlin', 'utcOffset': '+0100', 'restartSeconds': 0,
+                  'systemImage': { 'id': 'image', 'title': 'Base Image', 'version': '24.5.0' },
+                  'installedSoftware': [ { 'id': 'ni-daqmx', 'title': 'NI-DAQmx', 'version': 'v24.5.0' }, { 'id': 'agent', 'version': '1.0', 'userVisible': false } ],
+                  'resources': [ { 'uri': 'Mod1', 'properties': { 'DriverProgName0': 'ni9211', 'ModelName': 'NI 9211' } } ] },
+                { 'id': 'crio-new', 'hostName': 'crio-new', 'ipAddresses': ['10.0.0.6'], 'userName': 'admin', 'password': '', 'productName': 'cRIO-9049',
+                  'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': '' },
+                { 'id': 'vm', 'hostName': 'vm', 'ipAddresses': ['10.0.0.7'], 'userName': 'admin', 'password': 'vm', 'productName': 'Virtual Platform',
+                  'vendorName': 'VMware, Inc.', 'osFamily': 'NILinuxRT', 'cpuArch': 'x86_64', 'master': '' },
+                { 'id': 'crio-other', 'hostName': 'crio-other', 'userName': 'admin', 'password': 'x', 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'other-pc' },
+                { 'id': 'crio-down', 'hostName': 'crio-down', 'userName': 'admin', 'password': 'x', 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'dev-pc', 'online': false }
+            ] }";
+
+        private static readonly List<string> _functionsSent = new List<string>();
+        private readonly CompositionContainer _container;
+
+        public SkylineTests()
+        {
+            StandInNetwork.Current = new StandInNetwork(JObject.Parse(Network));
+            _functionsSent.Clear();
+            _container = new CompositionContainer(new TypeCatalog(
+                typeof(RemoteSystemsManager), typeof(MinionManagerProvider), typeof(RecordingSystemsManagerProvider), typeof(RemoteSystemsSupportChecker),
+                typeof(VirtualMachineRemoteSystemFilter), typeof(RemoteSystemApiDiscoveryBackEnd), typeof(SmsExecutionModule), typeof(SkylineServiceBuilder)));
+        }
+
+        public void Dispose() => _container.Dispose();
+
+        private IRemoteSystemsManager Manager => _container.GetExportedValue<IRemoteSystemsManager>();
+
+        private static JObject Target(string id) => StandInNetwork.Current.FindSystem(id);
+
+        [Fact]
+        public async Task TheListShowsTheServicesSystemsAndFollowsItsEvents()
+        {
+            Assert.Equal(RemoteSystemsManagerState.Initialized, await Manager.InitializeIfNeededAsync());
+            Assert.Equal(
+                new[] { "crio-down Registered Disconnected", "crio-lab Registered Connected", "crio-new Discovered Unknown", "crio-other RegisteredToOtherSystem Unknown" },
+                Listing());
+
+            var service = SystemsManager.InitializeLocalServerInstance();
+            await service.RegisterMinionAsync(new SystemCredentials("crio-new", null, "admin", ""));
+            await service.UnregisterMinionAsync("crio-lab", true);
+            SystemsManager.ReleaseLocalServerInstance();
+
+            Assert.Contains("crio-new Registered Connected", Listing());
+            Assert.Contains("crio-lab Discovered Unknown", Listing());
+        }
+
+        [Fact]
+        public async Task PingRegisterAndUnregisterASystem()
+        {
+            await Manager.InitializeIfNeededAsync();
+
+            var pinged = await Manager.PingSystemAsync("10.0.0.6", "admin", "");
+            var registered = await Manager.RegisterSystemAsync("crio-new", "admin", "");
+
+            Assert.Equal(("crio-new", RegistrationState.Discovered), (pinged.HostName, pinged.RegistrationState));
+            Assert.Equal((RegistrationState.Registered, RemoteSystemConnectionState.Connected, "dev-pc"), (registered.RegistrationState, registered.ConnectionState, (string)Target("crio-new")["master"]));
+            await Manager.UnregisterSystemAsync("crio-new");
+            Assert.Equal(string.Empty, (string)Target("crio-new")["master"]);
+            Assert.Contains("crio-new Discovered Unknown", Listing());
+        }
+
+        [Fact]
+        public async Task AFailedInitializationEndsInFailedAndARetryReachesTheService()
+        {
+            StandInNetwork.Current.ThisComputer["managementServiceRunning"] = false;
+            Assert.Equal(RemoteSystemsManagerState.Failed, await Manager.InitializeIfNeededAsync());
+            await Assert.ThrowsAsync<RegistrationException>(() => Manager.PingSystemAsync("crio-new", "admin", ""));
+
+            StandInNetwork.Current.ThisComputer["managementServiceRunning"] = true;
+            Assert.Equal(RemoteSystemsManagerState.Failed, await Manager.InitializeIfNeededAsync());
+            Assert.Equal(RemoteSystemsManagerState.Initialized, await Manager.InitializeIfNeededAsync(true));
+            Assert.Contains("crio-lab Registered Connected", Listing());
+        }
+
+        [Theory]
+        [InlineData("crio-lab", "wrong", typeof(InvalidCredentialsRegistrationException))]
+        [InlineData("vm", "vm", typeof(RegistrationException))]
+        [InlineData("crio-down", "x", typeof(InvalidTargetRegistrationException))]
+        [InlineData("nowhere", "x", typeof(RegistrationException))]
+        public async Task RegistrationIsRefused(string address, string password, Type expected)
+        {
+            await Manager.InitializeIfNeededAsync();
+
+            var error = await Assert.ThrowsAnyAsync<RegistrationException>(() => Manager.RegisterSystemAsync(address, "admin", password));
+
+            Assert.Equal(expected, error.GetType());
+            Assert.DoesNotContain(Manager.RemoteSystems, s => s.PersistentSystemId == "vm");
+        }
+
+        [Fact]
+        public async Task UnregisteringASystemTheServiceNoLongerSeesRemovesIt()
+        {
+            await Manager.InitializeIfNeededAsync();
+
+            await Manager.UnregisterSystemAsync("crio-down");
+
+            Assert.DoesNotContain(Manager.RemoteSystems, s => s.PersistentSystemId == "crio-down");
+        }
+
+        [Fact]
+        public async Task TheBackEndReadsResourcesAndUserVisibleSoftwareAndFollowsChanges()
+        {
+            var backEnd = await BackEndAsync("crio-lab");
+
+            Assert.Equal(new[] { "system", "eth0", "Mod1" }, backEnd.Resources.Select(r => r.ResourceId));
+            var system = backEnd.Resources[0].Bag;
+            Assert.Equal(("crio-lab", 30541, "Base Image", true), ((string)system[AttributeTag.DriverUserAlias0], (int)system[AttributeTag.ModelNumber], (string)system[SystemAttribute.ImageTitle], (bool)system[SkylineResourceChangeService.HasAdminPasswordTag]));
+            var package = Assert.Single(Software(backEnd).InstalledPackages.Values);
+            Assert.Equal(("ni-daqmx", "NI-DAQmx", "24.5.0"), (package.Name, package.DisplayName, package.PackageVersion.ToString()));
+
+            ((JArray)Target("crio-lab")["installedSoftware"]).Add(new JObject { ["id"] = "ni-visa", ["version"] = "24.0" });
+            Target("crio-lab")["comment"] = "Moved";
+            await _container.GetExportedValue<ISmsExecutionModule>().RefreshGrainsAsync("crio-lab", new JobOptions());
+
+            Assert.Equal(new[] { "ni-daqmx", "ni-visa" }, Software(backEnd).InstalledPackages.Keys.OrderBy(k => k));
+            Assert.Equal("Moved", backEnd.Resources[0].Bag[AttributeTag.SystemUserComment]);
+        }
+
+        [Fact]
+        public async Task TheBackEndRefusesASystemThatIsNotRegisteredHere()
+        {
+            await Manager.InitializeIfNeededAsync();
+            var backEnd = _container.GetExportedValue<IRemoteDiscoveryBackEnd>();
+
+            await Assert.ThrowsAsync<RemoteInitializationException>(() => backEnd.InitializeAsync(Manager.RemoteSystems.Single(s => s.PersistentSystemId == "crio-other")));
+        }
+
+        [Fact]
+        public async Task AttributesAreReadAndEachChangeIsSavedAndReadBack()
+        {
+            var backEnd = await BackEndAsync("crio-lab");
+            var system = (SystemApiResource)backEnd.SystemResource;
+            var time = new DateTime(2030, 1, 2, 3, 4, 5, DateTimeKind.Utc);
+
+            var changes = new Dictionary<AttributeTag, object>
+            {
+                [AttributeTag.DriverUserAlias0] = "crio-lab-b", [AttributeTag.SystemUserComment] = "Rack 2", [SystemAttribute.TimeZoneOlson] = "UTC", [SystemAttribute.CurrentTime] = time,
+            };
+            foreach (var change in changes)
+            {
+                var bag = new PropertyBag { [change.Key] = change.Value };
+                Assert.Equal(0, (await backEnd.SaveAsync(system, bag)).StatusCode);
+            }
+            var read = await backEnd.ExecutePopulateRefreshAsync(backEnd.SystemResource, changes.Keys.Append(AttributeTag.ModelName));
+
+            Assert.Equal(new object[] { "crio-lab-b", "Rack 2", "UTC", "cRIO-9045" }, new[] { AttributeTag.DriverUserAlias0, AttributeTag.SystemUserComment, SystemAttribute.TimeZoneOlson, AttributeTag.ModelName }.Select(t => read[t]));
+            Assert.InRange((DateTime)read[SystemAttribute.CurrentTime], time, time.AddMinutes(1));
+            Assert.Equal("crio-lab-b", Manager.RemoteSystems.Single(s => s.PersistentSystemId == "crio-lab").HostName);
+        }
+
+        [Fact]
+        public async Task DateAndTimeAreAskedOfTheTimeFunctionsAndMergedIntoThePopulatedBag()
+        {
+            var backEnd = await BackEndAsync("crio-lab");
+            _functionsSent.Clear();
+
+            var bag = await backEnd.ExecutePopulateRefreshAsync(backEnd.SystemResource, new[] { SystemAttribute.CurrentTime, AttributeTag.SystemUserComment, SystemAttribute.CurrentTimeOffset });
+
+            Assert.Equal(new[] { "system.get_system_date_time", "timezone.get_offset", "timezone.get_zone", "sysapi.populate_or_refresh" }, _functionsSent);
+            Assert.Equal(("Rack 1", 3600, "Europe/Berlin"), ((string)bag[AttributeTag.SystemUserComment], (int)bag[SystemAttribute.CurrentTimeOffset], (string)bag[SystemAttribute.TimeZoneOlson]));
+            Assert.Equal(DateTimeKind.Utc, ((DateTime)bag[SystemAttribute.CurrentTime]).Kind);
+        }
+
+        [Fact]
+        public async Task AFailedTimeFunctionLeavesTheBagWithoutTimeValues()
+        {
+            var backEnd = await BackEndAsync("crio-lab");
+            Target("crio-lab")["failingFunctions"] = new JObject { ["timezone.get_offset"] = "Fail" };
+
+            var bag = await backEnd.ExecutePopulateRefreshAsync(backEnd.SystemResource, new[] { SystemAttribute.CurrentTime, AttributeTag.SystemUserComment });
+
+            Assert.Equal("Rack 1", bag[AttributeTag.SystemUserComment]);
+            Assert.False(bag.ContainsProperty(SystemAttribute.CurrentTime) || bag.ContainsProperty(SystemAttribute.TimeZoneOlson));
+        }
+
+        [Fact]
+        public async Task NothingToPopulateReturnsNoBagAndRefreshesTheGrains()
+        {
+            var backEnd = await BackEndAsync("crio-lab");
+            _functionsSent.Clear();
+
+            Assert.Null(await backEnd.ExecutePopulateRefreshAsync(backEnd.SystemResource, Array.Empty<AttributeTag>()));
+            Assert.Equal(new[] { "nisysmgmt.grains_items" }, _functionsSent);
+        }
+
+        [Theory]
+        [InlineData("FunctionNotFound", "Rack 9", (int)ErrorCode.FunctionNotFound, false)]
+        [InlineData("Fail", "Größe", (int)ErrorCode.Fail, true)]
+        [InlineData(null, "Rack 9", (int)ErrorCode.Timeout, false)]
+        public async Task AFailedSaveReportsTheServicesError(string failure, string comment, int expectedStatus, bool nonAsciiMessage)
+        {
+            var backEnd = await BackEndAsync("crio-lab");
+            if (failure == null)
+            {
+                Target("crio-lab")["online"] = false;
+            }
+            else
+            {
+                Target("crio-lab")["failingFunctions"] = new JObject { ["system.set_computer_desc"] = failure };
+            }
+
+            var result = await backEnd.SaveAsync((SystemApiResource)backEnd.SystemResource, new PropertyBag { [AttributeTag.SystemUserComment] = comment });
+
+            Assert.Equal(expectedStatus, result.StatusCode);
+            Assert.Equal(nonAsciiMessage, result.Message == LocalizedStrings.SaveWithNonAsciiArgument_JobFailed);
+            Assert.Equal("Rack 1", (string)Target("crio-lab")["comment"]);
+        }
+
+        [Fact]
+        public async Task ResourcesAreCreatedOperatedOnAndDeleted()
+        {
+            var backEnd = await BackEndAsync("crio-lab");
+
+            var created = await backEnd.CreateAsync(new PropertyBag { [AttributeTag.DriverProgName0] = "ni9205" });
+            var mod = backEnd.Resources.Single(r => r.ResourceId == created.CreatedResource.ResourceId);
+            var results = new[]
+            {
+                await backEnd.ExecuteDeviceResetAsync(mod, ResetMode.Hard),
+                await backEnd.ExecuteSelfTestAsync(mod, SelfTestMode.Full),
+                await backEnd.ExecuteSelfCalibrationAsync(mod),
+                await backEnd.RemoveAsync(mod, DeleteMode.Normal),
+                await backEnd.RemoveAsync(mod, DeleteMode.Normal),
+                await backEnd.CreateAsync(new PropertyBag()),
+            };
+
+            Assert.Equal(new[] { 0, 0, 0, 0, (int)ErrorCode.SmsInvalidParameter, (int)ErrorCode.SmsInvalidParameter }, results.Select(r => r.StatusCode));
+            Assert.Equal(new[] { "system", "eth0", "Mod1" }, backEnd.Resources.Select(r => r.ResourceId));
+        }
+
+        [Fact]
+        public async Task ARestartWaitsUntilTheTargetIsBack()
+        {
+            var backEnd = await BackEndAsync("crio-lab");
+
+            var result = await backEnd.ExecuteRestartAsync(backEnd.SystemResource);
+
+            Assert.Equal(0, result.StatusCode);
+            Assert.Contains("crio-lab Registered Connected", Listing());
+        }
+
+        [Fact]
+        public async Task ARestartOfATargetThatDoesNotComeBackEndsInCancellation()
+        {
+            var backEnd = await BackEndAsync("crio-lab");
+            Target("crio-lab")["restartReturns"] = false;
+            var timeout = SystemManagementJobOptions.RestartTimeoutOption.Timeout;
+            SystemManagementJobOptions.RestartTimeoutOption.Timeout = 1;
+            try
+            {
+                await Assert.ThrowsAnyAsync<OperationCanceledException>(() => backEnd.ExecuteRestartAsync(backEnd.SystemResource));
+            }
+            finally
+            {
+                SystemManagementJobOptions.RestartTimeoutOption.Timeout = timeout;
+            }
+            Assert.Contains("crio-lab Registered Disconnected", Listing());
+        }
+
+        [Theory]
+        [InlineData("secret", false)]
+        [InlineData("", true)]
+        public async Task TheServiceBuilderPublishesTheTargetsStateAndWarnsOnABlankPassword(string password, bool warns)
+        {
+            Target("crio-lab")["password"] = password;
+            var backEnd = await BackEndAsync("crio-lab");
+            var helper = new ProcessServiceBuilderHelper();
+            _container.GetExportedValues<IProcessServiceBuilder>().Single().Build(helper);
+            var target = new SystemModelContent("crio-lab", new HardwareKind()) { IsCatalogItemRoot = true };
+            target.SetValue(DiscoverySymbols.PersistentSystemId, "crio-lab");
+            var controller = target.Add(new SystemModelContent("controller", new HardwareKind()));
+            controller.SetValue(DiscoverySymbols.IsSystemController, true);
+            var reporter = new RecordingErrorReporter();
+
+            helper.GetServices<SystemApiResourceChangeService>(controller.Kind).Single().UpdateContentFromResource(backEnd, controller, backEnd.SystemResource, new DiscoveryModificationContext());
+            foreach (var process in target.SelfAndDescendantProcesses)
+            {
+                helper.GetServices<ErrorDetector>(process.Kind).Single().Check(process, reporter);
+            }
+
+            Assert.True(target.TryGetValue(SystemControllerSymbols.SystemImageVersion, out var version) && version == "24.5.0");
+            Assert.True(target.TryGetValue(SystemControllerSymbols.InstalledSoftwarePackages, out var packages) && packages.ContainsKey("ni-daqmx"));
+            Assert.Equal(warns, reporter.Warnings.Any(w => w.Process == target && w.Message == RemoteSystemErrorProvider.TargetHasBlankPasswordWarning));
+            Assert.Contains(helper.Registrations, r => r.KindType == typeof(NetworkInterfaceKind));
+        }
+
+        private async Task<SystemApiDiscoveryBackEndBase> BackEndAsync(string id)
+        {
+            await Manager.InitializeIfNeededAsync();
+            var backEnd = (SystemApiDiscoveryBackEndBase)_container.GetExportedValue<IRemoteDiscoveryBackEnd>();
+            await backEnd.InitializeAsync(Manager.RemoteSystems.Single(s => s.PersistentSystemId == id));
+            await backEnd.RefreshAsync();
+            return backEnd;
+        }
+
+        private static IRemoteSystemSoftware Software(SystemApiDiscoveryBackEndBase backEnd)
+        {
+            return backEnd.ResolveResourceToData<IRemoteSystemSoftware>(backEnd.SystemResource);
+        }
+
+        private List<string> Listing()
+        {
+            return Manager.RemoteSystems.Select(s => $"{s.PersistentSystemId} {s.RegistrationState} {s.ConnectionState}").OrderBy(s => s).ToList();
+        }
+
+        /// <summary>Hands the plug-in the stand-in service, recording the functions of every job.</summary>
+        [Export(typeof(SystemsManagerProvider))]
+        internal sealed class RecordingSystemsManagerProvider : SystemsManagerProvider
+        {
+            protected override ISystemsManager GetSystemsManager(System.Threading.Tasks.TaskScheduler scheduler)
+            {
+                return new RecordingSystemsManager(base.GetSystemsManager(scheduler));
+            }
+        }
+
+        private sealed class RecordingSystemsManager : ISystemsManager
+        {
+            private readonly ISystemsManager _service;
+
+            public RecordingSystemsManager(ISystemsManager service) => _service = service;
+
+            public event EventHandler<MinionUpdatedEventArgs> MinionUpdated { add => _service.MinionUpdated += value; remove => _service.MinionUpdated -= value; }
+
+            public event EventHandler<DiscoveredSystemsChangedEventArgs> DiscoveredSystemsChanged { add => _service.DiscoveredSystemsChanged += value; remove => _service.DiscoveredSystemsChanged -= value; }
+
+            public event EventHandler<UnregistrationEventArgs> UnregistrationCompleted { add => _service.UnregistrationCompleted += value; remove => _service.UnregistrationCompleted -= value; }
+
+            public Task<IEnumerable<Minion>> GetMinionsAsync() => _service.GetMinionsAsync();
+
+            public Task<Minion> GetMinionAsync(string minionId) => _service.GetMinionAsync(minionId);
+
+            public Task<IEnumerable<DiscoveredSystem>> GetDiscoveredSystemsAsync() => _service.GetDiscoveredSystemsAsync();
+
+            public Task<DiscoveredSystem> GetSystemInformationAsync(SystemCredentials credentials) => _service.GetSystemInformationAsync(credentials);
+
+            public Task<string> RegisterMinionAsync(SystemCredentials credentials) => _service.RegisterMinionAsync(credentials);
+
+            public Task UnregisterMinionAsync(string minionId, bool force) => _service.UnregisterMinionAsync(minionId, force);
+
+            public Task<IEnumerable<Function>> ExecuteJobAsync(string minionId, IEnumerable<IFunctionRequest> requests, JobOptions options)
+            {
+                _functionsSent.AddRange(requests.Select(r => r.Name));
+                return _service.ExecuteJobAsync(minionId, requests, options);
+            }
+
+            public Task<Function> ExecuteJobAsync(string minionId, IFunctionRequest request, JobOptions options)
+            {
+                _functionsSent.Add(request.Name);
+                return _service.ExecuteJobAsync(minionId, request, options);
+            }
+        }
+    }
+}
