@@ -28,34 +28,39 @@ namespace Example
             return Task.CompletedTask;
         }
 
-        [Command("feed-serve", "<repository folder|-> <port|recommended> [feed uri to relay]... - starts the feed host")]
+        [Command("feed-root", "<repository folder> [<base image version> <environment feed>] - uses a local repository and lists its feeds")]
+        private static Task FeedRoot(Session session, string[] args)
+        {
+            Environment.SetEnvironmentVariable(SystemUtilities.LocalFeedsRootVariable, Path.GetFullPath(args[0]));
+            var host = FeedHost(session);
+            var configuration = args.Length > 2 ? new FeedConfiguration(args[1], args[2]) : new FeedConfiguration();
+            foreach (var uri in host.GenerateLocalRepositoryFeedUris(Endpoint(session, host.FindRecommendedPort()), configuration))
+            {
+                Console.WriteLine($"  feed {uri}");
+            }
+            return Task.CompletedTask;
+        }
+
+        [Command("feed-serve", "<port|recommended> [feed uri to relay]... - starts the feed host (with the local repository, if one is set)")]
         private static async Task FeedServe(Session session, string[] args)
         {
-            if (args[0] != "-")
-            {
-                Environment.SetEnvironmentVariable(SystemUtilities.LocalFeedsRootVariable, Path.GetFullPath(args[0]));
-            }
             var host = FeedHost(session);
-            var endpoint = Endpoint(session, args[1] == "recommended" ? host.FindRecommendedPort() : int.Parse(args[1]));
-            var relayedUris = host.GenerateProxyFeedUris(endpoint, args.Skip(2)).ToList();
-            await host.StartServerAsync(endpoint, relayedUris, args[0] != "-", true);
+            var endpoint = Endpoint(session, args[0] == "recommended" ? host.FindRecommendedPort() : int.Parse(args[0]));
+            var relayedUris = host.GenerateProxyFeedUris(endpoint, args.Skip(1)).ToList();
+            try
+            {
+                await host.StartServerAsync(endpoint, relayedUris, Environment.GetEnvironmentVariable(SystemUtilities.LocalFeedsRootVariable) != null, true);
+            }
+            catch (FeedHostException e)
+            {
+                Console.WriteLine($"feed host error: {e.ReturnCode}");
+                return;
+            }
             Console.WriteLine($"serving on {endpoint} (pid {File.ReadAllText(host.PidFilePath).Trim()}, configuration {host.ConfigurationFilePath})");
             foreach (var uri in host.GenerateLocalRepositoryFeedUris(endpoint, new FeedConfiguration()).Concat(relayedUris))
             {
                 Console.WriteLine($"  feed {uri}");
             }
-        }
-
-        [Command("feed-local", "<base image version> <environment feed> - the local repository feeds for that configuration")]
-        private static Task FeedLocal(Session session, string[] args)
-        {
-            var host = FeedHost(session);
-            var endpoint = Endpoint(session, host.FindRecommendedPort());
-            foreach (var uri in host.GenerateLocalRepositoryFeedUris(endpoint, new FeedConfiguration(args[0], args[1])))
-            {
-                Console.WriteLine($"  feed {uri}");
-            }
-            return Task.CompletedTask;
         }
 
         [Command("feed-get", "<url> - downloads a file over HTTP and prints it")]
@@ -107,7 +112,7 @@ namespace Example
         {
             var access = new SimpleRemoteSystemAccessInformation(args[0], "admin", args.ElementAtOrDefault(1) ?? string.Empty, RemoteSystemAccessIdentifier.NoSystem);
             var systemSession = await session.Get<ISystemConfigurationSessionFactory>().CreateSystemSessionAsync(access);
-            _model = SoftwareManagementModel.ForSystem(access, systemSession, session.Get<IRegistry>(), null, null);
+            _model = SoftwareManagementModel.ForSystem(access, systemSession, session.Get<IRegistry>(), session.Get<IApplicationIntegration>(), null);
             await _model.InitializeAsync();
             Console.WriteLine($"{_model.Hostname} ({_model.IpAddress}): image {_model.InstalledSystemImage?.Version ?? "none"}, environment {_model.CurrentProgrammingEnvironment?.SoftwareFeed?.Name ?? "none"}, feed host port {_model.OfflineFeedModel.Port}");
             await PrintTargetFeedsAsync();
@@ -132,7 +137,18 @@ namespace Example
                 Console.WriteLine($"port {args[1]} is out of range");
                 return;
             }
-            var connected = await offline.EnsureFeedsConnectedAsync(Enum.Parse<FeedConnectionSources>(args[0]), true);
+            bool connected;
+            try
+            {
+                connected = await offline.EnsureFeedsConnectedAsync(Enum.Parse<FeedConnectionSources>(args[0]), true);
+            }
+            catch (FeedHostException e)
+            {
+                // As the wizard does: stop hosting, which restores the target's feeds.
+                Console.WriteLine($"feed host error: {e.ReturnCode}");
+                await offline.StopHostingFeedsAsync();
+                return;
+            }
             Console.WriteLine($"all feeds reachable: {connected}; hosting: {offline.IsHostingFeeds} on port {offline.Port}");
             PrintInaccessible(offline);
             await PrintTargetFeedsAsync();

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using NationalInstruments.CommonModel;
+using NationalInstruments.Composition;
 using NationalInstruments.Controls.Shell;
 using NationalInstruments.Core;
 using NationalInstruments.FeatureToggles;
@@ -70,7 +70,7 @@ namespace Example
         private static async Task LocalhostModel(Session session, string[] args)
         {
             var helper = Build<LocalhostProcessServiceBuilder>(session);
-            var controller = Controller(DiscoveryUtilities.LocalSystemId);
+            var controller = Controller(DiscoveryUtilities.LocalSystemId, session.Host);
             var backEnd = new StandInSystemApiBackEnd(session.Network.ThisComputer, controller);
             await backEnd.QueryInstalledSoftwareAsync(session.Get<ILocalSoftwarePackageAccessor>());
             var context = new DiscoveryModificationContext();
@@ -139,7 +139,7 @@ namespace Example
         {
             var target = session.Network.FindSystem(args[0]) ?? throw new ArgumentException("no system " + args[0]);
             var helper = Build<IProcessServiceBuilder>(session);
-            var controller = Controller((string)target["id"]);
+            var controller = Controller((string)target["id"], session.Host);
             controller.SetValue(SystemControllerSymbols.IsSystemBootSafeMode, (bool?)target["safeMode"] ?? false);
             controller.SetValue(SystemControllerSymbols.SystemBootDetails, (string)target["bootDetails"]);
             var ethernet = controller.Add(new SystemModelContent("ethernet", new EthernetConnectorKind()));
@@ -228,10 +228,10 @@ namespace Example
             return helper;
         }
 
-        /// <summary>Makes a system's controller as the host's model holds it: the root of its catalog item.</summary>
-        private static SystemModelContent Controller(string persistentSystemId)
+        /// <summary>Makes a system's controller as the host's model holds it: the root of its catalog item, in a document.</summary>
+        private static SystemModelContent Controller(string persistentSystemId, ICompositionHost host)
         {
-            var controller = new SystemModelContent(persistentSystemId, new HardwareKind()) { IsCatalogItemRoot = true };
+            var controller = new SystemModelContent(persistentSystemId, new HardwareKind(), new ContentCurator(host)) { IsCatalogItemRoot = true };
             controller.SetValue(DiscoverySymbols.PersistentSystemId, persistentSystemId);
             controller.SetValue(DiscoverySymbols.IsSystemController, true);
             return controller;

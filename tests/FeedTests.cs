@@ -23,6 +23,8 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
     [Collection("StandIn")]
     public sealed class FeedTests : IDisposable
     {
+        /// <summary>The vendor's download site, mirrored on a local feed server.</summary>
+        private const string MirrorPath = "download.brivevan.com/feeds";
         private static readonly HttpClient _httpClient = new HttpClient();
         private readonly string _folder = Directory.CreateTempSubdirectory("feed-tests").FullName;
         private readonly string _savedTemp = Environment.GetEnvironmentVariable("TMPDIR");
@@ -33,6 +35,8 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
         public FeedTests()
         {
+            // The web server's workers (run as www-data when started by root) must reach the feeds.
+            File.SetUnixFileMode(_folder, (UnixFileMode)0x1ED);
             Environment.SetEnvironmentVariable("TMPDIR", _folder);
             Environment.SetEnvironmentVariable(SystemUtilities.LocalFeedsRootVariable, Path.Combine(_folder, "repository"));
             _systemUtilities = new SystemUtilities(new FileRegistry(Path.Combine(_folder, "registry.json")));
@@ -62,7 +66,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             Assert.True(_feedHost.IsWebServerInstalled, "the web server (apache2) is not installed");
             var vendorPort = StartVendorServer();
             var endpoint = new IPEndPoint(IPAddress.Loopback, _feedHost.FindRecommendedPort());
-            var relayedUris = _feedHost.GenerateProxyFeedUris(endpoint, new[] { $"http://localhost:{vendorPort}/feeds/dist" }).ToList();
+            var relayedUris = _feedHost.GenerateProxyFeedUris(endpoint, new[] { $"http://localhost:{vendorPort}/{MirrorPath}/dist" }).ToList();
 
             await _feedHost.StartServerAsync(endpoint, relayedUris, true, false);
 
@@ -90,10 +94,28 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
             Assert.True(await model.OfflineFeedModel.EnsureFeedsConnectedAsync(FeedConnectionSources.HostProxy, true));
             var hostedFeed = (await model.Session.SoftwareFeedManager.GetSoftwareFeedsAsync()).Single(f => f.IsEnabled);
-            Assert.Equal($"http://127.0.0.1:{model.OfflineFeedModel.Port}/localhost:{vendorPort}/feeds/dist", hostedFeed.Uri);
+            Assert.Equal($"http://127.0.0.1:{model.OfflineFeedModel.Port}/localhost:{vendorPort}/{MirrorPath}/dist", hostedFeed.Uri);
 
             await model.CleanupAsync();
             Assert.False(_feedHost.IsWebServerRunning);
+            Assert.Equal(originalFeeds, await model.Session.SoftwareFeedManager.GetSoftwareFeedsAsync());
+        }
+
+        [Fact]
+        public async Task TargetFeedsAreReplacedByTheLocalRepositoryFeedsOfItsImage()
+        {
+            var model = await OpenOfflineTargetAsync(StartVendorServer(), "dist", "extras");
+            var originalFeeds = (await model.Session.SoftwareFeedManager.GetSoftwareFeedsAsync()).ToList();
+            await model.InitializeOfflineFeedModelAsync();
+            Assert.True(model.OfflineFeedModel.PossibleFeedConnectionSources.HasFlag(FeedConnectionSources.HostRepository));
+
+            Assert.True(await model.OfflineFeedModel.EnsureFeedsConnectedAsync(FeedConnectionSources.HostRepository, true));
+
+            var port = model.OfflineFeedModel.Port;
+            Assert.Equal(
+                new[] { $"http://127.0.0.1:{port}/24.5.0/drivers", $"http://127.0.0.1:{port}/dist/image" },
+                (await model.Session.SoftwareFeedManager.GetSoftwareFeedsAsync()).Where(f => f.IsEnabled).Select(f => f.Uri).OrderBy(u => u, StringComparer.Ordinal));
+            await model.CleanupAsync();
             Assert.Equal(originalFeeds, await model.Session.SoftwareFeedManager.GetSoftwareFeedsAsync());
         }
 
@@ -109,7 +131,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
             Assert.False(model.OfflineFeedModel.IsHostingFeeds);
             Assert.False(_feedHost.IsWebServerRunning);
-            Assert.Equal(new[] { $"http://localhost:{vendorPort}/feeds/extras" }, model.OfflineFeedModel.InaccessibleFeedUris);
+            Assert.Equal(new[] { $"http://localhost:{vendorPort}/{MirrorPath}/extras" }, model.OfflineFeedModel.InaccessibleFeedUris);
             Assert.Equal(originalFeeds, await model.Session.SoftwareFeedManager.GetSoftwareFeedsAsync());
         }
 
@@ -181,15 +203,16 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [Fact]
         public void RecommendedPortIsOtherwiseTheFirstFreeEvenPortInRange()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
+            // Ports are searched in steps of two from the (even) minimum.
+            var usedPort = Enumerable.Range(10000, 1000).Select(p => p * 2).First(p => !_systemUtilities.IsPortInUse(p));
+            var listener = new TcpListener(IPAddress.Loopback, usedPort);
             listener.Start();
             try
             {
-                var usedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
                 _feedHost.MinRecommendedPort = usedPort;
                 _feedHost.MaxRecommendedPort = usedPort + 100;
                 var port = _feedHost.FindRecommendedPort();
-                Assert.True(port > usedPort && port % 2 == usedPort % 2 && !_systemUtilities.IsPortInUse(port));
+                Assert.True(port > usedPort && port % 2 == 0 && !_systemUtilities.IsPortInUse(port));
 
                 _feedHost.MaxRecommendedPort = usedPort;
                 Assert.Throws<UnusedPortNotFoundException>(() => _feedHost.FindRecommendedPort());
@@ -227,13 +250,14 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         }
 
         /// <summary>
-        /// Opens software management of a target that reaches only this computer and whose enabled
-        /// feeds are on the vendor's feed server, plus a disabled programming environment feed.
+        /// Opens software management of a target with base system image 24.5.0 that reaches only
+        /// this computer and whose enabled feeds are on the vendor's feed server, plus a disabled
+        /// programming environment feed.
         /// </summary>
         private async Task<SoftwareManagementModel> OpenOfflineTargetAsync(int vendorPort, params string[] feeds)
         {
-            var feedList = new JArray(feeds.Select(f => new JObject { ["name"] = f, ["uri"] = $"http://localhost:{vendorPort}/feeds/{f}", ["enabled"] = true }));
-            feedList.Add(new JObject { ["name"] = "rt-environment-2023", ["uri"] = $"http://localhost:{vendorPort}/feeds/environment-2023", ["enabled"] = false });
+            var feedList = new JArray(feeds.Select(f => new JObject { ["name"] = f, ["uri"] = $"http://localhost:{vendorPort}/{MirrorPath}/{f}", ["enabled"] = true }));
+            feedList.Add(new JObject { ["name"] = "rt-environment-2023", ["uri"] = $"http://localhost:{vendorPort}/{MirrorPath}/environment-2023", ["enabled"] = false });
             StandInNetwork.Current = new StandInNetwork(new JObject
             {
                 ["thisComputer"] = new JObject { ["hostName"] = "dev-pc", ["address"] = "127.0.0.1" },
@@ -241,6 +265,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
                 {
                     ["id"] = "offline", ["hostName"] = "offline", ["ipAddresses"] = new JArray("127.0.0.2"), ["userName"] = "admin", ["password"] = "pw",
                     ["online"] = true, ["reachableHosts"] = new JArray("127.0.0.1"), ["feeds"] = feedList,
+                    ["systemImage"] = new JObject { ["id"] = "image", ["version"] = "24.5.0" },
                 }),
             });
             var access = new SimpleRemoteSystemAccessInformation("offline", "admin", "pw", RemoteSystemAccessIdentifier.NoSystem);
@@ -267,7 +292,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
                 while (_vendorServer.IsListening)
                 {
                     var context = await _vendorServer.GetContextAsync();
-                    var found = context.Request.Url.AbsolutePath == "/feeds/dist/Packages";
+                    var found = context.Request.Url.AbsolutePath == $"/{MirrorPath}/dist/Packages";
                     context.Response.StatusCode = found ? 200 : 404;
                     if (found && context.Request.HttpMethod == "GET")
                     {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.IO.Compression;
@@ -160,7 +161,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
             var helper = new ProcessServiceBuilderHelper();
             container.GetExportedValues<IProcessServiceBuilder>().ToList().ForEach(b => b.Build(helper));
-            var controller = new SystemModelContent("rt-safe", new HardwareKind()) { IsCatalogItemRoot = true };
+            var controller = new SystemModelContent("rt-safe", new HardwareKind(), new ContentCurator(container.GetExportedValue<ICompositionHost>())) { IsCatalogItemRoot = true };
             controller.SetValue(DiscoverySymbols.PersistentSystemId, "rt-safe");
             controller.SetValue(DiscoverySymbols.IsSystemController, true);
             controller.SetValue(SystemControllerSymbols.IsSystemBootSafeMode, true);
@@ -296,10 +297,23 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         {
             var types = new[] { typeof(LocalSystemConfigurationAccessor).Assembly, typeof(CompositionHost).Assembly }
                 .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
-                .Where(t => !t.IsAbstract || !t.IsSealed);
+                .Where(t => (!t.IsAbstract || !t.IsSealed) && HasLoadableAttributes(t));
             var container = new CompositionContainer(new TypeCatalog(types), CompositionOptions.DisableSilentRejection);
             container.ComposeExportedValue<ICompositionHost>(new CompositionHost(container));
             return container;
+        }
+
+        /// <summary>Attributes of WPF types (System.Xaml) do not load here.</summary>
+        private static bool HasLoadableAttributes(Type type)
+        {
+            try
+            {
+                return type.GetCustomAttributes(false) != null;
+            }
+            catch (FileNotFoundException)
+            {
+                return false;
+            }
         }
 
         private static async Task<INetworkHardwareDiscovery> SubscribedDiscoveryAsync(CompositionContainer container)

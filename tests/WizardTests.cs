@@ -4,9 +4,7 @@ using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
-using NationalInstruments.Composition;
 using NationalInstruments.Remote.SystemManagement.Software;
 using NationalInstruments.Remote.SystemManagement.Software.Model;
 using NationalInstruments.Remote.SystemManagement.Software.ViewModel;
@@ -47,7 +45,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         public async Task FormatDiskInstallsTheImageAndRegistersTheTargetAgain()
         {
             using var container = Compose();
-            using var model = await OpenAsync(Target(), container.GetExportedValue<IApplicationIntegration>());
+            using var model = await OpenAsync(Target(), container);
             await model.InitializeRepositorySoftwareAsync();
             var newImage = model.CachedAvailableSystemImages.Single(c => c.Version == "10.0");
             var steps = new List<string>();
@@ -125,7 +123,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         public async Task ImageFilterDecidesWhichImagesAreAllowed(bool withFilter, string version, string type, bool allowed)
         {
             using var container = Compose(withFilter ? new OnlyVersionFilter("10.0") : null);
-            using var model = await OpenAsync(Target(), container.GetExportedValue<IApplicationIntegration>());
+            using var model = await OpenAsync(Target(), container);
             var image = new SoftwareComponent("rt-image", "RT Image", version, string.Empty, Enum.Parse<ComponentType>(type), false);
 
             Assert.Equal(allowed, model.IsSystemImageAllowed(image));
@@ -194,7 +192,8 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
         private static JObject Target() => JObject.Parse(@"{
             'id': 'rt1', 'hostName': 'rt1', 'ipAddresses': [ '127.0.0.1' ], 'userName': 'admin', 'password': 'pw',
-            'productName': 'RT-1', 'serialNumber': '0001', 'master': '', 'online': true,
+            'productName': 'RT-1', 'productId': 1, 'serialNumber': '0001', 'deviceClass': 'CompactRIO', 'vendorName': 'Vendor',
+            'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'operatingSystemArchitecture': 'Linux x64', 'master': '', 'online': true,
             'systemImage': { 'id': 'rt-image', 'title': 'RT Image', 'version': '9.0', 'type': 'Image' },
             'installedSoftware': [
                 { 'id': 'base-runtime', 'version': '1.0', 'required': true },
@@ -213,15 +212,23 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         }".Replace('\'', '"'));
 
         /// <summary>
-        /// Opens the target as the wizards do: a session, then SoftwareManagementModel.ForSystem.
+        /// Opens the target as the wizards do: a session, then SoftwareManagementModel.ForSystem, with the
+        /// host's application integration when a container is given.
         /// </summary>
-        private static async Task<SoftwareManagementModel> OpenAsync(JObject target, IApplicationIntegration integration = null, bool firmware = false)
+        private static async Task<SoftwareManagementModel> OpenAsync(JObject target, CompositionContainer container = null, bool firmware = false)
         {
             StandInNetwork.Current = new StandInNetwork(new JObject
             {
                 ["thisComputer"] = new JObject { ["hostName"] = "dev-pc", ["address"] = Address },
                 ["systems"] = new JArray(target),
             });
+            IApplicationIntegration integration = null;
+            if (container != null)
+            {
+                // The host lists the remote systems from its start.
+                await container.GetExportedValue<IRemoteSystemsManager>().InitializeIfNeededAsync();
+                integration = container.GetExportedValue<IApplicationIntegration>();
+            }
             var access = new SimpleRemoteSystemAccessInformation(Address, "admin", "pw", RemoteSystemAccessIdentifier.NoSystem);
             var session = await new SystemConfigurationSessionFactory().CreateSystemSessionAsync(access);
             var registry = new FileRegistry(Path.Combine(Path.GetTempPath(), "wizard-tests-registry.json"));
@@ -231,16 +238,11 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         }
 
         /// <summary>
-        /// Composes the plug-in and the stand-ins as the example host does, with the host's image
-        /// filter when one is given.
+        /// Composes as the example host does, with the host's image filter when one is given.
         /// </summary>
         private static CompositionContainer Compose(IRemoteSystemImageFilter filter = null)
         {
-            var types = new[] { typeof(SoftwareManagementModel).Assembly, typeof(CompositionHost).Assembly }
-                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
-                .Where(t => !t.IsAbstract || !t.IsSealed);
-            var container = new CompositionContainer(new TypeCatalog(types), CompositionOptions.DisableSilentRejection);
-            container.ComposeExportedValue<ICompositionHost>(new CompositionHost(container));
+            var container = TestComposition.Compose();
             if (filter != null)
             {
                 container.ComposeExportedValue(filter);

@@ -63,17 +63,10 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
 
         public string TemporaryDirectory => TempFileManagement.TempDirectoryPath;
 
-        public IEnumerable<int> PortsInUse
-        {
-            get
-            {
-                var properties = IPGlobalProperties.GetIPGlobalProperties();
-                return properties.GetActiveTcpListeners().Select(e => e.Port)
-                    .Concat(properties.GetActiveTcpConnections().Select(c => c.LocalEndPoint.Port))
-                    .Distinct()
-                    .ToList();
-            }
-        }
+        /// <summary>
+        /// The ports a server listens on.
+        /// </summary>
+        public IEnumerable<int> PortsInUse => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpListeners().Select(e => e.Port).Distinct().ToList();
 
         public bool UserHasAdministratorRights => Environment.IsPrivilegedProcess;
 

@@ -182,7 +182,8 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
                     _state = MultistageDialogState.Failed;
                     break;
                 default:
-                    _state = MultistageDialogState.NotStarted;
+                    // A page waiting for the user; a wizard hidden while it ran is shown again here.
+                    _state = pageViewModel.DialogStateIfHidden;
                     break;
             }
         }
@@ -200,8 +201,11 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             PercentComplete = percentComplete;
             IsShowingProgress = true;
             // Only an operation that may be hidden counts as running; the launcher keeps a closed
-            // wizard that runs as hidden.
-            _state = canHideDialog ? MultistageDialogState.InProgress : MultistageDialogState.NotStarted;
+            // wizard that runs as hidden. A progress that may not be hidden keeps the window open.
+            if (canHideDialog)
+            {
+                _state = MultistageDialogState.InProgress;
+            }
         }
 
         public void RequestClose(bool succeeded)

@@ -1,8 +1,16 @@
-// Stand-in for the host's ExportPushCommandContentAttribute: only the members this plug-in calls.
+// Stand-in for the host's ExportPushCommandContent export: a provider of commands for the host's panes.
+using System;
+using System.ComponentModel.Composition;
+
 namespace NationalInstruments.Shell
 {
-    [System.AttributeUsage(System.AttributeTargets.All, AllowMultiple = true)]
-    public class ExportPushCommandContentAttribute : System.Attribute
+    [MetadataAttribute]
+    [AttributeUsage(AttributeTargets.Class)]
+    public class ExportPushCommandContentAttribute : ExportAttribute
     {
+        public ExportPushCommandContentAttribute()
+            : base(typeof(PushCommandContent))
+        {
+        }
     }
 }

@@ -7,8 +7,8 @@
 //   target clock minus this computer's), fqdn, systemImage {title, version} and installedSoftware [{id,
 //   title, version, userVisible}] (grains and packages), resources [{uri, services, properties}] (System
 //   API resources besides the derived "system" and "eth0" bags), failingFunctions {name: ErrorCode name},
-//   restartSeconds (default 1) and restartReturns (default true), saltInstalled (default true; false keeps
-//   the target out of the service's discovery).
+//   restartSeconds (default 1) and restartReturns (default true), saltInstalled (default true; false: the
+//   target has no agent, so the service neither discovers nor registers it).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -394,7 +394,7 @@ namespace NationalInstruments.SystemsManagement
             var target = Network.Systems.FirstOrDefault(t => !string.IsNullOrEmpty(credentials.HostName) && string.Equals((string)t["hostName"], credentials.HostName, StringComparison.OrdinalIgnoreCase))
                 ?? Network.Systems.FirstOrDefault(t => !string.IsNullOrEmpty(credentials.IpAddress) && t["ipAddresses"] is JArray addresses && addresses.Any(a => (string)a == credentials.IpAddress))
                 ?? throw new SystemsManagementException(ErrorCode.SystemNotFound, "No system answers at " + (credentials.HostName ?? credentials.IpAddress));
-            if (!IsOnline(target))
+            if (!IsOnline(target) || !HasSalt(target))
             {
                 throw new SystemsManagementException(ErrorCode.CouldNotJoinSalt, (string)target["hostName"] + " does not answer.");
             }

@@ -1,6 +1,7 @@
 // Stand-in for the host's HardwareManager: the back end of one system's hardware. It writes the
-// system's configuration (its state in the stand-in network, without the password) to a hardware
-// configuration file and applies such a file back to a system.
+// system's hardware configuration (which hardware: hostName, productName, serialNumber; its
+// configuration: comment, timeZone, utcOffset and the System API "resources") to a file, and applies
+// the configuration of such a file to a system.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -15,8 +16,11 @@ namespace NationalInstruments.SystemApi.SystemManagement
         /// <summary>What marks a file as a hardware configuration file.</summary>
         private const string FormatKey = "hardwareConfiguration";
 
-        /// <summary>Keys a configuration file does not carry or does not change: credentials, identity and reachability.</summary>
-        private static readonly string[] NotConfiguration = { "password", "id", "hostName", "ipAddresses", "master", "online" };
+        /// <summary>The keys that tell which hardware the file was written from.</summary>
+        private static readonly string[] HardwareKeys = { "hostName", "productName", "serialNumber" };
+
+        /// <summary>The keys of the configuration: comment, clock and the System API resources with their attributes.</summary>
+        private static readonly string[] ConfigurationKeys = { "comment", "timeZone", "utcOffset", "resources" };
 
         public HardwareManager(string persistentSystemId)
         {
@@ -31,32 +35,46 @@ namespace NationalInstruments.SystemApi.SystemManagement
         /// <summary>Writes the system's hardware configuration to the file.</summary>
         public Task ExportConfigurationAsync(string filePath)
         {
-            JObject configuration;
+            var configuration = new JObject();
             lock (StandInNetwork.Current.Lock)
             {
-                configuration = (JObject)State.DeepClone();
+                var state = State;
+                foreach (var key in HardwareKeys.Concat(ConfigurationKeys).Where(k => state[k] != null))
+                {
+                    configuration[key] = state[key].DeepClone();
+                }
             }
-            configuration.Remove("password");
             File.WriteAllText(filePath, new JObject { [FormatKey] = configuration }.ToString());
             return Task.CompletedTask;
         }
 
-        /// <summary>Applies a hardware configuration file to the system; returns what it set.</summary>
+        /// <summary>Applies the configuration of a hardware configuration file to the system; returns what it did.</summary>
         public Task<IReadOnlyList<string>> ImportConfigurationAsync(string filePath)
         {
-            var configuration = (JObject.Parse(File.ReadAllText(filePath))[FormatKey] as JObject)
-                ?? throw new InvalidDataException($"{filePath} is not a hardware configuration file.");
-            var applied = new List<string>();
+            JObject configuration;
+            try
+            {
+                configuration = JObject.Parse(File.ReadAllText(filePath))[FormatKey] as JObject;
+            }
+            catch (Newtonsoft.Json.JsonException)
+            {
+                configuration = null;
+            }
+            if (configuration == null)
+            {
+                throw new InvalidDataException($"{filePath} is not a hardware configuration file.");
+            }
+            var log = new List<string> { "from " + string.Join(" ", HardwareKeys.Select(k => (string)configuration[k])) };
             lock (StandInNetwork.Current.Lock)
             {
                 var state = State;
-                foreach (var property in configuration.Properties().Where(p => !NotConfiguration.Contains(p.Name)))
+                foreach (var key in ConfigurationKeys.Where(k => configuration[k] != null))
                 {
-                    state[property.Name] = property.Value.DeepClone();
-                    applied.Add($"{property.Name} = {property.Value.ToString(Newtonsoft.Json.Formatting.None)}");
+                    state[key] = configuration[key].DeepClone();
+                    log.Add($"{key} = {configuration[key].ToString(Newtonsoft.Json.Formatting.None)}");
                 }
             }
-            return Task.FromResult<IReadOnlyList<string>>(applied);
+            return Task.FromResult<IReadOnlyList<string>>(log);
         }
     }
 }
