@@ -210,13 +210,21 @@ namespace Example
                 detector.Check(controller, reporter);
             }
             var context = new RecordingCommandPresentationContext(controller);
-            foreach (var provider in session.Container.GetExportedValues<PushCommandContent>())
+            try
             {
-                provider.CreateApplicationContent(context);
+                foreach (var provider in session.Container.GetExportedValues<PushCommandContent>())
+                {
+                    provider.CreateApplicationContent(context);
+                }
+            }
+            catch (TypeInitializationException e) when (e.InnerException is System.IO.FileNotFoundException)
+            {
+                // The provider's fix-it image is a WPF ImageSource, made when the provider is first used.
+                Console.WriteLine($"  the messages pane provider needs WPF: {e.InnerException.Message.Split(',')[0]}");
             }
             foreach (var warning in reporter.Warnings)
             {
-                var fixes = context.CommandsForMessages.TryGetValue(warning.Message, out var commands) ? string.Join(", ", commands.Select(c => c.UniqueId)) : "none";
+                var fixes = context.CommandsForMessages.TryGetValue(warning.Message, out var commands) ? string.Join(", ", commands.Select(c => c.UniqueId)) : "none recorded";
                 Console.WriteLine($"  warning {warning.Message}; quick fixes: {fixes}");
             }
             if (reporter.Warnings.Count == 0)

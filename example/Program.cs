@@ -130,10 +130,23 @@ namespace Example
                 typeof(NationalInstruments.Remote.SystemManagement.RemoteSystemControllerSymbols).Assembly,
                 typeof(CompositionHost).Assembly,
             };
-            var types = assemblies.SelectMany(LoadableTypes).Where(t => !t.IsAbstract || !t.IsSealed).ToList();
+            var types = assemblies.SelectMany(LoadableTypes).Where(t => (!t.IsAbstract || !t.IsSealed) && HasLoadableAttributes(t)).ToList();
             var catalog = new FilteredCatalog(new TypeCatalog(types), part =>
                 !part.Metadata.TryGetValue(ExcludedIfFeatureToggle, out var toggle) || !enabledToggles.Contains(toggle as string));
             return new CompositionContainer(catalog, CompositionOptions.DisableSilentRejection | CompositionOptions.IsThreadSafe);
+        }
+
+        /// <summary>Leaves out types whose attributes come from WPF (System.Xaml), which does not load here.</summary>
+        private static bool HasLoadableAttributes(Type type)
+        {
+            try
+            {
+                return type.GetCustomAttributes(false) != null;
+            }
+            catch (System.IO.FileNotFoundException)
+            {
+                return false;
+            }
         }
 
         private static IEnumerable<Type> LoadableTypes(Assembly assembly)

@@ -108,7 +108,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
         [Theory]
         [InlineData(null, "a", "b", false, true)]
-        [InlineData(null, "", "", true, true)]
+        [InlineData(null, null, null, true, true)]
         [InlineData("pw", "pw", "pw", true, true)]
         [InlineData("wrong", "a", "a", true, false)]
         public async Task SetPasswordRefusesBadEntriesAndKeepsThePassword(string oldPassword, string newPassword, string confirm, bool oldFieldInError, bool newFieldsInError)
@@ -163,15 +163,15 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         }
 
         [Theory]
-        [InlineData("relative.zip", false, SystemFileOperationPathStatus.InvalidFileName)]
-        [InlineData("noextension", true, SystemFileOperationPathStatus.InvalidFileName)]
-        [InlineData("missing/report.zip", true, SystemFileOperationPathStatus.DirectoryMissing)]
-        [InlineData("report.zip", true, SystemFileOperationPathStatus.Valid)]
-        public void ReportPathIsValidatedBeforeTheReportIsWritten(string path, bool absolute, SystemFileOperationPathStatus expected)
+        [InlineData("relative.zip", false, "InvalidFileName")]
+        [InlineData("noextension", true, "InvalidFileName")]
+        [InlineData("missing/report.zip", true, "DirectoryMissing")]
+        [InlineData("report.zip", true, "Valid")]
+        public void ReportPathIsValidatedBeforeTheReportIsWritten(string path, bool absolute, string expected)
         {
             var dialog = new TechnicalReportViewModel();
 
-            Assert.Equal(expected, dialog.ValidateFilePathStatus(NIPath.FromCurrentPlatformPath(absolute ? Path.Combine(_folder, path) : path)));
+            Assert.Equal(expected, dialog.ValidateFilePathStatus(NIPath.FromCurrentPlatformPath(absolute ? Path.Combine(_folder, path) : path)).ToString());
         }
 
         [Fact]

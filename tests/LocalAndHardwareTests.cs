@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using NationalInstruments.Composition;
 using NationalInstruments.Controls.Shell;
@@ -54,7 +52,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [Fact]
         public async Task LocalAccessorListsSoftwareCachesSystemsAndLocalhostServicePublishesIt()
         {
-            using var container = Compose();
+            using var container = TestComposition.Compose();
             var accessor = container.GetExportedValue<ILocalSoftwarePackageAccessor>();
             var (status, packages) = await accessor.GetInstalledSoftwarePackagesAsync();
             Assert.Equal(InstalledSoftwareQueryStatus.Succeeded, status);
@@ -82,7 +80,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         public async Task FailedLocalSoftwareQueryKeepsThePublishedPackages()
         {
             StandInNetwork.Current.ThisComputer["installedSoftwareQueryError"] = nameof(ErrorCode.ACCESS_DENIED);
-            using var container = Compose();
+            using var container = TestComposition.Compose();
             var (status, packages) = await container.GetExportedValue<ILocalSoftwarePackageAccessor>().GetInstalledSoftwarePackagesAsync();
             Assert.Equal(InstalledSoftwareQueryStatus.Failed, status);
             Assert.Empty(packages);
@@ -96,7 +94,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         public async Task ViewTechnicalSupportReportOpensSelectsAndDisposesTheReport()
         {
             var path = WriteReport(_reportName + ".zip", "system.json", "logs/boot.txt");
-            using var container = Compose();
+            using var container = TestComposition.Compose();
             var host = container.GetExportedValue<ICompositionHost>();
             var input = Console.In;
             Console.SetIn(new StringReader(path + Environment.NewLine));
@@ -154,7 +152,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [Fact]
         public async Task HardwareWithoutAgentIsDiscoveredPlacedAndWarnedAbout()
         {
-            using var container = Compose();
+            using var container = TestComposition.Compose();
             var discovery = await SubscribedDiscoveryAsync(container);
             var found = Assert.IsType<AvailableRemoteSystemInfo>(Assert.Single(discovery.DiscoveredHardware));
             Assert.Equal(("rt-safe", RegistrationState.CanRegister, "127.0.0.6"), (found.RemoteSystem.HostName, found.RegistrationState, found.NetworkConnectionAddress));
@@ -209,7 +207,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             var target = Target("t1", architecture, deviceClass, "127.0.0.7");
             target["saltInstalled"] = agent;
             UseNetwork(target);
-            using var container = Compose();
+            using var container = TestComposition.Compose();
             var states = (await SubscribedDiscoveryAsync(container)).DiscoveredHardware.Cast<AvailableRemoteSystemInfo>().Select(h => (RegistrationState?)h.RegistrationState);
             Assert.Equal(expected.HasValue ? new[] { expected } : new RegistrationState?[0], states);
         }
@@ -225,7 +223,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             var imaged = Target("rt-imaged", "NI-Linux x64", "CompactRIO", "127.0.0.8");
             imaged["systemImage"] = new JObject { ["id"] = "base", ["title"] = "Base", ["version"] = "1.0", ["type"] = "Image" };
             UseNetwork(Target("rt-safe", "NI-Linux x64", "CompactRIO", "127.0.0.6"), imaged);
-            using var container = Compose();
+            using var container = TestComposition.Compose();
             var lookup = container.GetExportedValue<INetworkHardwareDiscovery>().GetHardwareAtAddressAsync(address, "admin", password);
             if (expected == null)
             {
@@ -245,7 +243,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [InlineData(ResourceChangeMode.EditorSetting, false)]
         public void StartupSwitchChangesAreAppliedOnlyInDeploymentModes(ResourceChangeMode mode, bool applied)
         {
-            using var container = Compose();
+            using var container = TestComposition.Compose();
             var helper = new ProcessServiceBuilderHelper();
             container.GetExportedValues<IProcessServiceBuilder>().OfType<RemoteSystemManagementServiceBuilder>().Single().Build(helper);
             var service = helper.GetServices<SystemApiResourceChangeService>(new HardwareKind()).OfType<RemoteSystemResourceChangeService>().Single();
@@ -290,30 +288,6 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
                     + "installedSoftware: [ { id: 'app', version: '1.0' }, { id: 'drv', version: '2.0', type: 'Driver' } ] }"),
                 ["systems"] = new JArray(systems),
             });
-        }
-
-        /// <summary>Composes the plug-in and the stand-ins as the example host does.</summary>
-        private static CompositionContainer Compose()
-        {
-            var types = new[] { typeof(LocalSystemConfigurationAccessor).Assembly, typeof(CompositionHost).Assembly }
-                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); } })
-                .Where(t => (!t.IsAbstract || !t.IsSealed) && HasLoadableAttributes(t));
-            var container = new CompositionContainer(new TypeCatalog(types), CompositionOptions.DisableSilentRejection);
-            container.ComposeExportedValue<ICompositionHost>(new CompositionHost(container));
-            return container;
-        }
-
-        /// <summary>Attributes of WPF types (System.Xaml) do not load here.</summary>
-        private static bool HasLoadableAttributes(Type type)
-        {
-            try
-            {
-                return type.GetCustomAttributes(false) != null;
-            }
-            catch (FileNotFoundException)
-            {
-                return false;
-            }
         }
 
         private static async Task<INetworkHardwareDiscovery> SubscribedDiscoveryAsync(CompositionContainer container)

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using NationalInstruments.Remote.SystemManagement.Software;
 using NationalInstruments.Remote.SystemManagement.Software.Model;
+using NationalInstruments.Remote.SystemManagement.Software.View;
 using NationalInstruments.Remote.SystemManagement.Software.ViewModel;
 using NationalInstruments.StandIn;
 using NationalInstruments.SystemConfiguration;
@@ -24,6 +25,18 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
     public class WizardTests
     {
         private const string Address = "127.0.0.1";
+
+        /// <summary>
+        /// The launcher finds each wizard's presenter factory by its view model type.
+        /// </summary>
+        [Fact]
+        public void LauncherFindsTheWizardFactories()
+        {
+            using var container = Compose();
+            Assert.IsType<ManageSoftwareDialogFactory>(container.GetExportedValue<RemoteSystemDialogPresenterFactory<ManageSoftwareDialogViewModel>>());
+            Assert.IsType<FormatDiskDialogFactory>(container.GetExportedValue<RemoteSystemDialogPresenterFactory<FormatDiskDialogViewModel>>());
+            Assert.IsType<FirmwareUpdateDialogFactory>(container.GetExportedValue<RemoteSystemDialogPresenterFactory<FirmwareUpdateDialogViewModel>>());
+        }
 
         [Fact]
         public async Task ManageSoftwareInstallsWithDependenciesAndRemovesDependents()

@@ -6,6 +6,7 @@ namespace NationalInstruments.SystemManagement
     public class AvailableHardwareNotFoundException : RegistrationException
     {
         public AvailableHardwareNotFoundException()
+            : base("No hardware answered at the address.")
         {
         }
     }

@@ -6,6 +6,7 @@ namespace NationalInstruments.SystemManagement
     public class InvalidCredentialsRegistrationException : RegistrationException
     {
         public InvalidCredentialsRegistrationException()
+            : base("The user name or password was refused.")
         {
         }
 

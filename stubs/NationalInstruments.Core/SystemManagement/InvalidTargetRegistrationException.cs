@@ -6,6 +6,7 @@ namespace NationalInstruments.SystemManagement
     public class InvalidTargetRegistrationException : RegistrationException
     {
         public InvalidTargetRegistrationException()
+            : base("The system could not be reached or used.")
         {
         }
 

@@ -6,6 +6,7 @@ namespace NationalInstruments.SystemManagement
     public class UnsupportedRegistrationException : RegistrationException
     {
         public UnsupportedRegistrationException()
+            : base("The system is not supported.")
         {
         }
     }

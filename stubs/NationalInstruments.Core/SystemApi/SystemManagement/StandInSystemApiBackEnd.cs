@@ -1,7 +1,7 @@
 // Stand-in for the host's System API back end of one system (a target of the stand-in network or
 // "thisComputer"): its resources are the bags the systems-management stand-in builds for it, its
-// failed experts come from the key "failedExperts" [{displayName, productVersion}], its platform
-// from "osFamily" (NILinuxRT = LinuxRT), and its installed software from a query through an
+// failed experts come from the key "failedExperts" [{displayName, productVersion}], its platform is
+// the host's (DiscoveryUtilities), and its installed software comes from a query through an
 // ILocalSoftwarePackageAccessor. It serves the System API and the network configuration services.
 using System.Collections.Generic;
 using System.Linq;
@@ -37,7 +37,7 @@ namespace NationalInstruments.SystemApi.SystemManagement
         public IEnumerable<ExpertDetails> FailedExperts =>
             (_system["failedExperts"] as JArray ?? new JArray()).Select(e => new ExpertDetails((string)e["displayName"], (string)e["productVersion"]));
 
-        public PlatformSupportType PlatformType => (string)_system["osFamily"] == "NILinuxRT" ? PlatformSupportType.LinuxRT : PlatformSupportType.None;
+        public PlatformSupportType PlatformType => DiscoveryUtilities.GetPlatformType(null, (string)_system["id"]);
 
         /// <summary>Queries the installed software, as the host does before publishing it.</summary>
         public async Task QueryInstalledSoftwareAsync(ILocalSoftwarePackageAccessor accessor)

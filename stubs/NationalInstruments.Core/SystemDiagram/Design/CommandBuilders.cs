@@ -1,11 +1,13 @@
 // Stand-in for the host's command builders of the system diagram's panes: commands that act on the
-// selected content, show a symbol's value as a check box, or show a text. The host evaluates them for
-// the selection; Execute(content, site) is the host's way in.
+// selected content (disabled while a remote-system operation runs on its system), show a symbol's
+// value as a check box, or show a text. The host evaluates them for the selection; CanExecute and
+// Execute with the selection are the host's way in.
 using System;
 using System.Windows.Input;
 using NationalInstruments.Core;
 using NationalInstruments.Shell;
 using NationalInstruments.SourceModel;
+using NationalInstruments.SystemManagement;
 
 namespace NationalInstruments.SystemDiagram.Design
 {
@@ -50,7 +52,10 @@ namespace NationalInstruments.SystemDiagram.Design
         /// <summary>Runs the command's action on the content its selector picks from the selection.</summary>
         public void Execute(ISystemModelContent selection, DocumentEditSite site) => Action?.Invoke(ContentSelector(selection), site);
 
-        public bool CanExecute(object parameter) => Action != null;
+        /// <summary>Gets whether the command can run on the selection.</summary>
+        public bool CanExecute(ISystemModelContent selection) => Action != null && !(DisabledWhenOperationInProgress && IsOperationInProgress(selection));
+
+        public bool CanExecute(object parameter) => CanExecute(parameter as ISystemModelContent);
 
         public void Execute(object parameter) => Execute(parameter as ISystemModelContent, null);
 
@@ -67,7 +72,17 @@ namespace NationalInstruments.SystemDiagram.Design
                 return content != null && content.TryGetValue(ReadOnlySymbol, out var value) ? description + $" = {value}"
                     : description + (HiddenWhenValueNotFound ? " (hidden: not reported)" : " = (unknown)");
             }
-            return description + (DisabledWhenOperationInProgress ? " (disabled while an operation runs)" : string.Empty);
+            return description + (CanExecute(selection) ? string.Empty : " (disabled: an operation is in progress)");
+        }
+
+        /// <summary>Asks the host's remote-system operations whether one runs on the system of the content.</summary>
+        private bool IsOperationInProgress(ISystemModelContent selection)
+        {
+            var content = selection == null ? null : ContentSelector(selection);
+            var persistentSystemId = content == null ? null : DiscoveryUtilities.GetPersistentSystemIdForContent(content);
+            var query = content?.Curator?.Host.GetSharedExportedValue<IRemoteSystemOperationStateQuery>();
+            return persistentSystemId != null && query != null
+                && query.IsOperationInProgress((RemoteSystemDialogTypes)~0, new RegisteredSystemAccessIdentifier(persistentSystemId));
         }
     }
 
