@@ -129,18 +129,15 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
 
         private async Task StartAsync()
         {
-            BasePageViewModel firstPage;
             try
             {
                 await SoftwareManagementModel.InitializeAsync();
-                firstPage = CreateFirstPage();
+                await CreateFirstPage().InitializeAsync();
             }
             catch (SystemConfigurationException ex)
             {
-                firstPage = new SoftwareQueryErrorPageViewModel(this, ex);
+                await new SoftwareQueryErrorPageViewModel(this, ex).InitializeAsync();
             }
-
-            await firstPage.InitializeAsync();
         }
 
         /// <summary>
