@@ -234,17 +234,26 @@ namespace Example
             return Task.CompletedTask;
         }
 
-        [Command("quick-fix-run", "<system> - runs the set-password quick fix; its dialog cannot open here, so this shows the dialog's state provider it prepares")]
+        [Command("quick-fix-run", "<system> - runs the set-password quick fix up to its window, which needs WPF: the launcher's factory opens the session and prepares the dialog's view model")]
         private static async Task QuickFixRun(Session session, string[] args)
         {
+            var controller = Controller(session, args[0]);
             try
             {
-                var operation = await RemoteSystemManagementCommands.SetPasswordAsync(Controller(session, args[0]));
-                Console.WriteLine($"  the dialog ended in {operation.State}");
+                await RemoteSystemManagementCommands.SetPasswordAsync(controller);
             }
-            catch (Exception e) when (e is System.IO.FileNotFoundException || e is TypeLoadException)
+            catch (System.IO.FileNotFoundException e)
             {
-                Console.WriteLine($"  the set-password window needs WPF: {e.Message.Split(',')[0]}");
+                Console.WriteLine($"  the window needs WPF: {e.Message.Split(',')[0]}");
+            }
+            var identifier = new RegisteredSystemAccessIdentifier(DiscoveryUtilities.GetPersistentSystemIdForContent(controller));
+            if (session.Get<IRemoteSystemOperationStateQuery>().TryGetInProgressOperation(RemoteSystemDialogTypes.SetPassword, identifier, out var dialog))
+            {
+                Console.WriteLine($"  prepared: {((SetPasswordDialogViewModel)dialog).Title}: {((SetPasswordDialogViewModel)dialog).SetPasswordViewModel.Message}");
+            }
+            else
+            {
+                Console.WriteLine("  no dialog prepared: the log-in dialog came first (the blank password was refused)");
             }
         }
 
@@ -333,6 +342,7 @@ namespace Example
             var controller = new SystemModelContent((string)target["hostName"], new HardwareKind(), new ContentCurator(session.Host)) { IsCatalogItemRoot = true };
             controller.SetValue(DiscoverySymbols.PersistentSystemId, (string)target["id"]);
             controller.SetValue(DiscoverySymbols.IsSystemController, true);
+            controller.SetValue(DiscoverySymbols.HardwareAlias, (string)target["hostName"]);
             controller.SetValue(SystemDocumentCommands.UserComments, (string)target["comment"]);
             foreach (var address in target["ipAddresses"] ?? new JArray())
             {

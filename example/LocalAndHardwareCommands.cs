@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using NationalInstruments.Composition;
 using NationalInstruments.Controls.Shell;
 using NationalInstruments.Core;
-using NationalInstruments.FeatureToggles;
 using NationalInstruments.PackageManagement;
 using NationalInstruments.Remote.SystemDiagram.Design;
 using NationalInstruments.Remote.SystemManagement;
@@ -99,25 +98,22 @@ namespace Example
         private static async Task CloseReport(Session session, string[] args)
         {
             var definition = LiveSystemUtilities.FindLiveSystemDefinition(session.Host);
-            var report = (FileBackedRemoteSystem)definition.SelectedSystem;
+            if (!(definition.SelectedSystem is FileBackedRemoteSystem report))
+            {
+                Console.WriteLine("  no report is selected");
+                return;
+            }
             await session.Get<IRemoteSystemStateCoordinator>().NotifyConnectionLostAsync(report.PersistentSystemId);
             Console.WriteLine($"  {report.PersistentSystemId}: listed {session.Get<IRemoteSystemsManager>().RemoteSystems.Contains(report)}, folder exists {System.IO.Directory.Exists(report.Directory)}, operation running {DeploymentOperationStatusTracker.Instance.IsOperationInProgress(report.PersistentSystemId)}");
         }
 
-        [Command("discovered-hardware", "[refresh] - lists the network hardware found without the systems-management service")]
+        [Command("discovered-hardware", "- lists the network hardware found without the systems-management service")]
         private static async Task DiscoveredHardware(Session session, string[] args)
         {
             await session.Get<IRemoteSystemsManager>().InitializeIfNeededAsync();
             var discovery = session.Get<INetworkHardwareDiscovery>();
-            if (args.FirstOrDefault() == "refresh")
-            {
-                await session.Get<IReadOnlyLocalHardwareManager>().RefreshAllAsync(true);
-            }
-            else
-            {
-                discovery.UnsubscribeFromDiscoveryEvents();
-                discovery.SubscribeToDiscoveryEvents();
-            }
+            discovery.UnsubscribeFromDiscoveryEvents();
+            discovery.SubscribeToDiscoveryEvents();
             foreach (var hardware in discovery.DiscoveredHardware)
             {
                 Console.WriteLine("  " + hardware);
@@ -142,7 +138,7 @@ namespace Example
             var controller = Controller((string)target["id"], session.Host);
             controller.SetValue(SystemControllerSymbols.IsSystemBootSafeMode, (bool?)target["safeMode"] ?? false);
             controller.SetValue(SystemControllerSymbols.SystemBootDetails, (string)target["bootDetails"]);
-            var ethernet = controller.Add(new SystemModelContent("ethernet", new EthernetConnectorKind()));
+            controller.Add(new SystemModelContent("ethernet", new EthernetConnectorKind()));
             controller.Add(new SystemModelContent("network controller", new NetworkControllerKind()));
             var backEnd = new StandInSystemApiBackEnd(target, controller);
 

@@ -117,7 +117,6 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         {
             OldPasswordState = string.Empty;
             NewPasswordsState = string.Empty;
-            OperationException = null;
         }
 
         public async Task<bool> TrySetPasswordAsync()

@@ -14,9 +14,6 @@ namespace NationalInstruments.SourceModel
         /// <summary>Gets the qualified name of the symbol.</summary>
         public XName Name { get; }
 
-        /// <summary>Gets whether the value is saved with the model.</summary>
-        public bool IsPersistent { get; internal set; } = true;
-
         /// <summary>Starts a symbol of the given value type.</summary>
         public static DynamicPropertySymbolBuilder<T> CreateBuilder<T>(string name, XNamespace xmlNamespace)
         {
@@ -47,11 +44,7 @@ namespace NationalInstruments.SourceModel
 
         public DynamicPropertySymbolBuilder<T> AsNonCopyable() => this;
 
-        public DynamicPropertySymbolBuilder<T> AsNonPersistent()
-        {
-            _symbol.IsPersistent = false;
-            return this;
-        }
+        public DynamicPropertySymbolBuilder<T> AsNonPersistent() => this;
 
         public DynamicPropertySymbolBuilder<T> WithSynchronization() => this;
 

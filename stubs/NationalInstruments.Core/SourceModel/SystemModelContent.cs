@@ -32,9 +32,6 @@ namespace NationalInstruments.SourceModel
 
         public ContentCurator Curator => _curator ?? Parent?.Curator;
 
-        /// <summary>Gets the values set on this content.</summary>
-        public IReadOnlyDictionary<DynamicPropertySymbol, object> Values => _values;
-
         public IEnumerable<ISystemModelContent> SelfAndAncestorContent
         {
             get

@@ -46,9 +46,9 @@ namespace NationalInstruments.Remote.SystemDiagram.Design
         internal static Task<MultistageDialogOperation> SetPasswordAsync(ISystemModelContent controller)
         {
             var persistentSystemId = DiscoveryUtilities.GetPersistentSystemIdForContent(controller);
-            // The addresses the controller reports reach the target; without any, the target is
-            // reached by its id.
-            var addresses = DiscoveryUtilities.GetNetworkInterfaceAddresses(controller).Select(a => a.ToString()).DefaultIfEmpty(persistentSystemId);
+            // The target is reached by its name, then by the addresses the controller reports.
+            var addresses = new[] { DiagramDiscoveryUtilities.GetDiscoveryContentHardwareAlias(controller) }
+                .Concat(DiscoveryUtilities.GetNetworkInterfaceAddresses(controller).Select(a => a.ToString()));
             var accessInformation = new SimpleRemoteSystemAccessInformation(addresses, string.Empty, string.Empty, new RegisteredSystemAccessIdentifier(persistentSystemId));
             var launcher = controller.Curator.Host.GetSharedExportedValue<IRemoteSystemDialogLauncher>();
             return launcher.LaunchSetPasswordDialogAsync(accessInformation, new SetPasswordDialogOptions { IncludeOldPassword = false });
