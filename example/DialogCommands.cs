@@ -26,7 +26,6 @@ namespace Example
 {
     internal static class DialogCommands
     {
-        private static readonly string[] Switches = { "UserDirectedSafeMode", "EnableConsoleOut", "DisableRTStartupApp", "DisableFpgaStartupApp", "LabVIEWProjectAccess", "EnableEmbeddedUI" };
 
         [Command("operation", "show <system> <DialogType> <State> | set <system> <DialogType> <State> | resume <system> <DialogType> | query <system> | cleanup [<system> <DialogType>] - the launcher's cache of dialogs, with a state provider whose operation this sets")]
         private static async Task Operation(Session session, string[] args)
@@ -39,8 +38,8 @@ namespace Example
             {
                 case "show":
                     // The console stands in for the dialog: it "shows", then leaves the operation in the given state.
-                    var provider = new ExampleOperation(type, identifier);
-                    var presenter = new RemoteSystemDialogPresenter(provider, () => ShowConsoleDialog(provider, Enum.Parse<MultistageDialogState>(args[3])));
+                    var provider = new ExampleOperation(type, identifier) { StateOnClose = Enum.Parse<MultistageDialogState>(args[3]) };
+                    var presenter = new RemoteSystemDialogPresenter(provider, provider.ShowConsoleDialog);
                     var shown = (MultistageDialogOperation)typeof(RemoteSystemDialogLauncher).GetMethod("ShowSoftwareDialog", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(launcher, new object[] { presenter });
                     Console.WriteLine($"  the launcher returned {shown.State}; cached: {query.TryGetInProgressOperation(type, identifier, out _)}");
                     break;
@@ -358,12 +357,6 @@ namespace Example
             return controller;
         }
 
-        private static void ShowConsoleDialog(ExampleOperation provider, MultistageDialogState stateOnClose)
-        {
-            provider.State = stateOnClose;
-            Console.WriteLine($"  [dialog] {provider.DialogType} on {provider.SystemName} shown; closed with its operation {stateOnClose}");
-        }
-
         /// <summary>A dialog's state provider whose operation the example sets.</summary>
         private sealed class ExampleOperation : IRemoteSystemDialogStateProvider
         {
@@ -376,6 +369,9 @@ namespace Example
 
             public MultistageDialogState State { get; set; }
 
+            /// <summary>The state the operation is in when the dialog is first closed.</summary>
+            public MultistageDialogState? StateOnClose { get; set; }
+
             public MultistageDialogOperation Operation => new MultistageDialogOperation(State);
 
             public RemoteSystemDialogTypes DialogType { get; }
@@ -383,6 +379,14 @@ namespace Example
             public RemoteSystemAccessIdentifier SystemIdentifier { get; }
 
             public string SystemName { get; }
+
+            /// <summary>The console in place of the dialog's window.</summary>
+            public void ShowConsoleDialog()
+            {
+                State = StateOnClose ?? State;
+                StateOnClose = null;
+                Console.WriteLine($"  [dialog] {DialogType} on {SystemName} shown; closed with its operation {State}");
+            }
 
             public void Dispose() => Console.WriteLine($"  [launcher] disposed {DialogType} on {SystemName}");
         }

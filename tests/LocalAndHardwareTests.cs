@@ -218,7 +218,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [InlineData("127.0.0.6", "wrong", typeof(InvalidCredentialsRegistrationException))]
         [InlineData("127.0.0.99", "pw", typeof(AvailableHardwareNotFoundException))]
         [InlineData("127.0.0.8", "pw", typeof(AvailableHardwareNotFoundException))]
-        public async Task LookupAtAddressTellsBadCredentialsFromNotFound(string address, string password, Type expected)
+        public async Task LookupAtAddressTellsBadCredentialsFromNotFound(string address, string password, Type? expected)
         {
             var imaged = Target("rt-imaged", "NI-Linux x64", "CompactRIO", "127.0.0.8");
             imaged["systemImage"] = new JObject { ["id"] = "base", ["title"] = "Base", ["version"] = "1.0", ["type"] = "Image" };

@@ -117,6 +117,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         {
             OldPasswordState = string.Empty;
             NewPasswordsState = string.Empty;
+            OperationException = null;
         }
 
         public async Task<bool> TrySetPasswordAsync()

@@ -213,7 +213,7 @@ namespace NationalInstruments.Remote.SystemDiagram.Design
             // rather than staging it.
             var builder = ResourceChangeDescriptor.CreateBuilder()
                 .WithContent(discoveryController)
-                .WithMode(ResourceChangeMode.Immediate);
+                .WithMode(ResourceChangeMode.Request);
 
             AddSymbolValueChangeIfNeeded(builder, discoveryController, UserDirectedSafeMode, viewModel.ForceSafeMode);
             AddSymbolValueChangeIfNeeded(builder, discoveryController, RemoteSystemControllerSymbols.EnableConsoleOut, viewModel.EnableConsoleOut);
