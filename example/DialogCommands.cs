@@ -26,7 +26,6 @@ namespace Example
 {
     internal static class DialogCommands
     {
-
         [Command("operation", "show <system> <DialogType> <State> | set <system> <DialogType> <State> | resume <system> <DialogType> | query <system> | cleanup [<system> <DialogType>] - the launcher's cache of dialogs, with a state provider whose operation this sets")]
         private static async Task Operation(Session session, string[] args)
         {
