@@ -6,12 +6,8 @@ using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.SystemApi.SystemManagement;
 using NationalInstruments.SystemApi;
-using NationalInstruments.SystemDesigner;
 using NationalInstruments.SystemManagement.Catalog;
-using NationalInstruments.SystemManagement.DataServices;
 using NationalInstruments.SystemManagement;
-using NationalInstruments.SystemManagement.SourceModel;
-using NationalInstruments.SystemModel.ModularResources;
 using NationalInstruments.SystemModel;
 using NationalInstruments.Remote.SystemManagement;
 

@@ -2,9 +2,7 @@ using System.Xml.Linq;
 using NationalInstruments.Remote.SystemManagement;
 using NationalInstruments.Restricted.Remote.SystemManagement;
 using NationalInstruments.SourceModel;
-using NationalInstruments.SourceModel.IO;
 using NationalInstruments.SourceModel.Persistence;
-using NationalInstruments.SourceModel.Trackers;
 using NationalInstruments.SystemManagement;
 
 namespace NationalInstruments.Remote.SystemManagement

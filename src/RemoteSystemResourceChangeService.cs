@@ -1,7 +1,5 @@
 using System.Linq;
 using NationalInstruments.PackageManagement;
-using NationalInstruments.PackageManagement.Shared.Backend.Reboot;
-using NationalInstruments.Restricted.SystemManagement;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.SystemApi;

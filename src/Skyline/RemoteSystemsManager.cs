@@ -11,7 +11,6 @@ using Foundation;
 using NationalInstruments.Core;
 using NationalInstruments.Restricted;
 using NationalInstruments.Restricted.Remote.Resources;
-using NationalInstruments.Restricted.SystemManagement;
 using NationalInstruments.SystemApi;
 using NationalInstruments.SystemApi.SystemManagement;
 using NationalInstruments.SystemManagement;

@@ -2,7 +2,6 @@ using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
 using NationalInstruments.ExecutiveSystemFacade;
-using NationalInstruments.Remote.ExecutiveSystemFacade;
 using NationalInstruments.SystemConfiguration;
 using HttpClient = System.Net.Http.HttpClient;
 using HttpCompletionOption = System.Net.Http.HttpCompletionOption;

@@ -11,14 +11,12 @@ using NationalInstruments.DataValues;
 using NationalInstruments.ImportHardwareConfiguration;
 using NationalInstruments.ImportHardwareConfiguration.ViewModel;
 using NationalInstruments.Restricted.Remote.Resources;
-using NationalInstruments.Restricted.SystemManagement;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SystemApi;
 using NationalInstruments.SystemApi.Hardware;
 using NationalInstruments.SystemApi.SystemManagement;
 using NationalInstruments.SystemDiagram.Design;
 using NationalInstruments.SystemManagement;
-using NationalInstruments.SystemManagement.Restricted;
 using NationalInstruments.SystemModel;
 
 namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel

@@ -3,12 +3,9 @@ using System.Globalization;
 using System.Threading.Tasks;
 using NationalInstruments.Core;
 using NationalInstruments.Remote.SystemManagement.Software.Model;
-using NationalInstruments.Remote.SystemManagement.Software.Service;
 using NationalInstruments.Restricted.Remote.Resources;
-using NationalInstruments.Restricted.Remote.SystemManagement.Software.Model;
 using NationalInstruments.SystemConfiguration;
 using NationalInstruments.SystemDiagram.Design;
-using NationalInstruments.SystemManagement.Software.Model;
 
 namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
 {

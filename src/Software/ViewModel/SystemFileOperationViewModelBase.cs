@@ -4,14 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using ExtendedOperationsInterfaces;
 using NationalInstruments.Controls;
 using NationalInstruments.Core;
 using NationalInstruments.Core.IO;
 using NationalInstruments.DataValues;
 using NationalInstruments.SystemDiagram.Design;
 using NationalInstruments.Restricted.Remote.Resources;
-using NationalInstruments.Remote.SystemManagement.WinSystemOps.Shared;
 
 namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
 {

@@ -15,7 +15,6 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
     using NationalInstruments.Core.IO;
     using NationalInstruments.Controls.Shell;
     using NationalInstruments.Remote.SystemManagement.Software.Model;
-    using NationalInstruments.ModuleInstrumentation;
     using NationalInstruments.SystemDiagram.Design;
     using NationalInstruments.Shell;
     using NationalInstruments.UsageDataLogging;

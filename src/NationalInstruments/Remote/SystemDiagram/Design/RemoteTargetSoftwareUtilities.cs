@@ -1,6 +1,4 @@
 using System.Runtime.CompilerServices;
-using NationalInstruments.ApplicationFramework;
-using NationalInstruments.Restricted.SystemDiagram.SourceModel;
 using NationalInstruments.SourceModel;
 using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.SystemDiagram.SourceModel;

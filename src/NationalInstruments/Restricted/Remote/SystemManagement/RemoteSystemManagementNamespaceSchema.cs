@@ -5,7 +5,6 @@ using System.Linq;
 using Foundation;
 using NationalInstruments.Restricted.Remote.Resources;
 using NationalInstruments.DynamicProperties;
-using NationalInstruments.Parsing;
 using NationalInstruments.SourceModel.Persistence;
 using NationalInstruments.SystemDiagram.SourceModel;
 
