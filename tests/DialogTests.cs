@@ -39,7 +39,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         public DialogTests()
         {
             StandInNetwork.Current = new StandInNetwork(JObject.Parse(@"{ thisComputer: { hostName: 'dev-pc' }, systems: [
-                { id: 'rt1', hostName: 'rt1', ipAddresses: ['127.0.0.1'], userName: 'admin', password: 'pw', comment: 'Rack', productName: 'cRIO-9045',
+                { id: 'rt1', hostName: 'rt1', ipAddresses: ['127.0.0.1'], userName: 'admin', password: 'pw', comment: 'Rack', productName: 'RT-9045',
                   serialNumber: 'S1', master: 'dev-pc', online: true, feeds: [ { name: 'dist', uri: 'http://127.0.0.1/dist' } ],
                   resources: [ { uri: 'system', properties: { '0x0D15E000': true, '0x0D15F000': false, '0x14002000': false, '0x05105000': false, '0x13000000': true, '0x14004000': false } } ] },
                 { id: 'rt2', hostName: 'rt2', ipAddresses: ['127.0.0.1'], userName: 'admin', password: '', comment: 'Bench', online: true },

@@ -39,7 +39,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
         public LocalAndHardwareTests()
         {
-            UseNetwork(Target("rt-safe", "NI-Linux x64", "CompactRIO", "127.0.0.6"));
+            UseNetwork(Target("rt-safe", "NI-Linux x64", "Embedded controller", "127.0.0.6"));
             FeatureToggleSettings.Enable(new[] { SystemDiagramFeatureToggles.TechnicalSupportFileView });
         }
 
@@ -196,12 +196,12 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         /// unsupported: the rest; left out: systems without an architecture and systems the service knows.
         /// </summary>
         [Theory]
-        [InlineData("NI-Linux x64", "CompactRIO", false, RegistrationState.CanRegister)]
+        [InlineData("NI-Linux x64", "Embedded controller", false, RegistrationState.CanRegister)]
         [InlineData("PharLap", "PXI", false, RegistrationState.CanRegister)]
         [InlineData("PharLap", "Desktop", false, RegistrationState.Unsupported)]
         [InlineData("VxWorks-PPC603", "Single-Board RIO", false, RegistrationState.Unsupported)]
-        [InlineData("", "CompactRIO", false, null)]
-        [InlineData("NI-Linux x64", "CompactRIO", true, null)]
+        [InlineData("", "Embedded controller", false, null)]
+        [InlineData("NI-Linux x64", "Embedded controller", true, null)]
         public async Task DiscoveryListsOnlyHardwareTheServiceCannotManage(string architecture, string deviceClass, bool agent, RegistrationState? expected)
         {
             var target = Target("t1", architecture, deviceClass, "127.0.0.7");
@@ -220,9 +220,9 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [InlineData("127.0.0.8", "pw", typeof(AvailableHardwareNotFoundException))]
         public async Task LookupAtAddressTellsBadCredentialsFromNotFound(string address, string password, Type? expected)
         {
-            var imaged = Target("rt-imaged", "NI-Linux x64", "CompactRIO", "127.0.0.8");
+            var imaged = Target("rt-imaged", "NI-Linux x64", "Embedded controller", "127.0.0.8");
             imaged["systemImage"] = new JObject { ["id"] = "base", ["title"] = "Base", ["version"] = "1.0", ["type"] = "Image" };
-            UseNetwork(Target("rt-safe", "NI-Linux x64", "CompactRIO", "127.0.0.6"), imaged);
+            UseNetwork(Target("rt-safe", "NI-Linux x64", "Embedded controller", "127.0.0.6"), imaged);
             using var container = TestComposition.Compose();
             var lookup = container.GetExportedValue<INetworkHardwareDiscovery>().GetHardwareAtAddressAsync(address, "admin", password);
             if (expected == null)
@@ -273,7 +273,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             return new JObject
             {
                 ["id"] = name, ["hostName"] = name, ["ipAddresses"] = new JArray(address), ["userName"] = "admin", ["password"] = "pw",
-                ["productName"] = "cRIO-9047", ["productId"] = 1, ["serialNumber"] = "S1", ["deviceClass"] = deviceClass, ["vendorName"] = "V",
+                ["productName"] = "RT-9047", ["productId"] = 1, ["serialNumber"] = "S1", ["deviceClass"] = deviceClass, ["vendorName"] = "V",
                 ["osFamily"] = "NILinuxRT", ["cpuArch"] = "x64", ["operatingSystemArchitecture"] = architecture, ["master"] = "", ["online"] = true,
                 ["saltInstalled"] = false,
                 ["resources"] = JArray.Parse("[{ uri: 'system', properties: { ImageTitle: 'Base System Image', '0x14000000': true, '0x0D15E000': true, '0x0D026000': false } }]"),

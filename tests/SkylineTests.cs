@@ -30,18 +30,18 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         private const string Network = @"{
             'thisComputer': { 'hostName': 'dev-pc' },
             'systems': [
-                { 'id': 'crio-lab', 'hostName': 'crio-lab', 'ipAddresses': ['10.0.0.5'], 'userName': 'admin', 'password': 'secret', 'comment': 'Rack 1',
-                  'productName': 'cRIO-9045', 'productId': 30541, 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'dev-pc',
+                { 'id': 'rt-lab', 'hostName': 'rt-lab', 'ipAddresses': ['10.0.0.5'], 'userName': 'admin', 'password': 'secret', 'comment': 'Rack 1',
+                  'productName': 'RT-9045', 'productId': 30541, 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'dev-pc',
                   'timeZone': 'Europe/Berlin', 'utcOffset': '+0100', 'restartSeconds': 0,
                   'systemImage': { 'id': 'image', 'title': 'Base Image', 'version': '24.5.0' },
-                  'installedSoftware': [ { 'id': 'ni-daqmx', 'title': 'NI-DAQmx', 'version': 'v24.5.0' }, { 'id': 'agent', 'version': '1.0', 'userVisible': false } ],
-                  'resources': [ { 'uri': 'Mod1', 'properties': { 'DriverProgName0': 'ni9211', 'ModelName': 'NI 9211' } } ] },
-                { 'id': 'crio-new', 'hostName': 'crio-new', 'ipAddresses': ['10.0.0.6'], 'userName': 'admin', 'password': '', 'productName': 'cRIO-9049',
+                  'installedSoftware': [ { 'id': 'daq-driver', 'title': 'DAQ driver', 'version': 'v24.5.0' }, { 'id': 'agent', 'version': '1.0', 'userVisible': false } ],
+                  'resources': [ { 'uri': 'Mod1', 'properties': { 'DriverProgName0': 'mod9211', 'ModelName': 'Module 9211' } } ] },
+                { 'id': 'rt-new', 'hostName': 'rt-new', 'ipAddresses': ['10.0.0.6'], 'userName': 'admin', 'password': '', 'productName': 'RT-9049',
                   'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': '' },
                 { 'id': 'vm', 'hostName': 'vm', 'ipAddresses': ['10.0.0.7'], 'userName': 'admin', 'password': 'vm', 'productName': 'Virtual Platform',
                   'vendorName': 'VMware, Inc.', 'osFamily': 'NILinuxRT', 'cpuArch': 'x86_64', 'master': '' },
-                { 'id': 'crio-other', 'hostName': 'crio-other', 'userName': 'admin', 'password': 'x', 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'other-pc' },
-                { 'id': 'crio-down', 'hostName': 'crio-down', 'userName': 'admin', 'password': 'x', 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'dev-pc', 'online': false }
+                { 'id': 'rt-other', 'hostName': 'rt-other', 'userName': 'admin', 'password': 'x', 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'other-pc' },
+                { 'id': 'rt-down', 'hostName': 'rt-down', 'userName': 'admin', 'password': 'x', 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'dev-pc', 'online': false }
             ] }";
 
         private static readonly List<string> _functionsSent = new List<string>();
@@ -67,16 +67,16 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         {
             Assert.Equal(RemoteSystemsManagerState.Initialized, await Manager.InitializeIfNeededAsync());
             Assert.Equal(
-                new[] { "crio-down Registered Disconnected", "crio-lab Registered Connected", "crio-new Discovered Unknown", "crio-other RegisteredToOtherSystem Unknown" },
+                new[] { "rt-down Registered Disconnected", "rt-lab Registered Connected", "rt-new Discovered Unknown", "rt-other RegisteredToOtherSystem Unknown" },
                 Listing());
 
             var service = SystemsManager.InitializeLocalServerInstance();
-            await service.RegisterMinionAsync(new SystemCredentials("crio-new", null, "admin", ""));
-            await service.UnregisterMinionAsync("crio-lab", true);
+            await service.RegisterMinionAsync(new SystemCredentials("rt-new", null, "admin", ""));
+            await service.UnregisterMinionAsync("rt-lab", true);
             SystemsManager.ReleaseLocalServerInstance();
 
-            Assert.Contains("crio-new Registered Connected", Listing());
-            Assert.Contains("crio-lab Discovered Unknown", Listing());
+            Assert.Contains("rt-new Registered Connected", Listing());
+            Assert.Contains("rt-lab Discovered Unknown", Listing());
         }
 
         [Fact]
@@ -85,13 +85,13 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             await Manager.InitializeIfNeededAsync();
 
             var pinged = await Manager.PingSystemAsync("10.0.0.6", "admin", "");
-            var registered = await Manager.RegisterSystemAsync("crio-new", "admin", "");
+            var registered = await Manager.RegisterSystemAsync("rt-new", "admin", "");
 
-            Assert.Equal(("crio-new", RegistrationState.Discovered), (pinged.HostName, pinged.RegistrationState));
-            Assert.Equal((RegistrationState.Registered, RemoteSystemConnectionState.Connected, "dev-pc"), (registered.RegistrationState, registered.ConnectionState, (string)Target("crio-new")["master"]));
-            await Manager.UnregisterSystemAsync("crio-new");
-            Assert.Equal(string.Empty, (string)Target("crio-new")["master"]);
-            Assert.Contains("crio-new Discovered Unknown", Listing());
+            Assert.Equal(("rt-new", RegistrationState.Discovered), (pinged.HostName, pinged.RegistrationState));
+            Assert.Equal((RegistrationState.Registered, RemoteSystemConnectionState.Connected, "dev-pc"), (registered.RegistrationState, registered.ConnectionState, (string)Target("rt-new")["master"]));
+            await Manager.UnregisterSystemAsync("rt-new");
+            Assert.Equal(string.Empty, (string)Target("rt-new")["master"]);
+            Assert.Contains("rt-new Discovered Unknown", Listing());
         }
 
         [Fact]
@@ -99,18 +99,18 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         {
             StandInNetwork.Current.ThisComputer["managementServiceRunning"] = false;
             Assert.Equal(RemoteSystemsManagerState.Failed, await Manager.InitializeIfNeededAsync());
-            await Assert.ThrowsAsync<RegistrationException>(() => Manager.PingSystemAsync("crio-new", "admin", ""));
+            await Assert.ThrowsAsync<RegistrationException>(() => Manager.PingSystemAsync("rt-new", "admin", ""));
 
             StandInNetwork.Current.ThisComputer["managementServiceRunning"] = true;
             Assert.Equal(RemoteSystemsManagerState.Failed, await Manager.InitializeIfNeededAsync());
             Assert.Equal(RemoteSystemsManagerState.Initialized, await Manager.InitializeIfNeededAsync(true));
-            Assert.Contains("crio-lab Registered Connected", Listing());
+            Assert.Contains("rt-lab Registered Connected", Listing());
         }
 
         [Theory]
-        [InlineData("crio-lab", "wrong", typeof(InvalidCredentialsRegistrationException))]
+        [InlineData("rt-lab", "wrong", typeof(InvalidCredentialsRegistrationException))]
         [InlineData("vm", "vm", typeof(RegistrationException))]
-        [InlineData("crio-down", "x", typeof(InvalidTargetRegistrationException))]
+        [InlineData("rt-down", "x", typeof(InvalidTargetRegistrationException))]
         [InlineData("nowhere", "x", typeof(RegistrationException))]
         public async Task RegistrationIsRefused(string address, string password, Type expected)
         {
@@ -127,27 +127,27 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         {
             await Manager.InitializeIfNeededAsync();
 
-            await Manager.UnregisterSystemAsync("crio-down");
+            await Manager.UnregisterSystemAsync("rt-down");
 
-            Assert.DoesNotContain(Manager.RemoteSystems, s => s.PersistentSystemId == "crio-down");
+            Assert.DoesNotContain(Manager.RemoteSystems, s => s.PersistentSystemId == "rt-down");
         }
 
         [Fact]
         public async Task TheBackEndReadsResourcesAndUserVisibleSoftwareAndFollowsChanges()
         {
-            var backEnd = await BackEndAsync("crio-lab");
+            var backEnd = await BackEndAsync("rt-lab");
 
             Assert.Equal(new[] { "system", "eth0", "Mod1" }, backEnd.Resources.Select(r => r.ResourceId));
             var system = backEnd.Resources[0].Bag;
-            Assert.Equal(("crio-lab", 30541, "Base Image", true), ((string)system[AttributeTag.DriverUserAlias0], (int)system[AttributeTag.ModelNumber], (string)system[SystemAttribute.ImageTitle], (bool)system[SkylineResourceChangeService.HasAdminPasswordTag]));
+            Assert.Equal(("rt-lab", 30541, "Base Image", true), ((string)system[AttributeTag.DriverUserAlias0], (int)system[AttributeTag.ModelNumber], (string)system[SystemAttribute.ImageTitle], (bool)system[SkylineResourceChangeService.HasAdminPasswordTag]));
             var package = Assert.Single(Software(backEnd).InstalledPackages.Values);
-            Assert.Equal(("ni-daqmx", "NI-DAQmx", "24.5.0"), (package.Name, package.DisplayName, package.PackageVersion.ToString()));
+            Assert.Equal(("daq-driver", "DAQ driver", "24.5.0"), (package.Name, package.DisplayName, package.PackageVersion.ToString()));
 
-            ((JArray)Target("crio-lab")["installedSoftware"]).Add(new JObject { ["id"] = "ni-visa", ["version"] = "24.0" });
-            Target("crio-lab")["comment"] = "Moved";
-            await _container.GetExportedValue<ISmsExecutionModule>().RefreshGrainsAsync("crio-lab", new JobOptions());
+            ((JArray)Target("rt-lab")["installedSoftware"]).Add(new JObject { ["id"] = "ni-visa", ["version"] = "24.0" });
+            Target("rt-lab")["comment"] = "Moved";
+            await _container.GetExportedValue<ISmsExecutionModule>().RefreshGrainsAsync("rt-lab", new JobOptions());
 
-            Assert.Equal(new[] { "ni-daqmx", "ni-visa" }, Software(backEnd).InstalledPackages.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "daq-driver", "ni-visa" }, Software(backEnd).InstalledPackages.Keys.OrderBy(k => k));
             Assert.Equal("Moved", backEnd.Resources[0].Bag[AttributeTag.SystemUserComment]);
         }
 
@@ -157,19 +157,19 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             await Manager.InitializeIfNeededAsync();
             var backEnd = _container.GetExportedValue<IRemoteDiscoveryBackEnd>();
 
-            await Assert.ThrowsAsync<RemoteInitializationException>(() => backEnd.InitializeAsync(Manager.RemoteSystems.Single(s => s.PersistentSystemId == "crio-other")));
+            await Assert.ThrowsAsync<RemoteInitializationException>(() => backEnd.InitializeAsync(Manager.RemoteSystems.Single(s => s.PersistentSystemId == "rt-other")));
         }
 
         [Fact]
         public async Task AttributesAreReadAndEachChangeIsSavedAndReadBack()
         {
-            var backEnd = await BackEndAsync("crio-lab");
+            var backEnd = await BackEndAsync("rt-lab");
             var system = (SystemApiResource)backEnd.SystemResource;
             var time = new DateTime(2030, 1, 2, 3, 4, 5, DateTimeKind.Utc);
 
             var changes = new Dictionary<AttributeTag, object>
             {
-                [AttributeTag.DriverUserAlias0] = "crio-lab-b", [AttributeTag.SystemUserComment] = "Rack 2", [SystemAttribute.TimeZoneOlson] = "UTC", [SystemAttribute.CurrentTime] = time,
+                [AttributeTag.DriverUserAlias0] = "rt-lab-b", [AttributeTag.SystemUserComment] = "Rack 2", [SystemAttribute.TimeZoneOlson] = "UTC", [SystemAttribute.CurrentTime] = time,
             };
             foreach (var change in changes)
             {
@@ -178,15 +178,15 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             }
             var read = await backEnd.ExecutePopulateRefreshAsync(backEnd.SystemResource, changes.Keys.Append(AttributeTag.ModelName));
 
-            Assert.Equal(new object[] { "crio-lab-b", "Rack 2", "UTC", "cRIO-9045" }, new[] { AttributeTag.DriverUserAlias0, AttributeTag.SystemUserComment, SystemAttribute.TimeZoneOlson, AttributeTag.ModelName }.Select(t => read[t]));
+            Assert.Equal(new object[] { "rt-lab-b", "Rack 2", "UTC", "RT-9045" }, new[] { AttributeTag.DriverUserAlias0, AttributeTag.SystemUserComment, SystemAttribute.TimeZoneOlson, AttributeTag.ModelName }.Select(t => read[t]));
             Assert.InRange((DateTime)read[SystemAttribute.CurrentTime], time, time.AddMinutes(1));
-            Assert.Equal("crio-lab-b", Manager.RemoteSystems.Single(s => s.PersistentSystemId == "crio-lab").HostName);
+            Assert.Equal("rt-lab-b", Manager.RemoteSystems.Single(s => s.PersistentSystemId == "rt-lab").HostName);
         }
 
         [Fact]
         public async Task DateAndTimeAreAskedOfTheTimeFunctionsAndMergedIntoThePopulatedBag()
         {
-            var backEnd = await BackEndAsync("crio-lab");
+            var backEnd = await BackEndAsync("rt-lab");
             _functionsSent.Clear();
 
             var bag = await backEnd.ExecutePopulateRefreshAsync(backEnd.SystemResource, new[] { SystemAttribute.CurrentTime, AttributeTag.SystemUserComment, SystemAttribute.CurrentTimeOffset });
@@ -199,8 +199,8 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [Fact]
         public async Task AFailedTimeFunctionLeavesTheBagWithoutTimeValues()
         {
-            var backEnd = await BackEndAsync("crio-lab");
-            Target("crio-lab")["failingFunctions"] = new JObject { ["timezone.get_offset"] = "Fail" };
+            var backEnd = await BackEndAsync("rt-lab");
+            Target("rt-lab")["failingFunctions"] = new JObject { ["timezone.get_offset"] = "Fail" };
 
             var bag = await backEnd.ExecutePopulateRefreshAsync(backEnd.SystemResource, new[] { SystemAttribute.CurrentTime, AttributeTag.SystemUserComment });
 
@@ -211,7 +211,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [Fact]
         public async Task NothingToPopulateReturnsNoBagAndRefreshesTheGrains()
         {
-            var backEnd = await BackEndAsync("crio-lab");
+            var backEnd = await BackEndAsync("rt-lab");
             _functionsSent.Clear();
 
             Assert.Null(await backEnd.ExecutePopulateRefreshAsync(backEnd.SystemResource, Array.Empty<AttributeTag>()));
@@ -224,29 +224,29 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [InlineData(null, "Rack 9", (int)ErrorCode.Timeout, false)]
         public async Task AFailedSaveReportsTheServicesError(string failure, string comment, int expectedStatus, bool nonAsciiMessage)
         {
-            var backEnd = await BackEndAsync("crio-lab");
+            var backEnd = await BackEndAsync("rt-lab");
             if (failure == null)
             {
-                Target("crio-lab")["online"] = false;
+                Target("rt-lab")["online"] = false;
             }
             else
             {
-                Target("crio-lab")["failingFunctions"] = new JObject { ["system.set_computer_desc"] = failure };
+                Target("rt-lab")["failingFunctions"] = new JObject { ["system.set_computer_desc"] = failure };
             }
 
             var result = await backEnd.SaveAsync((SystemApiResource)backEnd.SystemResource, new PropertyBag { [AttributeTag.SystemUserComment] = comment });
 
             Assert.Equal(expectedStatus, result.StatusCode);
             Assert.Equal(nonAsciiMessage, result.Message == LocalizedStrings.SaveWithNonAsciiArgument_JobFailed);
-            Assert.Equal("Rack 1", (string)Target("crio-lab")["comment"]);
+            Assert.Equal("Rack 1", (string)Target("rt-lab")["comment"]);
         }
 
         [Fact]
         public async Task ResourcesAreCreatedOperatedOnAndDeleted()
         {
-            var backEnd = await BackEndAsync("crio-lab");
+            var backEnd = await BackEndAsync("rt-lab");
 
-            var created = await backEnd.CreateAsync(new PropertyBag { [AttributeTag.DriverProgName0] = "ni9205" });
+            var created = await backEnd.CreateAsync(new PropertyBag { [AttributeTag.DriverProgName0] = "mod9205" });
             var mod = backEnd.Resources.Single(r => r.ResourceId == created.CreatedResource.ResourceId);
             var results = new[]
             {
@@ -265,19 +265,19 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [Fact]
         public async Task ARestartWaitsUntilTheTargetIsBack()
         {
-            var backEnd = await BackEndAsync("crio-lab");
+            var backEnd = await BackEndAsync("rt-lab");
 
             var result = await backEnd.ExecuteRestartAsync(backEnd.SystemResource);
 
             Assert.Equal(0, result.StatusCode);
-            Assert.Contains("crio-lab Registered Connected", Listing());
+            Assert.Contains("rt-lab Registered Connected", Listing());
         }
 
         [Fact]
         public async Task ARestartOfATargetThatDoesNotComeBackEndsInCancellation()
         {
-            var backEnd = await BackEndAsync("crio-lab");
-            Target("crio-lab")["restartReturns"] = false;
+            var backEnd = await BackEndAsync("rt-lab");
+            Target("rt-lab")["restartReturns"] = false;
             var timeout = SystemManagementJobOptions.RestartTimeoutOption.Timeout;
             SystemManagementJobOptions.RestartTimeoutOption.Timeout = 1;
             try
@@ -288,7 +288,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             {
                 SystemManagementJobOptions.RestartTimeoutOption.Timeout = timeout;
             }
-            Assert.Contains("crio-lab Registered Disconnected", Listing());
+            Assert.Contains("rt-lab Registered Disconnected", Listing());
         }
 
         [Theory]
@@ -296,12 +296,12 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [InlineData("", true)]
         public async Task TheServiceBuilderPublishesTheTargetsStateAndWarnsOnABlankPassword(string password, bool warns)
         {
-            Target("crio-lab")["password"] = password;
-            var backEnd = await BackEndAsync("crio-lab");
+            Target("rt-lab")["password"] = password;
+            var backEnd = await BackEndAsync("rt-lab");
             var helper = new ProcessServiceBuilderHelper();
             _container.GetExportedValues<IProcessServiceBuilder>().Single().Build(helper);
-            var target = new SystemModelContent("crio-lab", new HardwareKind()) { IsCatalogItemRoot = true };
-            target.SetValue(DiscoverySymbols.PersistentSystemId, "crio-lab");
+            var target = new SystemModelContent("rt-lab", new HardwareKind()) { IsCatalogItemRoot = true };
+            target.SetValue(DiscoverySymbols.PersistentSystemId, "rt-lab");
             var controller = target.Add(new SystemModelContent("controller", new HardwareKind()));
             controller.SetValue(DiscoverySymbols.IsSystemController, true);
             var reporter = new RecordingErrorReporter();
@@ -313,7 +313,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             }
 
             Assert.True(target.TryGetValue(SystemControllerSymbols.SystemImageVersion, out var version) && version == "24.5.0");
-            Assert.True(target.TryGetValue(SystemControllerSymbols.InstalledSoftwarePackages, out var packages) && packages.ContainsKey("ni-daqmx"));
+            Assert.True(target.TryGetValue(SystemControllerSymbols.InstalledSoftwarePackages, out var packages) && packages.ContainsKey("daq-driver"));
             Assert.Equal(warns, reporter.Warnings.Any(w => w.Process == target && w.Message == RemoteSystemErrorProvider.TargetHasBlankPasswordWarning));
             Assert.Contains(helper.Registrations, r => r.KindType == typeof(NetworkInterfaceKind));
         }

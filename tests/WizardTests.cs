@@ -205,7 +205,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
         private static JObject Target() => JObject.Parse(@"{
             'id': 'rt1', 'hostName': 'rt1', 'ipAddresses': [ '127.0.0.1' ], 'userName': 'admin', 'password': 'pw',
-            'productName': 'RT-1', 'productId': 1, 'serialNumber': '0001', 'deviceClass': 'CompactRIO', 'vendorName': 'Vendor',
+            'productName': 'RT-1', 'productId': 1, 'serialNumber': '0001', 'deviceClass': 'Embedded controller', 'vendorName': 'Vendor',
             'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'operatingSystemArchitecture': 'Linux x64', 'master': '', 'online': true,
             'systemImage': { 'id': 'rt-image', 'title': 'RT Image', 'version': '9.0', 'type': 'Image' },
             'installedSoftware': [
