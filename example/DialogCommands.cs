@@ -10,6 +10,7 @@ using NationalInstruments.Core;
 using NationalInstruments.DataValues;
 using NationalInstruments.Remote.SystemDiagram.Design;
 using NationalInstruments.Remote.SystemManagement;
+using NationalInstruments.Remote.SystemManagement.Skyline;
 using NationalInstruments.Remote.SystemManagement.Software.View;
 using NationalInstruments.Remote.SystemManagement.Software.ViewModel;
 using NationalInstruments.Shell;
@@ -198,15 +199,11 @@ namespace Example
             Console.WriteLine($"  read back: safe mode={read.ForceSafeMode}, console out={read.EnableConsoleOut}, no RT app={read.DisableRTStartupApp}, no FPGA app={read.DisableFpgaStartupApp}, project access={read.LabVIEWProjectAccess}, embedded UI={read.EnableEmbeddedUI}");
         }
 
-        [Command("quick-fix", "<system> - the messages of the system's controller and the quick fixes the messages pane offers for them")]
-        private static Task QuickFix(Session session, string[] args)
+        [Command("quick-fix", "<system> - the messages of the system's controller and their quick fixes; the blank-password message's Set Password runs up to its window, which needs WPF")]
+        private static async Task QuickFix(Session session, string[] args)
         {
             var controller = Controller(session, args[0]);
-            var reporter = new RecordingErrorReporter();
-            foreach (var detector in Services<ErrorDetector>(session, controller.Kind))
-            {
-                detector.Check(controller, reporter);
-            }
+            var reporter = LocalAndHardwareCommands.PrintWarnings(session, LocalAndHardwareCommands.Build<IProcessServiceBuilder>(session), controller);
             var context = new RecordingCommandPresentationContext(controller);
             try
             {
@@ -220,51 +217,30 @@ namespace Example
                 // The provider's fix-it image is a WPF ImageSource, made when the provider is first used.
                 Console.WriteLine($"  the messages pane provider needs WPF: {e.InnerException.Message.Split(',')[0]}");
             }
-            foreach (var warning in reporter.Warnings)
+            if (!reporter.Warnings.Any(w => w.Message == RemoteSystemErrorProvider.TargetHasBlankPasswordWarning))
             {
-                var fixes = context.CommandsForMessages.TryGetValue(warning.Message, out var commands) ? string.Join(", ", commands.Select(c => c.UniqueId)) : "none recorded";
-                Console.WriteLine($"  warning {warning.Message}; quick fixes: {fixes}");
+                return;
             }
-            if (reporter.Warnings.Count == 0)
-            {
-                Console.WriteLine("  no warnings, so no quick fixes");
-            }
-            return Task.CompletedTask;
-        }
-
-        [Command("quick-fix-run", "<system> - runs the set-password quick fix up to its window, which needs WPF: the launcher's factory opens the session and prepares the dialog's view model")]
-        private static async Task QuickFixRun(Session session, string[] args)
-        {
-            var controller = Controller(session, args[0]);
             try
             {
                 await RemoteSystemManagementCommands.SetPasswordAsync(controller);
             }
             catch (System.IO.FileNotFoundException e)
             {
-                Console.WriteLine($"  the window needs WPF: {e.Message.Split(',')[0]}");
+                Console.WriteLine($"  Set Password: the window needs WPF: {e.Message.Split(',')[0]}");
             }
             var identifier = new RegisteredSystemAccessIdentifier(DiscoveryUtilities.GetPersistentSystemIdForContent(controller));
             if (session.Get<IRemoteSystemOperationStateQuery>().TryGetInProgressOperation(RemoteSystemDialogTypes.SetPassword, identifier, out var dialog))
             {
-                Console.WriteLine($"  prepared: {((SetPasswordDialogViewModel)dialog).Title}: {((SetPasswordDialogViewModel)dialog).SetPasswordViewModel.Message}");
-            }
-            else
-            {
-                Console.WriteLine("  no dialog prepared: the log-in dialog came first (the blank password was refused)");
+                Console.WriteLine($"  Set Password prepared: {((SetPasswordDialogViewModel)dialog).Title}: {((SetPasswordDialogViewModel)dialog).SetPasswordViewModel.Message}");
             }
         }
 
         [Command("restart-system", "<system> - the configuration pane's Restart command, through the system's discovery back end")]
         private static async Task RestartSystem(Session session, string[] args)
         {
-            var manager = session.Get<IRemoteSystemsManager>();
-            await manager.InitializeIfNeededAsync(true);
-            var system = manager.RemoteSystems.First(s => string.Equals(s.HostName, args[0], StringComparison.OrdinalIgnoreCase) || s.PersistentSystemId == args[0]);
-            var backEnd = (SystemApiDiscoveryBackEndBase)session.Get<IRemoteDiscoveryBackEnd>();
-            await backEnd.InitializeAsync(system);
-            await backEnd.RefreshAsync();
-            ((DiscoveryManager)session.Get<IDiscoveryManager>()).AddBackEndService(system.PersistentSystemId, backEnd);
+            var backEnd = await SkylineCommands.BackEndAsync(session, args[0]);
+            ((DiscoveryManager)session.Get<IDiscoveryManager>()).AddBackEndService(backEnd.PersistentSystemId, backEnd);
             await RemoteSystemManagementCommands.RestartSystemAsync(Controller(session, args[0]), null);
         }
 
@@ -317,18 +293,11 @@ namespace Example
             return options;
         }
 
-        private static JObject Target(Session session, string system) => session.Network.FindSystem(system) ?? throw new ArgumentException("no system " + system);
+        internal static JObject Target(Session session, string system) => session.Network.FindSystem(system) ?? throw new ArgumentException("no system " + system);
 
         /// <summary>The services the process service builders register for the kind.</summary>
-        private static IEnumerable<TService> Services<TService>(Session session, ProcessKind kind)
-        {
-            var helper = new ProcessServiceBuilderHelper();
-            foreach (var builder in session.Container.GetExportedValues<IProcessServiceBuilder>())
-            {
-                builder.Build(helper);
-            }
-            return helper.GetServices<TService>(kind);
-        }
+        private static IEnumerable<TService> Services<TService>(Session session, ProcessKind kind) =>
+            LocalAndHardwareCommands.Build<IProcessServiceBuilder>(session).GetServices<TService>(kind);
 
         /// <summary>
         /// The system's controller as discovery publishes it: id, comments, addresses, and what the
@@ -351,8 +320,6 @@ namespace Example
             {
                 service.UpdateContentFromResource(backEnd, controller, backEnd.SystemResource, new DiscoveryModificationContext());
             }
-            // The password state comes from the system information the discovery back end resolves.
-            controller.SetValue(RemoteSystemControllerSymbols.HasAdministratorPassword, !string.IsNullOrEmpty((string)target["password"]));
             return controller;
         }
 

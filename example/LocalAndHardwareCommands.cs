@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
+using NationalInstruments.CommonModel;
 using NationalInstruments.Composition;
 using NationalInstruments.Controls.Shell;
 using NationalInstruments.Core;
@@ -69,6 +70,7 @@ namespace Example
         private static async Task LocalhostModel(Session session, string[] args)
         {
             var helper = Build<LocalhostProcessServiceBuilder>(session);
+            PrintRegistrations(helper);
             var controller = Controller(DiscoveryUtilities.LocalSystemId, session.Host);
             var backEnd = new StandInSystemApiBackEnd(session.Network.ThisComputer, controller);
             await backEnd.QueryInstalledSoftwareAsync(session.Get<ILocalSoftwarePackageAccessor>());
@@ -130,11 +132,12 @@ namespace Example
             }
         }
 
-        [Command("hardware-model", "<system> [<mode> <Switch>=<true|false>...] - what the builders register and write for the system's controller; with a mode, deploys startup switch changes in it")]
-        private static async Task HardwareModel(Session session, string[] args)
+        [Command("hardware-model", "<system> - what the builders register and write for the system's controller, and the warnings on it")]
+        private static Task HardwareModel(Session session, string[] args)
         {
-            var target = session.Network.FindSystem(args[0]) ?? throw new ArgumentException("no system " + args[0]);
+            var target = DialogCommands.Target(session, args[0]);
             var helper = Build<IProcessServiceBuilder>(session);
+            PrintRegistrations(helper);
             var controller = Controller((string)target["id"], session.Host);
             controller.SetValue(SystemControllerSymbols.IsSystemBootSafeMode, (bool?)target["safeMode"] ?? false);
             controller.SetValue(SystemControllerSymbols.SystemBootDetails, (string)target["bootDetails"]);
@@ -162,31 +165,8 @@ namespace Example
                 service.UpdateContentFromResource(backEnd, controller, backEnd.SystemResource, context);
             }
             PrintWrites(context);
-
-            var reporter = new RecordingErrorReporter();
-            foreach (var process in controller.SelfAndDescendantProcesses)
-            {
-                foreach (var detector in helper.GetServices<ErrorDetector>(process.Kind))
-                {
-                    detector.Check(process, reporter);
-                }
-            }
-            foreach (var warning in reporter.Warnings)
-            {
-                Console.WriteLine($"  warning on {warning.Process}: {warning.Message} {string.Join(" ", warning.Arguments)}");
-            }
-
-            if (args.Length > 1)
-            {
-                var builder = ResourceChangeDescriptor.CreateBuilder().WithContent(controller).WithMode(Enum.Parse<ResourceChangeMode>(args[1]));
-                foreach (var change in args.Skip(2).Select(a => a.Split('=')))
-                {
-                    var symbol = (DynamicPropertySymbol<bool>)typeof(RemoteSystemControllerSymbols).GetField(change[0]).GetValue(null);
-                    builder.WithSymbolValueChange(symbol, controller.TryGetValue(symbol, out var old) ? old : (object)null, bool.Parse(change[1]));
-                }
-                var result = await session.Get<IDeploymentManager>().DeployResourceChangesAsync((string)target["id"], builder.Build(), ResourceDependencyMode.Move);
-                Console.WriteLine($"  deploy in {args[1]} mode: {result}");
-            }
+            PrintWarnings(session, helper, controller);
+            return Task.CompletedTask;
         }
 
         [Command("realtime-software", "- the packages RegisterRealTimeRequiredSoftwareService declares for a real-time target")]
@@ -212,15 +192,14 @@ namespace Example
             return Task.CompletedTask;
         }
 
-        /// <summary>Builds the exported builders of the type into a recording helper and prints what they register.</summary>
-        private static ProcessServiceBuilderHelper Build<TBuilder>(Session session)
+        /// <summary>Builds the exported builders of the type into a recording helper, as the host does.</summary>
+        internal static ProcessServiceBuilderHelper Build<TBuilder>(Session session)
         {
             var helper = new ProcessServiceBuilderHelper();
             foreach (var builder in session.Container.GetExportedValues<IProcessServiceBuilder>().OfType<TBuilder>().Cast<IProcessServiceBuilder>())
             {
                 builder.Build(helper);
             }
-            PrintRegistrations(helper);
             return helper;
         }
 
@@ -233,7 +212,7 @@ namespace Example
             return controller;
         }
 
-        private static void PrintRegistrations(ProcessServiceBuilderHelper helper)
+        internal static void PrintRegistrations(ProcessServiceBuilderHelper helper)
         {
             foreach (var registration in helper.Registrations)
             {
@@ -241,7 +220,7 @@ namespace Example
             }
         }
 
-        private static void PrintWrites(DiscoveryModificationContext context)
+        internal static void PrintWrites(DiscoveryModificationContext context)
         {
             foreach (var write in context.Writes)
             {
@@ -253,6 +232,31 @@ namespace Example
                 };
                 Console.WriteLine($"  wrote {write.Symbol} = {value} on {write.Content}");
             }
+        }
+
+        /// <summary>Runs the registered error detectors over the content and its descendants, as the host does, and prints their warnings.</summary>
+        internal static RecordingErrorReporter PrintWarnings(Session session, ProcessServiceBuilderHelper helper, IProcess root)
+        {
+            var reporter = new RecordingErrorReporter();
+            foreach (var process in root.SelfAndDescendantProcesses)
+            {
+                foreach (var detector in helper.GetServices<ErrorDetector>(process.Kind))
+                {
+                    detector.Check(process, reporter);
+                }
+            }
+            foreach (var warning in reporter.Warnings)
+            {
+                var strings = session.Container.GetExports<IStringResourceProvider, IDictionary<string, object>>()
+                    .First(e => (string)e.Metadata["ResourceDictionary"] == warning.Message.ResourceDictionaryName).Value;
+                var text = string.Format(CultureInfo.InvariantCulture, strings.Descriptions.GetString(warning.Message.MessageKey, CultureInfo.InvariantCulture), warning.Arguments);
+                Console.WriteLine($"  warning on {warning.Process}: {warning.Message}: {text}");
+            }
+            if (reporter.Warnings.Count == 0)
+            {
+                Console.WriteLine("  no warnings");
+            }
+            return reporter;
         }
 
         private static void PrintCachedSystems(Session session)

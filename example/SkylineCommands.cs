@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
-using NationalInstruments.CommonModel;
 using NationalInstruments.Remote.SystemManagement;
 using NationalInstruments.Remote.SystemManagement.Skyline;
 using NationalInstruments.SourceModel;
@@ -161,12 +160,8 @@ namespace Example
         private static async Task Model(Session session, string[] args)
         {
             var backEnd = await BackEndAsync(session, args[0]);
-            var helper = new ProcessServiceBuilderHelper();
-            session.Container.GetExportedValues<IProcessServiceBuilder>().OfType<SkylineServiceBuilder>().Single().Build(helper);
-            foreach (var registration in helper.Registrations)
-            {
-                Console.WriteLine($"  registered {registration.Service.GetType().Name} as {registration.ServiceType.Name} for {registration.KindType.Name}");
-            }
+            var helper = LocalAndHardwareCommands.Build<SkylineServiceBuilder>(session);
+            LocalAndHardwareCommands.PrintRegistrations(helper);
 
             var target = new SystemModelContent(args[0], new HardwareKind()) { IsCatalogItemRoot = true };
             target.SetValue(DiscoverySymbols.PersistentSystemId, backEnd.PersistentSystemId);
@@ -178,30 +173,8 @@ namespace Example
             {
                 service.UpdateContentFromResource(backEnd, controller, backEnd.SystemResource, context);
             }
-            foreach (var write in context.Writes)
-            {
-                var value = write.Value is IReadOnlyDictionary<string, NationalInstruments.PackageManagement.Package> packages ? "[" + string.Join(", ", packages.Keys) + "]" : write.Value;
-                Console.WriteLine($"  wrote {write.Symbol} = {value} on {write.Content}");
-            }
-
-            var reporter = new RecordingErrorReporter();
-            foreach (var process in target.SelfAndDescendantProcesses)
-            {
-                foreach (var detector in helper.GetServices<ErrorDetector>(process.Kind))
-                {
-                    detector.Check(process, reporter);
-                }
-            }
-            foreach (var warning in reporter.Warnings)
-            {
-                var strings = session.Container.GetExports<IStringResourceProvider, IDictionary<string, object>>()
-                    .First(e => (string)e.Metadata["ResourceDictionary"] == warning.Message.ResourceDictionaryName).Value;
-                Console.WriteLine($"  warning on {warning.Process}: {warning.Message}: {strings.Descriptions.GetString(warning.Message.MessageKey, CultureInfo.InvariantCulture)}");
-            }
-            if (reporter.Warnings.Count == 0)
-            {
-                Console.WriteLine("  no warnings");
-            }
+            LocalAndHardwareCommands.PrintWrites(context);
+            LocalAndHardwareCommands.PrintWarnings(session, helper, target);
         }
 
         private static async Task<IRemoteSystemsManager> ManagerAsync(Session session)
@@ -219,7 +192,7 @@ namespace Example
         }
 
         /// <summary>Gets the system's back end, as the host makes one for each registered system it shows.</summary>
-        private static async Task<SystemApiDiscoveryBackEndBase> BackEndAsync(Session session, string name)
+        internal static async Task<SystemApiDiscoveryBackEndBase> BackEndAsync(Session session, string name)
         {
             var system = await FindAsync(session, name);
             if (!_backEnds.TryGetValue(system.PersistentSystemId, out var backEnd))

@@ -43,28 +43,12 @@ namespace Example
             Console.WriteLine($"installed now: {string.Join(", ", await model.Session.GetInstalledSoftwareComponentsAsync())}");
         }
 
-        [Command("programming-environment", "<system> [<version>|nxg|other] - lists the environments, or switches to one (as the environment page does)")]
+        [Command("programming-environment", "<system> - lists the programming environments the target's feeds offer and the current one")]
         private static async Task ProgrammingEnvironmentCommand(Session session, string[] args)
         {
             using var model = await OpenAsync(session, args[0], null);
             Console.WriteLine($"environments: {string.Join(", ", model.SupportedProgrammingEnvironments.Select(Describe))}");
             Console.WriteLine($"current: {Describe(model.CurrentProgrammingEnvironment)}; runtime installed: {await model.IsRuntimeInstalledAsync()}");
-            if (args.Length < 2)
-            {
-                return;
-            }
-
-            var chosen = args[1] == "other" ? ProgrammingEnvironment.OtherProgrammingEnvironment
-                : model.SupportedProgrammingEnvironments.First(e => args[1] == "nxg"
-                    ? e.ProgrammingEnvironmentType == ProgrammingEnvironmentType.NextGeneration
-                    : e.ProgrammingEnvironmentType == ProgrammingEnvironmentType.CurrentGeneration && e.Version == args[1]);
-            if (!ReferenceEquals(chosen, model.CurrentProgrammingEnvironment))
-            {
-                await model.RemoveInstalledRuntimeAsync();
-                await model.ChangeProgrammingEnvironmentFeedAsync(chosen);
-            }
-            Console.WriteLine($"now: {Describe(model.CurrentProgrammingEnvironment)}; feeds: {string.Join(", ", (await model.Session.SoftwareFeedManager.GetSoftwareFeedsAsync()).Select(f => $"{f.Name}{(f.IsEnabled ? "" : " (disabled)")}"))}");
-            Console.WriteLine($"installed now: {string.Join(", ", await model.Session.GetInstalledSoftwareComponentsAsync())}");
         }
 
         [Command("format-disk", "<system> [<image>[@<version>]] - lists the images, or formats the target with one (as the format page does)")]

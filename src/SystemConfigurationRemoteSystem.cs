@@ -14,22 +14,16 @@ namespace NationalInstruments.Remote.SystemManagement
     internal abstract class SystemConfigurationRemoteSystem : Disposable, IRemoteSystem
     {
         /// <summary>
-        /// A null <paramref name="sources"/> means the system is known only through the given
-        /// session.
+        /// The system is described by the session alone; the access information and sources the
+        /// subclass names are not needed for that.
         /// </summary>
         protected SystemConfigurationRemoteSystem(
             IRemoteSystemAccessInformation accessInformation,
             RemoteTargetSources? sources,
             ISystemConfigurationSession session)
         {
-            AccessInformation = accessInformation;
-            Sources = sources ?? RemoteTargetSources.Session;
             Session = session;
         }
-
-        public IRemoteSystemAccessInformation AccessInformation { get; }
-
-        public RemoteTargetSources Sources { get; }
 
         public ISystemConfigurationSession Session { get; }
 

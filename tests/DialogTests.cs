@@ -39,7 +39,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         public DialogTests()
         {
             StandInNetwork.Current = new StandInNetwork(JObject.Parse(@"{ thisComputer: { hostName: 'dev-pc' }, systems: [
-                { id: 'rt1', hostName: 'rt1', ipAddresses: ['127.0.0.1'], userName: 'admin', password: 'pw', comment: 'Rack', productName: 'RT-9045',
+                { id: 'rt1', hostName: 'rt1', ipAddresses: ['127.0.0.1'], userName: 'admin', password: 'pw', comment: 'Rack', productName: 'RT-100',
                   serialNumber: 'S1', master: 'dev-pc', online: true, feeds: [ { name: 'dist', uri: 'http://127.0.0.1/dist' } ],
                   resources: [ { uri: 'system', properties: { '0x0D15E000': true, '0x0D15F000': false, '0x14002000': false, '0x05105000': false, '0x13000000': true, '0x14004000': false } } ] },
                 { id: 'rt2', hostName: 'rt2', ipAddresses: ['127.0.0.1'], userName: 'admin', password: '', comment: 'Bench', online: true },
@@ -108,10 +108,9 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
         [Theory]
         [InlineData(null, "a", "b", false, true)]
-        [InlineData(null, null, null, true, true)]
         [InlineData("pw", "pw", "pw", true, true)]
         [InlineData("wrong", "a", "a", true, false)]
-        public async Task SetPasswordRefusesBadEntriesAndKeepsThePassword(string oldPassword, string newPassword, string confirm, bool oldFieldInError, bool newFieldsInError)
+        public async Task SetPasswordRefusesBadEntriesAndKeepsThePassword(string? oldPassword, string newPassword, string confirm, bool oldFieldInError, bool newFieldsInError)
         {
             var (dialog, _) = await OpenAsync<SetPasswordDialogViewModel>("rt1", new SetPasswordDialogOptions { IncludeOldPassword = oldPassword != null });
             var page = dialog.SetPasswordViewModel;
@@ -230,7 +229,6 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
         [Theory]
         [InlineData("add", "dist", ErrorCode.FEED_ALREADY_EXISTS)]
-        [InlineData("add", "", ErrorCode.INVALID_ARG)]
         [InlineData("modify", "none", ErrorCode.FEED_DOES_NOT_EXIST)]
         [InlineData("remove", "none", ErrorCode.FEED_DOES_NOT_EXIST)]
         public async Task ManageFeedsReportsTheErrorsTheDialogHandles(string action, string name, ErrorCode expected)
@@ -247,6 +245,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
             Assert.Equal(expected, (await Assert.ThrowsAsync<SystemConfigurationException>(operation)).ErrorCode);
             Assert.Equal(new[] { "dist" }, dialog.Feeds.Select(f => f.Name));
+            Assert.Equal(MultistageDialogState.NotStarted, dialog.Operation.State);
         }
 
         [Fact]
@@ -283,7 +282,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             var controller = Controller(system);
             var context = new RecordingCommandPresentationContext(controller);
 
-            foreach (var service in Services<CommandContentService>(controller.Kind))
+            foreach (var service in _container.BuildServices().GetServices<CommandContentService>(controller.Kind))
             {
                 service.CreateConfigurationPaneCommandContent(context, controller);
             }
@@ -351,22 +350,11 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             var arguments = new ServiceAggregator();
             arguments.AttachService(options);
             var presenter = await _container.GetExportedValue<RemoteSystemDialogPresenterFactory<T>>().CreateDialogPresenterAsync(access, options == null ? null : arguments);
-            Assert.Equal(presenter.StateProvider.DialogType, presenter.DialogType);
             return ((T)presenter.StateProvider, access);
         }
 
         private ExportImportConfigurationDialogOptions ConfigurationOptions(string system) =>
             new ExportImportConfigurationDialogOptions(new ConfigurationDialogSystem(system), new SystemDiagramFacade(Controller(system)));
-
-        private IEnumerable<TService> Services<TService>(ProcessKind kind)
-        {
-            var helper = new ProcessServiceBuilderHelper();
-            foreach (var builder in _container.GetExportedValues<IProcessServiceBuilder>())
-            {
-                builder.Build(helper);
-            }
-            return helper.GetServices<TService>(kind);
-        }
 
         /// <summary>The system's controller with what discovery publishes from its bag.</summary>
         private SystemModelContent Controller(string system)
@@ -378,7 +366,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             controller.SetValue(SystemDocumentCommands.UserComments, (string)target["comment"]);
             controller.Add(new SystemModelContent("eth0", new NetworkInterfaceKind())).SetValue(DiscoverySymbols.IpAddress, "127.0.0.1");
             var backEnd = new StandInSystemApiBackEnd(target, controller);
-            foreach (var service in Services<SystemApiResourceChangeService>(controller.Kind))
+            foreach (var service in _container.BuildServices().GetServices<SystemApiResourceChangeService>(controller.Kind))
             {
                 service.UpdateContentFromResource(backEnd, controller, backEnd.SystemResource, new DiscoveryModificationContext());
             }

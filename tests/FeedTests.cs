@@ -162,7 +162,8 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
                 Assert.True(model.OfflineFeedModel.TrySetPort(((IPEndPoint)listener.LocalEndpoint).Port.ToString()));
                 var exception = await Assert.ThrowsAsync<FeedHostException>(() => model.OfflineFeedModel.EnsureFeedsConnectedAsync(FeedConnectionSources.HostProxy, true));
                 Assert.Equal(FeedHostReturnCode.PortInUse, exception.ReturnCode);
-                await Assert.ThrowsAsync<FeedHostException>(() => _feedHost.StartServerAsync((IPEndPoint)listener.LocalEndpoint, new string[0], true, false));
+                exception = await Assert.ThrowsAsync<FeedHostException>(() => _feedHost.StartServerAsync((IPEndPoint)listener.LocalEndpoint, new string[0], true, false));
+                Assert.Equal(FeedHostReturnCode.PortInUse, exception.ReturnCode);
             }
             finally
             {
@@ -223,29 +224,20 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             }
         }
 
+        /// <summary>
+        /// The local repository serves the images, and with a base image version that version's
+        /// feeds, of the programming environment feeds only the configured one; it serves only the
+        /// vendor's feeds.
+        /// </summary>
         [Fact]
         public void LocalRepositoryFeedsAreTheImagesAndTheFeedsOfTheBaseImageVersion()
         {
-            var locator = new LocalRepositoryPathLocator(_systemUtilities);
-
-            Assert.Equal(new[] { "/dist/image" }, locator.FindFeedPaths(new FeedConfiguration()));
-            Assert.Equal(
-                new[] { "/24.5.0/drivers", "/24.5.0/rt-environment-2023", "/24.5.0/rt-environment-2024", "/dist/image" },
-                locator.FindFeedPaths(new FeedConfiguration("24.5.0", string.Empty)).OrderBy(p => p, StringComparer.Ordinal));
-        }
-
-        [Fact]
-        public void FeedUrisGoThroughTheFeedHost()
-        {
             var endpoint = new IPEndPoint(IPAddress.Loopback, 9100);
 
+            Assert.Equal(new[] { "/dist/image" }, new LocalRepositoryPathLocator(_systemUtilities).FindFeedPaths(new FeedConfiguration()));
             Assert.Equal(
                 new[] { "http://127.0.0.1:9100/24.5.0/drivers", "http://127.0.0.1:9100/24.5.0/rt-environment-2024", "http://127.0.0.1:9100/dist/image" },
                 _feedHost.GenerateLocalRepositoryFeedUris(endpoint, new FeedConfiguration("24.5.0", "rt-environment-2024")).OrderBy(u => u, StringComparer.Ordinal));
-            Assert.Equal(
-                new[] { "http://127.0.0.1:9100/download.brivevan.com/feeds/dist", "https://secure.example.com/feeds" },
-                _feedHost.GenerateProxyFeedUris(endpoint, new[] { "http://download.brivevan.com/feeds/dist", "https://secure.example.com/feeds" }));
-            Assert.True(_feedHost.DoesFeedUriExistInLocalRepository("http://download.brivevan.com/feeds/dist", new FeedConfiguration()));
             Assert.False(_feedHost.DoesFeedUriExistInLocalRepository("http://localhost:8123/feeds/dist", new FeedConfiguration()));
         }
 

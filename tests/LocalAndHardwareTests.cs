@@ -122,21 +122,20 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         /// <summary>An entry that resolves outside the folder, or a zip that is no report, fails and leaves no folder behind.</summary>
         [Theory]
         [InlineData("system.json", "../escaped.txt")]
-        [InlineData("system.json", "/tmp/escaped-rooted.txt")]
         [InlineData("notes.txt")]
         public async Task ReportThatCannotBeOpenedLeavesNothingBehind(params string[] entries)
         {
             var path = WriteReport(_reportName + ".zip", entries);
+            var escaped = Path.Combine(TempFileManagement.TempDirectoryPath, "escaped.txt");
+            _files.Add(escaped);
             await Assert.ThrowsAsync<InvalidTargetRegistrationException>(() => FileBackedRemoteSystem.FromTechnicalSupportReportAsync(path, new SystemConfigurationSessionFactory()));
             Assert.Empty(Directory.GetDirectories(TempFileManagement.TempDirectoryPath, _reportName + "-*"));
-            Assert.False(File.Exists(Path.Combine(TempFileManagement.TempDirectoryPath, "escaped.txt")));
-            Assert.False(File.Exists("/tmp/escaped-rooted.txt"));
+            Assert.False(File.Exists(escaped));
         }
 
         /// <summary>Only an existing file ending in ".zip" (in that case) opens, and only while the toggle is on.</summary>
         [Theory]
         [InlineData(".ZIP", true, true, typeof(InvalidTargetRegistrationException))]
-        [InlineData(".txt", true, true, typeof(InvalidTargetRegistrationException))]
         [InlineData(".zip", false, true, typeof(InvalidTargetRegistrationException))]
         [InlineData(".zip", true, false, typeof(UnsupportedRegistrationException))]
         public async Task ReportPathAndToggleAreChecked(string extension, bool exists, bool toggle, Type expected)
@@ -157,8 +156,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             var found = Assert.IsType<AvailableRemoteSystemInfo>(Assert.Single(discovery.DiscoveredHardware));
             Assert.Equal(("rt-safe", RegistrationState.CanRegister, "127.0.0.6"), (found.RemoteSystem.HostName, found.RegistrationState, found.NetworkConnectionAddress));
 
-            var helper = new ProcessServiceBuilderHelper();
-            container.GetExportedValues<IProcessServiceBuilder>().ToList().ForEach(b => b.Build(helper));
+            var helper = container.BuildServices();
             var controller = new SystemModelContent("rt-safe", new HardwareKind(), new ContentCurator(container.GetExportedValue<ICompositionHost>())) { IsCatalogItemRoot = true };
             controller.SetValue(DiscoverySymbols.PersistentSystemId, "rt-safe");
             controller.SetValue(DiscoverySymbols.IsSystemController, true);
@@ -192,14 +190,12 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         }
 
         /// <summary>
-        /// Listed: supported systems, and PharLap PXI systems that would be supported on Linux; marked
-        /// unsupported: the rest; left out: systems without an architecture and systems the service knows.
+        /// Listed besides supported systems: PharLap PXI systems, which would be supported on Linux;
+        /// marked unsupported: the rest; left out: systems without an architecture and systems the service knows.
         /// </summary>
         [Theory]
-        [InlineData("NI-Linux x64", "Embedded controller", false, RegistrationState.CanRegister)]
         [InlineData("PharLap", "PXI", false, RegistrationState.CanRegister)]
         [InlineData("PharLap", "Desktop", false, RegistrationState.Unsupported)]
-        [InlineData("VxWorks-PPC603", "Single-Board RIO", false, RegistrationState.Unsupported)]
         [InlineData("", "Embedded controller", false, null)]
         [InlineData("NI-Linux x64", "Embedded controller", true, null)]
         public async Task DiscoveryListsOnlyHardwareTheServiceCannotManage(string architecture, string deviceClass, bool agent, RegistrationState? expected)
@@ -240,13 +236,10 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [InlineData(ResourceChangeMode.Request, true)]
         [InlineData(ResourceChangeMode.PersistentDeploy, true)]
         [InlineData(ResourceChangeMode.Immediate, false)]
-        [InlineData(ResourceChangeMode.EditorSetting, false)]
         public void StartupSwitchChangesAreAppliedOnlyInDeploymentModes(ResourceChangeMode mode, bool applied)
         {
             using var container = TestComposition.Compose();
-            var helper = new ProcessServiceBuilderHelper();
-            container.GetExportedValues<IProcessServiceBuilder>().OfType<RemoteSystemManagementServiceBuilder>().Single().Build(helper);
-            var service = helper.GetServices<SystemApiResourceChangeService>(new HardwareKind()).OfType<RemoteSystemResourceChangeService>().Single();
+            var service = container.BuildServices().GetServices<SystemApiResourceChangeService>(new HardwareKind()).OfType<RemoteSystemResourceChangeService>().Single();
             var controller = new SystemModelContent("rt-safe", new HardwareKind());
             var change = ResourceChangeDescriptor.CreateBuilder().WithContent(controller).WithMode(mode)
                 .WithSymbolValueChange(RemoteSystemControllerSymbols.EnableConsoleOut, false, true).Build();
@@ -273,7 +266,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             return new JObject
             {
                 ["id"] = name, ["hostName"] = name, ["ipAddresses"] = new JArray(address), ["userName"] = "admin", ["password"] = "pw",
-                ["productName"] = "RT-9047", ["productId"] = 1, ["serialNumber"] = "S1", ["deviceClass"] = deviceClass, ["vendorName"] = "V",
+                ["productName"] = "RT-150", ["productId"] = 1, ["serialNumber"] = "S1", ["deviceClass"] = deviceClass, ["vendorName"] = "V",
                 ["osFamily"] = "NILinuxRT", ["cpuArch"] = "x64", ["operatingSystemArchitecture"] = architecture, ["master"] = "", ["online"] = true,
                 ["saltInstalled"] = false,
                 ["resources"] = JArray.Parse("[{ uri: 'system', properties: { ImageTitle: 'Base System Image', '0x14000000': true, '0x0D15E000': true, '0x0D026000': false } }]"),

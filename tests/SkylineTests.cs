@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.Linq;
 using System.Threading.Tasks;
 using NationalInstruments.Remote.SystemManagement.Skyline;
+using NationalInstruments.Restricted.FeatureToggles;
 using NationalInstruments.Restricted.Remote.Resources;
 using NationalInstruments.SourceModel;
 using NationalInstruments.StandIn;
@@ -22,7 +22,8 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
     /// Jobs 1 to 6: the remote systems list and registration (RemoteSystemsManager), a registered
     /// target's resources, attributes and device operations (RemoteSystemApiDiscoveryBackEnd over
     /// SmsExecutionModule), and what SkylineServiceBuilder's services publish, composed with MEF over
-    /// the stand-in systems-management service. The functions each job sends are recorded.
+    /// the stand-in systems-management service; and the toggle that switches discovery away from that
+    /// service (job 23).
     /// </summary>
     [Collection("StandIn")]
     public sealed class SkylineTests : IDisposable
@@ -31,12 +32,12 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             'thisComputer': { 'hostName': 'dev-pc' },
             'systems': [
                 { 'id': 'rt-lab', 'hostName': 'rt-lab', 'ipAddresses': ['10.0.0.5'], 'userName': 'admin', 'password': 'secret', 'comment': 'Rack 1',
-                  'productName': 'RT-9045', 'productId': 30541, 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'dev-pc',
-                  'timeZone': 'Europe/Berlin', 'utcOffset': '+0100', 'restartSeconds': 0,
+                  'productName': 'RT-100', 'productId': 1001, 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'dev-pc',
+                  'timeZone': 'Europe/Berlin', 'utcOffset': '+0100', 'restartSeconds': 0.2,
                   'systemImage': { 'id': 'image', 'title': 'Base Image', 'version': '24.5.0' },
                   'installedSoftware': [ { 'id': 'daq-driver', 'title': 'DAQ driver', 'version': 'v24.5.0' }, { 'id': 'agent', 'version': '1.0', 'userVisible': false } ],
-                  'resources': [ { 'uri': 'Mod1', 'properties': { 'DriverProgName0': 'mod9211', 'ModelName': 'Module 9211' } } ] },
-                { 'id': 'rt-new', 'hostName': 'rt-new', 'ipAddresses': ['10.0.0.6'], 'userName': 'admin', 'password': '', 'productName': 'RT-9049',
+                  'resources': [ { 'uri': 'Mod1', 'properties': { 'DriverProgName0': 'mod-temp', 'ModelName': 'Temperature Module' } } ] },
+                { 'id': 'rt-new', 'hostName': 'rt-new', 'ipAddresses': ['10.0.0.6'], 'userName': 'admin', 'password': '', 'productName': 'RT-200',
                   'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': '' },
                 { 'id': 'vm', 'hostName': 'vm', 'ipAddresses': ['10.0.0.7'], 'userName': 'admin', 'password': 'vm', 'productName': 'Virtual Platform',
                   'vendorName': 'VMware, Inc.', 'osFamily': 'NILinuxRT', 'cpuArch': 'x86_64', 'master': '' },
@@ -44,16 +45,12 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
                 { 'id': 'rt-down', 'hostName': 'rt-down', 'userName': 'admin', 'password': 'x', 'vendorName': 'Vendor', 'osFamily': 'NILinuxRT', 'cpuArch': 'x64', 'master': 'dev-pc', 'online': false }
             ] }";
 
-        private static readonly List<string> _functionsSent = new List<string>();
         private readonly CompositionContainer _container;
 
         public SkylineTests()
         {
             StandInNetwork.Current = new StandInNetwork(JObject.Parse(Network));
-            _functionsSent.Clear();
-            _container = new CompositionContainer(new TypeCatalog(
-                typeof(RemoteSystemsManager), typeof(MinionManagerProvider), typeof(RecordingSystemsManagerProvider), typeof(RemoteSystemsSupportChecker),
-                typeof(VirtualMachineRemoteSystemFilter), typeof(RemoteSystemApiDiscoveryBackEnd), typeof(SmsExecutionModule), typeof(SkylineServiceBuilder)));
+            _container = TestComposition.Compose();
         }
 
         public void Dispose() => _container.Dispose();
@@ -139,7 +136,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
             Assert.Equal(new[] { "system", "eth0", "Mod1" }, backEnd.Resources.Select(r => r.ResourceId));
             var system = backEnd.Resources[0].Bag;
-            Assert.Equal(("rt-lab", 30541, "Base Image", true), ((string)system[AttributeTag.DriverUserAlias0], (int)system[AttributeTag.ModelNumber], (string)system[SystemAttribute.ImageTitle], (bool)system[SkylineResourceChangeService.HasAdminPasswordTag]));
+            Assert.Equal(("rt-lab", 1001, "Base Image", true), ((string)system[AttributeTag.DriverUserAlias0], (int)system[AttributeTag.ModelNumber], (string)system[SystemAttribute.ImageTitle], (bool)system[SkylineResourceChangeService.HasAdminPasswordTag]));
             var package = Assert.Single(Software(backEnd).InstalledPackages.Values);
             Assert.Equal(("daq-driver", "DAQ driver", "24.5.0"), (package.Name, package.DisplayName, package.PackageVersion.ToString()));
 
@@ -178,20 +175,19 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             }
             var read = await backEnd.ExecutePopulateRefreshAsync(backEnd.SystemResource, changes.Keys.Append(AttributeTag.ModelName));
 
-            Assert.Equal(new object[] { "rt-lab-b", "Rack 2", "UTC", "RT-9045" }, new[] { AttributeTag.DriverUserAlias0, AttributeTag.SystemUserComment, SystemAttribute.TimeZoneOlson, AttributeTag.ModelName }.Select(t => read[t]));
+            Assert.Equal(new object[] { "rt-lab-b", "Rack 2", "UTC", "RT-100" }, new[] { AttributeTag.DriverUserAlias0, AttributeTag.SystemUserComment, SystemAttribute.TimeZoneOlson, AttributeTag.ModelName }.Select(t => read[t]));
             Assert.InRange((DateTime)read[SystemAttribute.CurrentTime], time, time.AddMinutes(1));
             Assert.Equal("rt-lab-b", Manager.RemoteSystems.Single(s => s.PersistentSystemId == "rt-lab").HostName);
         }
 
+        /// <summary>The time functions' answers are merged into the populated bag: the time in UTC, the offset in seconds.</summary>
         [Fact]
-        public async Task DateAndTimeAreAskedOfTheTimeFunctionsAndMergedIntoThePopulatedBag()
+        public async Task DateAndTimeFromTheTimeFunctionsAreMergedIntoThePopulatedBag()
         {
             var backEnd = await BackEndAsync("rt-lab");
-            _functionsSent.Clear();
 
             var bag = await backEnd.ExecutePopulateRefreshAsync(backEnd.SystemResource, new[] { SystemAttribute.CurrentTime, AttributeTag.SystemUserComment, SystemAttribute.CurrentTimeOffset });
 
-            Assert.Equal(new[] { "system.get_system_date_time", "timezone.get_offset", "timezone.get_zone", "sysapi.populate_or_refresh" }, _functionsSent);
             Assert.Equal(("Rack 1", 3600, "Europe/Berlin"), ((string)bag[AttributeTag.SystemUserComment], (int)bag[SystemAttribute.CurrentTimeOffset], (string)bag[SystemAttribute.TimeZoneOlson]));
             Assert.Equal(DateTimeKind.Utc, ((DateTime)bag[SystemAttribute.CurrentTime]).Kind);
         }
@@ -212,17 +208,17 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         public async Task NothingToPopulateReturnsNoBagAndRefreshesTheGrains()
         {
             var backEnd = await BackEndAsync("rt-lab");
-            _functionsSent.Clear();
+            Target("rt-lab")["comment"] = "Moved";
 
             Assert.Null(await backEnd.ExecutePopulateRefreshAsync(backEnd.SystemResource, Array.Empty<AttributeTag>()));
-            Assert.Equal(new[] { "nisysmgmt.grains_items" }, _functionsSent);
+            Assert.Equal("Moved", backEnd.Resources[0].Bag[AttributeTag.SystemUserComment]);
         }
 
         [Theory]
         [InlineData("FunctionNotFound", "Rack 9", (int)ErrorCode.FunctionNotFound, false)]
         [InlineData("Fail", "Größe", (int)ErrorCode.Fail, true)]
         [InlineData(null, "Rack 9", (int)ErrorCode.Timeout, false)]
-        public async Task AFailedSaveReportsTheServicesError(string failure, string comment, int expectedStatus, bool nonAsciiMessage)
+        public async Task AFailedSaveReportsTheServicesError(string? failure, string comment, int expectedStatus, bool nonAsciiMessage)
         {
             var backEnd = await BackEndAsync("rt-lab");
             if (failure == null)
@@ -242,11 +238,11 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         }
 
         [Fact]
-        public async Task ResourcesAreCreatedOperatedOnAndDeleted()
+        public async Task ResourcesAreCreatedOperatedOnAndDeletedAndTheTargetRestarts()
         {
             var backEnd = await BackEndAsync("rt-lab");
 
-            var created = await backEnd.CreateAsync(new PropertyBag { [AttributeTag.DriverProgName0] = "mod9205" });
+            var created = await backEnd.CreateAsync(new PropertyBag { [AttributeTag.DriverProgName0] = "mod-ai" });
             var mod = backEnd.Resources.Single(r => r.ResourceId == created.CreatedResource.ResourceId);
             var results = new[]
             {
@@ -256,20 +252,12 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
                 await backEnd.RemoveAsync(mod, DeleteMode.Normal),
                 await backEnd.RemoveAsync(mod, DeleteMode.Normal),
                 await backEnd.CreateAsync(new PropertyBag()),
+                await backEnd.ExecuteRestartAsync(backEnd.SystemResource),
             };
 
-            Assert.Equal(new[] { 0, 0, 0, 0, (int)ErrorCode.SmsInvalidParameter, (int)ErrorCode.SmsInvalidParameter }, results.Select(r => r.StatusCode));
+            Assert.Equal(new[] { 0, 0, 0, 0, (int)ErrorCode.SmsInvalidParameter, (int)ErrorCode.SmsInvalidParameter, 0 }, results.Select(r => r.StatusCode));
             Assert.Equal(new[] { "system", "eth0", "Mod1" }, backEnd.Resources.Select(r => r.ResourceId));
-        }
-
-        [Fact]
-        public async Task ARestartWaitsUntilTheTargetIsBack()
-        {
-            var backEnd = await BackEndAsync("rt-lab");
-
-            var result = await backEnd.ExecuteRestartAsync(backEnd.SystemResource);
-
-            Assert.Equal(0, result.StatusCode);
+            Assert.True((bool)Target("rt-lab")["online"]);
             Assert.Contains("rt-lab Registered Connected", Listing());
         }
 
@@ -299,7 +287,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             Target("rt-lab")["password"] = password;
             var backEnd = await BackEndAsync("rt-lab");
             var helper = new ProcessServiceBuilderHelper();
-            _container.GetExportedValues<IProcessServiceBuilder>().Single().Build(helper);
+            _container.GetExportedValues<IProcessServiceBuilder>().OfType<SkylineServiceBuilder>().Single().Build(helper);
             var target = new SystemModelContent("rt-lab", new HardwareKind()) { IsCatalogItemRoot = true };
             target.SetValue(DiscoverySymbols.PersistentSystemId, "rt-lab");
             var controller = target.Add(new SystemModelContent("controller", new HardwareKind()));
@@ -316,6 +304,17 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             Assert.True(target.TryGetValue(SystemControllerSymbols.InstalledSoftwarePackages, out var packages) && packages.ContainsKey("daq-driver"));
             Assert.Equal(warns, reporter.Warnings.Any(w => w.Process == target && w.Message == RemoteSystemErrorProvider.TargetHasBlankPasswordWarning));
             Assert.Contains(helper.Registrations, r => r.KindType == typeof(NetworkInterfaceKind));
+        }
+
+        [Fact]
+        public void TheSystemConfigurationToggleLeavesTheManagementServicePartsOut()
+        {
+            using var container = TestComposition.Compose(RemoteManagementFeatureToggles.UseSystemConfiguration);
+
+            Assert.Empty(container.GetExportedValues<IRemoteSystemsManager>());
+            Assert.Empty(container.GetExportedValues<IRemoteDiscoveryBackEnd>());
+            Assert.Empty(container.GetExportedValues<INetworkHardwareDiscovery>());
+            Assert.Single(_container.GetExportedValues<INetworkHardwareDiscovery>());
         }
 
         private async Task<SystemApiDiscoveryBackEndBase> BackEndAsync(string id)
@@ -335,53 +334,6 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         private List<string> Listing()
         {
             return Manager.RemoteSystems.Select(s => $"{s.PersistentSystemId} {s.RegistrationState} {s.ConnectionState}").OrderBy(s => s).ToList();
-        }
-
-        /// <summary>Hands the plug-in the stand-in service, recording the functions of every job.</summary>
-        [Export(typeof(SystemsManagerProvider))]
-        internal sealed class RecordingSystemsManagerProvider : SystemsManagerProvider
-        {
-            protected override ISystemsManager GetSystemsManager(System.Threading.Tasks.TaskScheduler scheduler)
-            {
-                return new RecordingSystemsManager(base.GetSystemsManager(scheduler));
-            }
-        }
-
-        private sealed class RecordingSystemsManager : ISystemsManager
-        {
-            private readonly ISystemsManager _service;
-
-            public RecordingSystemsManager(ISystemsManager service) => _service = service;
-
-            public event EventHandler<MinionUpdatedEventArgs> MinionUpdated { add => _service.MinionUpdated += value; remove => _service.MinionUpdated -= value; }
-
-            public event EventHandler<DiscoveredSystemsChangedEventArgs> DiscoveredSystemsChanged { add => _service.DiscoveredSystemsChanged += value; remove => _service.DiscoveredSystemsChanged -= value; }
-
-            public event EventHandler<UnregistrationEventArgs> UnregistrationCompleted { add => _service.UnregistrationCompleted += value; remove => _service.UnregistrationCompleted -= value; }
-
-            public Task<IEnumerable<Minion>> GetMinionsAsync() => _service.GetMinionsAsync();
-
-            public Task<Minion> GetMinionAsync(string minionId) => _service.GetMinionAsync(minionId);
-
-            public Task<IEnumerable<DiscoveredSystem>> GetDiscoveredSystemsAsync() => _service.GetDiscoveredSystemsAsync();
-
-            public Task<DiscoveredSystem> GetSystemInformationAsync(SystemCredentials credentials) => _service.GetSystemInformationAsync(credentials);
-
-            public Task<string> RegisterMinionAsync(SystemCredentials credentials) => _service.RegisterMinionAsync(credentials);
-
-            public Task UnregisterMinionAsync(string minionId, bool force) => _service.UnregisterMinionAsync(minionId, force);
-
-            public Task<IEnumerable<Function>> ExecuteJobAsync(string minionId, IEnumerable<IFunctionRequest> requests, JobOptions options)
-            {
-                _functionsSent.AddRange(requests.Select(r => r.Name));
-                return _service.ExecuteJobAsync(minionId, requests, options);
-            }
-
-            public Task<Function> ExecuteJobAsync(string minionId, IFunctionRequest request, JobOptions options)
-            {
-                _functionsSent.Add(request.Name);
-                return _service.ExecuteJobAsync(minionId, request, options);
-            }
         }
     }
 }

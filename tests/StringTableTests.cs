@@ -23,38 +23,46 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         }
 
         /// <summary>Each format string shows every argument its callers pass, and asks for no more.</summary>
-        [Theory]
-        [InlineData(nameof(LocalizedStrings.ErrorCode), 1)]
-        [InlineData(nameof(LocalizedStrings.FileOverwriteDialog_Message), 1)]
-        [InlineData(nameof(LocalizedStrings.FormatDialog_DetailsBaseSystemImageCompatiblityWarningFormat_Installed), 2)]
-        [InlineData(nameof(LocalizedStrings.FormatDialog_DetailsBaseSystemImageCompatiblityWarningFormat_NotInstalled), 2)]
-        [InlineData(nameof(LocalizedStrings.FormatDialog_DetailsLegacySoftwareWarning), 2)]
-        [InlineData(nameof(LocalizedStrings.FormatDialog_SuccessDescription), 1)]
-        [InlineData(nameof(LocalizedStrings.InstallDialog_CannotCloseApplicationFormat), 1)]
-        [InlineData(nameof(LocalizedStrings.InstallDialog_EnvironmentSelectionPage_DetailedRemovingSoftwareDescriptionFormat), 1)]
-        [InlineData(nameof(LocalizedStrings.InstallDialog_EnvironmentSelectionPage_LabViewNxgOption), 1)]
-        [InlineData(nameof(LocalizedStrings.InstallDialog_EnvironmentSelectionPage_UpdatingProgrammingEnvironmentFormat), 1)]
-        [InlineData(nameof(LocalizedStrings.InstallDialog_FeedHostError_MiscError), 1)]
-        [InlineData(nameof(LocalizedStrings.InstallDialog_FeedVerificationProgressFormat), 1)]
-        [InlineData(nameof(LocalizedStrings.InstallDialog_FilterCheckBoxText), 2)]
-        [InlineData(nameof(LocalizedStrings.InstallDialog_SoftwareUpdateFailed), 1)]
-        [InlineData(nameof(LocalizedStrings.InstallDialog_SoftwareUpdateSucceeded), 1)]
-        [InlineData(nameof(LocalizedStrings.InstallDialog_UpdatingSoftware), 1)]
-        [InlineData(nameof(LocalizedStrings.ManageFeedsDialog_RemoveFeedConfirmationDialogText), 1)]
-        [InlineData(nameof(LocalizedStrings.OfflineFeedPromptPage_DescriptionFormat), 1)]
-        [InlineData(nameof(LocalizedStrings.ReviewPageWarningMessageFormat), 1)]
-        [InlineData(nameof(LocalizedStrings.SetPasswordDialog_TitleWithHostnameAndIPAddress), 2)]
-        [InlineData(nameof(LocalizedStrings.SetPasswordDialog_TitleWithOneAddress), 1)]
-        [InlineData(nameof(LocalizedStrings.SystemFileOperationDialog_ErrorMessage), 1)]
-        [InlineData(nameof(LocalizedStrings.SystemFileOperationDialog_InvalidCharacters), 1)]
-        [InlineData(nameof(LocalizedStrings.TechnicalReportDialog_FailedToOpenTechnicalReport), 1)]
-        public void FormatStringsShowTheCallersArguments(string name, int argumentCount)
+        [Fact]
+        public void FormatStringsShowTheCallersArguments()
         {
-            var arguments = Enumerable.Range(0, argumentCount).Select(i => "<argument" + i + ">").ToArray();
+            var twoArguments = new[]
+            {
+                nameof(LocalizedStrings.FormatDialog_DetailsBaseSystemImageCompatiblityWarningFormat_Installed),
+                nameof(LocalizedStrings.FormatDialog_DetailsBaseSystemImageCompatiblityWarningFormat_NotInstalled),
+                nameof(LocalizedStrings.FormatDialog_DetailsLegacySoftwareWarning),
+                nameof(LocalizedStrings.InstallDialog_FilterCheckBoxText),
+                nameof(LocalizedStrings.SetPasswordDialog_TitleWithHostnameAndIPAddress),
+            };
+            var oneArgument = new[]
+            {
+                nameof(LocalizedStrings.ErrorCode),
+                nameof(LocalizedStrings.FileOverwriteDialog_Message),
+                nameof(LocalizedStrings.FormatDialog_SuccessDescription),
+                nameof(LocalizedStrings.InstallDialog_CannotCloseApplicationFormat),
+                nameof(LocalizedStrings.InstallDialog_EnvironmentSelectionPage_DetailedRemovingSoftwareDescriptionFormat),
+                nameof(LocalizedStrings.InstallDialog_EnvironmentSelectionPage_LabViewNxgOption),
+                nameof(LocalizedStrings.InstallDialog_EnvironmentSelectionPage_UpdatingProgrammingEnvironmentFormat),
+                nameof(LocalizedStrings.InstallDialog_FeedHostError_MiscError),
+                nameof(LocalizedStrings.InstallDialog_FeedVerificationProgressFormat),
+                nameof(LocalizedStrings.InstallDialog_SoftwareUpdateFailed),
+                nameof(LocalizedStrings.InstallDialog_SoftwareUpdateSucceeded),
+                nameof(LocalizedStrings.InstallDialog_UpdatingSoftware),
+                nameof(LocalizedStrings.ManageFeedsDialog_RemoveFeedConfirmationDialogText),
+                nameof(LocalizedStrings.OfflineFeedPromptPage_DescriptionFormat),
+                nameof(LocalizedStrings.ReviewPageWarningMessageFormat),
+                nameof(LocalizedStrings.SetPasswordDialog_TitleWithOneAddress),
+                nameof(LocalizedStrings.SystemFileOperationDialog_ErrorMessage),
+                nameof(LocalizedStrings.SystemFileOperationDialog_InvalidCharacters),
+                nameof(LocalizedStrings.TechnicalReportDialog_FailedToOpenTechnicalReport),
+            };
 
-            var text = string.Format(CultureInfo.InvariantCulture, LocalizedStrings.ResourceManager.GetString(name), arguments);
-
-            Assert.All(arguments, argument => Assert.Contains(argument, text));
+            foreach (var name in oneArgument.Concat(twoArguments))
+            {
+                var arguments = new[] { "<first>", "<second>" }.Take(twoArguments.Contains(name) ? 2 : 1).ToArray();
+                var text = string.Format(CultureInfo.InvariantCulture, LocalizedStrings.ResourceManager.GetString(name), arguments);
+                Assert.All(arguments, argument => Assert.Contains(argument, text));
+            }
         }
     }
 }

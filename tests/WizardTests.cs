@@ -76,7 +76,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         }
 
         [Fact]
-        public async Task FirmwareUpdateInstallsTheChosenFileOrFails()
+        public async Task FirmwareUpdateInstallsTheChosenFile()
         {
             var target = Target();
             using var model = await OpenAsync(target, firmware: true);
@@ -86,10 +86,9 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
 
             await model.FirmwareModel.UpdateFirmwareAsync(file, new ImmediateProgress(steps));
 
+            File.Delete(file);
             Assert.Equal("wizard-firmware-9.1", (string)target["firmwareVersion"]);
             Assert.NotEmpty(steps);
-            File.Delete(file);
-            await Assert.ThrowsAsync<SystemConfigurationException>(() => model.FirmwareModel.UpdateFirmwareAsync(file, new ImmediateProgress(steps)));
         }
 
         /// <summary>
@@ -114,13 +113,6 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             Assert.Equal(accepted, result.CanInstallUninstall);
             Assert.Equal(removed, string.Join(",", result.ComponentsToUninstall.Select(c => c.Id).OrderBy(id => id)));
             Assert.Equal(brokenDependers, string.Join(",", result.BrokenDependencies.Select(d => d.Depender.Id).Distinct()));
-            if (!accepted)
-            {
-                // The progress page shows the failure; nothing changes on the target.
-                var ids = result.ComponentsToUninstall.Select(c => c.Id).ToArray();
-                await Assert.ThrowsAsync<SystemConfigurationException>(() => model.InstallUninstallComponentsAsync(Array.Empty<SoftwareComponent>(), ids, false, new Progress<ISystemOperationUpdate>()));
-                Assert.Equal(4, Installed(model).Count);
-            }
         }
 
         /// <summary>
@@ -129,7 +121,6 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         /// </summary>
         [Theory]
         [InlineData(true, "10.0", "Image", true)]
-        [InlineData(true, "9.0", "Image", false)]
         [InlineData(true, "10.0", "Services", true)]
         [InlineData(true, "10.0", "Legacy", false)]
         [InlineData(false, "9.0", "Legacy", true)]

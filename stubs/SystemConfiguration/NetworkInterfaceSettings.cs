@@ -4,6 +4,5 @@ namespace NationalInstruments.SystemConfiguration
     public enum NetworkInterfaceSettings
     {
         DHCP,
-        Static,
     }
 }

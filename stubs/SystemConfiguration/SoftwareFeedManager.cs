@@ -30,7 +30,7 @@ namespace NationalInstruments.SystemConfiguration
 
         public Task AddFeedAsync(SoftwareFeed feed)
         {
-            lock (Change())
+            lock (_session.Change())
             {
                 Validate(feed);
                 if (Find(feed.Name) != null)
@@ -44,7 +44,7 @@ namespace NationalInstruments.SystemConfiguration
 
         public Task ModifyFeedAsync(string feedName, SoftwareFeed feed)
         {
-            lock (Change())
+            lock (_session.Change())
             {
                 Validate(feed);
                 var existing = Find(feedName) ?? throw new SystemConfigurationException(null, ErrorCode.FEED_DOES_NOT_EXIST);
@@ -59,7 +59,7 @@ namespace NationalInstruments.SystemConfiguration
 
         public Task RemoveFeedAsync(string feedName)
         {
-            lock (Change())
+            lock (_session.Change())
             {
                 (Find(feedName) ?? throw new SystemConfigurationException(null, ErrorCode.FEED_DOES_NOT_EXIST)).Remove();
             }
@@ -71,12 +71,6 @@ namespace NationalInstruments.SystemConfiguration
             var feed = (await GetSoftwareFeedsAsync()).FirstOrDefault(f => f.Name == feedName)
                 ?? throw new SystemConfigurationException(null, ErrorCode.FEED_DOES_NOT_EXIST);
             await ModifyFeedAsync(feedName, new SoftwareFeed(feed.Name, feed.Uri, isEnabled, feed.IsTrusted));
-        }
-
-        private object Change()
-        {
-            _session.ThrowIfReadOnly();
-            return StandInNetwork.Current.Lock;
         }
 
         private JObject Find(string name) => Feeds.OfType<JObject>().FirstOrDefault(f => (string)f["name"] == name);

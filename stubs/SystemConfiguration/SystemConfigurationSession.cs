@@ -230,19 +230,15 @@ namespace NationalInstruments.SystemConfiguration
         {
         }
 
-        internal void ThrowIfReadOnly()
+        private JArray CachedSystems => State["cachedSystems"] as JArray ?? (JArray)(State["cachedSystems"] = new JArray());
+
+        /// <summary>Gets the lock to hold while the state changes; throws when the session is read-only.</summary>
+        internal object Change()
         {
             if (_isReadOnly)
             {
                 throw new SystemConfigurationException(null, ErrorCode.SESSION_READ_ONLY);
             }
-        }
-
-        private JArray CachedSystems => State["cachedSystems"] as JArray ?? (JArray)(State["cachedSystems"] = new JArray());
-
-        private object Change()
-        {
-            ThrowIfReadOnly();
             return StandInNetwork.Current.Lock;
         }
 

@@ -52,11 +52,5 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
         {
             Reinitialize(FactoryDefaultUserName, string.Empty);
         }
-
-        protected override void DisposeManagedResources()
-        {
-            _connection = null;
-            base.DisposeManagedResources();
-        }
     }
 }

@@ -14,15 +14,12 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         {
             _component = component;
             DependencyDescription = description;
-            IsBrokenDependency = isBrokenDependency;
         }
 
         /// <summary>
         /// Gets the text that tells which dependency breaks; null for rows that install or remove.
         /// </summary>
         public string DependencyDescription { get; }
-
-        public bool IsBrokenDependency { get; }
 
         /// <inheritdoc/>
         protected override SoftwareComponent DisplayComponent => _component;

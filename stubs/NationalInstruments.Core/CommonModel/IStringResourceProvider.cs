@@ -1,6 +1,5 @@
 // Stand-in for the host's IStringResourceProvider: a string dictionary that message descriptors name
 // (exported with "ResourceDictionary" metadata).
-using System;
 using System.Resources;
 
 namespace NationalInstruments.CommonModel
@@ -9,9 +8,5 @@ namespace NationalInstruments.CommonModel
     {
         /// <summary>Gets the message texts, by message key.</summary>
         ResourceManager Descriptions { get; }
-
-        ResourceManager AttributeTitles { get; }
-
-        Func<string, object, string> AttributeValuesTranslator { get; }
     }
 }

@@ -84,10 +84,8 @@ namespace NationalInstruments.Core
         ConfiguredTaskAwaitable ContinueOnBackground(AsyncTaskPriorityToken priority, string name);
     }
 
-    /// <summary>A service with a weight, so the host can choose among several.</summary>
+    /// <summary>A service with a weight, so the host can choose among several (the stand-in host has one of each).</summary>
     public interface IWeightedService
     {
-        /// <summary>Gets the weight of the service for the contract.</summary>
-        double GetWeight<T>();
     }
 }

@@ -58,23 +58,8 @@ namespace NationalInstruments.Core
             {
                 return first == null && second == null;
             }
-            var counts = new Dictionary<T, int>();
-            int nulls = 0;
-            foreach (var item in first)
-            {
-                if (item == null) { nulls++; continue; }
-                counts[item] = counts.TryGetValue(item, out var n) ? n + 1 : 1;
-            }
-            foreach (var item in second)
-            {
-                if (item == null) { nulls--; continue; }
-                if (!counts.TryGetValue(item, out var n) || n == 0)
-                {
-                    return false;
-                }
-                counts[item] = n - 1;
-            }
-            return nulls == 0 && counts.Values.All(n => n == 0);
+            var rest = second.ToList();
+            return first.All(rest.Remove) && rest.Count == 0;
         }
     }
 }

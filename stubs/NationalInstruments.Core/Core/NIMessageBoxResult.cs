@@ -20,7 +20,6 @@ namespace NationalInstruments.Core
 
     public enum NIMessageBoxImage
     {
-        None,
         Information,
         Exclamation,
     }

@@ -9,11 +9,7 @@ namespace NationalInstruments.DynamicProperties
     {
         protected NamespaceSchema(Assembly assembly)
         {
-            Assembly = assembly;
         }
-
-        /// <summary>Gets the assembly that defines the namespace.</summary>
-        public Assembly Assembly { get; }
 
         /// <summary>Gets or sets the current version.</summary>
         public Version Version { get; protected set; }

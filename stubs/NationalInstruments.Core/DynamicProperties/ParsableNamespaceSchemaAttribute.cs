@@ -4,19 +4,12 @@ using System.ComponentModel.Composition;
 
 namespace NationalInstruments.DynamicProperties
 {
-    [MetadataAttribute]
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ParsableNamespaceSchemaAttribute : ExportAttribute
     {
         public ParsableNamespaceSchemaAttribute(string namespaceName, string version)
             : base(typeof(NamespaceSchema))
         {
-            NamespaceName = namespaceName;
-            Version = version;
         }
-
-        public string NamespaceName { get; }
-
-        public string Version { get; }
     }
 }

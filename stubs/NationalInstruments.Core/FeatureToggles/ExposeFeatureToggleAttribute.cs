@@ -8,18 +8,6 @@ namespace NationalInstruments.FeatureToggles
     {
         public ExposeFeatureToggleAttribute(string category, string description, string name, CodeReadiness readiness)
         {
-            Category = category;
-            Description = description;
-            Name = name;
-            Readiness = readiness;
         }
-
-        public string Category { get; }
-
-        public string Description { get; }
-
-        public string Name { get; }
-
-        public CodeReadiness Readiness { get; }
     }
 }

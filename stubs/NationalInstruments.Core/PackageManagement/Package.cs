@@ -21,19 +21,9 @@ namespace NationalInstruments.PackageManagement
 
         public string ShortDescription { get; private set; }
 
-        public string LongDescription { get; private set; }
-
         public override string ToString() => $"{Name} {PackageVersion}";
 
-        /// <summary>Starts building a package; throws <see cref="ArgumentException"/> for an empty name.</summary>
-        public static Builder CreateBuilder(string name)
-        {
-            if (string.IsNullOrWhiteSpace(name))
-            {
-                throw new ArgumentException("A package needs a name.", nameof(name));
-            }
-            return new Builder(new Package(name));
-        }
+        public static Builder CreateBuilder(string name) => new Builder(new Package(name));
 
         /// <summary>Reads a Debian control-file boolean ("yes"/"true"/"1").</summary>
         public static bool GetDebianBooleanStringValue(string value)
@@ -78,11 +68,8 @@ namespace NationalInstruments.PackageManagement
                 return this;
             }
 
-            public Builder WithLongDescription(string description)
-            {
-                _package.LongDescription = description;
-                return this;
-            }
+            /// <summary>Sets the long description, which nothing here shows.</summary>
+            public Builder WithLongDescription(string description) => this;
 
             public Package Build()
             {

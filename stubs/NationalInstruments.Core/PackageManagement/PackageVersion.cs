@@ -13,12 +13,7 @@ namespace NationalInstruments.PackageManagement
         /// <summary>Parses a version; throws <see cref="ArgumentException"/> when it does not start with a digit.</summary>
         public PackageVersion(string version)
         {
-            version = version?.Trim();
-            if (string.IsNullOrEmpty(version))
-            {
-                throw new ArgumentException("A package version cannot be empty.", nameof(version));
-            }
-            Text = version;
+            Text = version = version?.Trim() ?? string.Empty;
             var colon = version.IndexOf(':');
             if (colon > 0 && int.TryParse(version.Substring(0, colon), out var epoch))
             {
@@ -90,10 +85,6 @@ namespace NationalInstruments.PackageManagement
         }
 
         private static int Order(char c) => c == '~' ? -1 : char.IsLetter(c) ? c : c + 256;
-
-        public override bool Equals(object obj) => obj is PackageVersion other && CompareTo(other) == 0;
-
-        public override int GetHashCode() => Text.GetHashCode();
 
         public override string ToString() => Text;
 

@@ -20,8 +20,5 @@ namespace NationalInstruments
         public bool CanExecute(object parameter) => _canExecute?.Invoke(parameter) ?? true;
 
         public void Execute(object parameter) => _execute(parameter);
-
-        /// <summary>Raises <see cref="CanExecuteChanged"/>.</summary>
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 }

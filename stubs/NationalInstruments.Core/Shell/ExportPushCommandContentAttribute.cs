@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 
 namespace NationalInstruments.Shell
 {
-    [MetadataAttribute]
     [AttributeUsage(AttributeTargets.Class)]
     public class ExportPushCommandContentAttribute : ExportAttribute
     {

@@ -4,17 +4,12 @@ using System.ComponentModel.Composition;
 
 namespace NationalInstruments.SourceModel
 {
-    [MetadataAttribute]
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExportSymbolsAttribute : ExportAttribute
     {
         public ExportSymbolsAttribute(string namespaceName)
             : base(typeof(SymbolsExport))
         {
-            NamespaceName = namespaceName;
         }
-
-        /// <summary>Gets the namespace of the exported symbols.</summary>
-        public string NamespaceName { get; }
     }
 }

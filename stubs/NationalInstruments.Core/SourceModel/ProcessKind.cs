@@ -3,6 +3,5 @@ namespace NationalInstruments.SourceModel
 {
     public abstract class ProcessKind
     {
-        public override string ToString() => GetType().Name;
     }
 }

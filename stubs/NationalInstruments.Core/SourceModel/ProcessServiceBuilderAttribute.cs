@@ -4,17 +4,12 @@ using System.ComponentModel.Composition;
 
 namespace NationalInstruments.SourceModel
 {
-    [MetadataAttribute]
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ProcessServiceBuilderAttribute : ExportAttribute
     {
         public ProcessServiceBuilderAttribute(params string[] namespaceNames)
             : base(typeof(IProcessServiceBuilder))
         {
-            NamespaceNames = namespaceNames;
         }
-
-        /// <summary>Gets the namespaces the builder serves.</summary>
-        public string[] NamespaceNames { get; }
     }
 }

@@ -1,9 +1,7 @@
 // Stand-in for the host's SysProperty: an attribute value read from a property bag.
-using System;
-
 namespace NationalInstruments.SystemApi
 {
-    public readonly struct SysProperty : IEquatable<SysProperty>
+    public readonly struct SysProperty
     {
         public SysProperty(object value)
         {
@@ -18,18 +16,12 @@ namespace NationalInstruments.SystemApi
 
         public static explicit operator int(SysProperty property) => (int)property.Value;
 
-        public static explicit operator bool(SysProperty property) => (bool)property.Value;
+        public static bool operator ==(SysProperty left, SysProperty right) => Equals(left.Value, right.Value);
 
-        public static bool operator ==(SysProperty left, SysProperty right) => left.Equals(right);
+        public static bool operator !=(SysProperty left, SysProperty right) => !(left == right);
 
-        public static bool operator !=(SysProperty left, SysProperty right) => !left.Equals(right);
-
-        public bool Equals(SysProperty other) => Equals(Value, other.Value);
-
-        public override bool Equals(object obj) => obj is SysProperty other && Equals(other);
+        public override bool Equals(object obj) => obj is SysProperty other && this == other;
 
         public override int GetHashCode() => Value?.GetHashCode() ?? 0;
-
-        public override string ToString() => Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
     }
 }

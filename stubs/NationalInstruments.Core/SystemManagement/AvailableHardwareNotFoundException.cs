@@ -1,5 +1,4 @@
 // Stand-in for the host's AvailableHardwareNotFoundException: no hardware answered at the address.
-using System;
 
 namespace NationalInstruments.SystemManagement
 {

@@ -4,6 +4,5 @@ namespace NationalInstruments.SystemManagement
     public enum DeleteMode
     {
         Normal,
-        Force,
     }
 }

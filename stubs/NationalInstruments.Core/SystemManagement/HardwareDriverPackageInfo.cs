@@ -3,68 +3,56 @@ namespace NationalInstruments.SystemManagement
 {
     public sealed class HardwareDriverPackageInfo
     {
-        private HardwareDriverPackageInfo(Builder builder)
+        private HardwareDriverPackageInfo(string packageName, string displayName)
         {
-            PackageName = builder.PackageName;
-            DisplayName = builder.DisplayName;
-            IsRequired = builder.IsRequired;
-            MinimumRequiredVersion = builder.MinimumRequiredVersion;
-            SupportedPlatforms = builder.SupportedPlatforms;
+            PackageName = packageName;
+            DisplayName = displayName;
         }
 
         public string PackageName { get; }
 
         public string DisplayName { get; }
 
-        public bool IsRequired { get; }
+        public bool IsRequired { get; private set; }
 
         /// <summary>Gets the lowest version that satisfies the requirement; null when any does.</summary>
-        public string MinimumRequiredVersion { get; }
+        public string MinimumRequiredVersion { get; private set; }
 
-        public PlatformSupportType SupportedPlatforms { get; }
+        public PlatformSupportType SupportedPlatforms { get; private set; }
 
-        public static Builder CreateBuilder(string packageName, string displayName) => new Builder(packageName, displayName);
+        public static Builder CreateBuilder(string packageName, string displayName) => new Builder(new HardwareDriverPackageInfo(packageName, displayName));
 
         public override string ToString() =>
             $"{PackageName} ({DisplayName}) required={IsRequired} minimum={MinimumRequiredVersion ?? "-"} platforms={SupportedPlatforms}";
 
         public sealed class Builder
         {
-            internal Builder(string packageName, string displayName)
+            private readonly HardwareDriverPackageInfo _info;
+
+            internal Builder(HardwareDriverPackageInfo info)
             {
-                PackageName = packageName;
-                DisplayName = displayName;
+                _info = info;
             }
-
-            internal string PackageName { get; }
-
-            internal string DisplayName { get; }
-
-            internal bool IsRequired { get; private set; }
-
-            internal string MinimumRequiredVersion { get; private set; }
-
-            internal PlatformSupportType SupportedPlatforms { get; private set; }
 
             public Builder AsRequired(bool isRequired = true)
             {
-                IsRequired = isRequired;
+                _info.IsRequired = isRequired;
                 return this;
             }
 
             public Builder WithMinimumRequiredVersion(string version)
             {
-                MinimumRequiredVersion = version;
+                _info.MinimumRequiredVersion = version;
                 return this;
             }
 
             public Builder WithSupportedPlatforms(PlatformSupportType platforms)
             {
-                SupportedPlatforms = platforms;
+                _info.SupportedPlatforms = platforms;
                 return this;
             }
 
-            public HardwareDriverPackageInfo Build() => new HardwareDriverPackageInfo(this);
+            public HardwareDriverPackageInfo Build() => _info;
         }
     }
 }

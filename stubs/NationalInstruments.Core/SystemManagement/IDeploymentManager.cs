@@ -8,8 +8,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using NationalInstruments.SourceModel;
 using NationalInstruments.StandIn;
-using NationalInstruments.SystemApi;
 using NationalInstruments.SystemApi.SystemManagement;
+using NationalInstruments.SystemsManagement;
 using Newtonsoft.Json.Linq;
 
 namespace NationalInstruments.SystemManagement
@@ -61,12 +61,7 @@ namespace NationalInstruments.SystemManagement
                     return Task.FromResult(new DeploymentResult(-1, $"No change service takes changes in {changeDescriptor.Mode} mode."));
                 }
                 var changed = PropertyBagJson.ToJson(system.Bag, system.Bag.ChangedTags.ToList());
-                var resources = (JArray)(target["resources"] ??= new JArray());
-                var entry = resources.OfType<JObject>().FirstOrDefault(r => (string)r["uri"] == "system");
-                if (entry == null)
-                {
-                    resources.Add(entry = new JObject { ["uri"] = "system", ["properties"] = new JObject() });
-                }
+                var entry = SystemsManager.ResourceEntry(target, "system", true);
                 ((JObject)(entry["properties"] ??= new JObject())).Merge(changed);
                 return Task.FromResult(new DeploymentResult(0, "Deployed " + string.Join(", ", changed.Properties().Select(p => $"{p.Name}={p.Value}"))));
             }

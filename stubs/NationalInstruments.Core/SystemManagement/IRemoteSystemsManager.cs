@@ -21,13 +21,6 @@ namespace NationalInstruments.SystemManagement
             object context = null,
             Func<IRemoteSystem, object, Task<bool>> shouldRegisterFunction = null);
 
-        Task<IRemoteSystem> RegisterSystemAsync(
-            IRemoteSystem system,
-            string userName,
-            string password,
-            object context = null,
-            Func<IRemoteSystem, object, Task<bool>> shouldRegisterFunction = null);
-
         Task UnregisterSystemAsync(string persistentSystemId);
 
         Task UnregisterSystemAsync(IRemoteSystem system);

@@ -18,7 +18,5 @@ namespace NationalInstruments.SystemManagement
         public override bool Equals(object obj) => obj is RemoteSystemAccessIdentifier other && other.GetType() == GetType() && other.Value == Value;
 
         public override int GetHashCode() => Value.GetHashCode();
-
-        public override string ToString() => Value;
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for the host's UnsupportedRegistrationException: the target is not supported.
-using System;
 
 namespace NationalInstruments.SystemManagement
 {

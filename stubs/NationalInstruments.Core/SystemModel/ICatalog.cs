@@ -28,7 +28,6 @@ namespace NationalInstruments.SystemModel
     public enum CatalogAccessModifier
     {
         Accessible,
-        Hidden,
     }
 
     /// <summary>Says which catalog items the kind can create as simulated hardware.</summary>

@@ -280,7 +280,7 @@ namespace NationalInstruments.SystemsManagement
         private static FunctionResult Populate(JObject target, JArray resourceTags)
         {
             var bags = Bags(target).ToDictionary(b => b.ResourceUri);
-            var populated = new List<PropertyBagWithResourceUri>();
+            var populated = new JArray();
             foreach (var request in resourceTags.OfType<JObject>())
             {
                 if (!bags.TryGetValue((string)request["uri"], out var resource))
@@ -288,9 +288,9 @@ namespace NationalInstruments.SystemsManagement
                     return Failure(ErrorCode.SmsInvalidParameter, "No resource " + (string)request["uri"]);
                 }
                 var tags = request["tags"].Select(t => PropertyBagJson.TagFromName((string)t)).ToList();
-                populated.Add(new PropertyBagWithResourceUri(PropertyBagJson.FromJson(PropertyBagJson.ToJson(resource.Bag, tags)), resource.ResourceUri));
+                populated.Add(new JObject { ["uri"] = resource.ResourceUri, ["properties"] = PropertyBagJson.ToJson(resource.Bag, tags) });
             }
-            return Success(PropertyBagJson.ToJson(populated));
+            return Success(populated);
         }
 
         private static FunctionResult Save(JObject target, JArray resources)
@@ -359,7 +359,7 @@ namespace NationalInstruments.SystemsManagement
             return Success(new JObject { ["detailedResult"] = detail });
         }
 
-        private static JObject ResourceEntry(JObject target, string uri, bool create)
+        internal static JObject ResourceEntry(JObject target, string uri, bool create)
         {
             var resources = (JArray)(target["resources"] ??= new JArray());
             var entry = resources.OfType<JObject>().FirstOrDefault(r => (string)r["uri"] == uri);
@@ -391,8 +391,7 @@ namespace NationalInstruments.SystemsManagement
         /// <summary>Finds the target by host name, else IP address, and checks the user name and password.</summary>
         private static JObject FindAndLogIn(SystemCredentials credentials)
         {
-            var target = Network.Systems.FirstOrDefault(t => !string.IsNullOrEmpty(credentials.HostName) && string.Equals((string)t["hostName"], credentials.HostName, StringComparison.OrdinalIgnoreCase))
-                ?? Network.Systems.FirstOrDefault(t => !string.IsNullOrEmpty(credentials.IpAddress) && t["ipAddresses"] is JArray addresses && addresses.Any(a => (string)a == credentials.IpAddress))
+            var target = Network.FindSystem(credentials.HostName) ?? Network.FindSystem(credentials.IpAddress)
                 ?? throw new SystemsManagementException(ErrorCode.SystemNotFound, "No system answers at " + (credentials.HostName ?? credentials.IpAddress));
             if (!IsOnline(target) || !HasSalt(target))
             {

@@ -7,10 +7,6 @@ namespace NationalInstruments.SystemApi.SystemManagement
 {
     public interface IRemoteDiscoveryBackEnd : IDiscoveryBackEnd, IDisposable
     {
-        string PersistentSystemId { get; }
-
         Task InitializeAsync(IRemoteSystem remoteSystem);
-
-        Task PreUnregisterAsync();
     }
 }

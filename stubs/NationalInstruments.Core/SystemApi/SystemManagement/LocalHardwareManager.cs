@@ -16,12 +16,7 @@ namespace NationalInstruments.SystemApi.SystemManagement
     [PartCreationPolicy(CreationPolicy.Shared)]
     public sealed class LocalHardwareManager : IReadOnlyLocalHardwareManager
     {
-        private List<SystemApiResource> _resources;
-
-        public LocalHardwareManager()
-        {
-            _resources = ReadResources();
-        }
+        private List<SystemApiResource> _resources = ReadResources();
 
         public IEnumerable<SystemApiResource> Resources => _resources;
 

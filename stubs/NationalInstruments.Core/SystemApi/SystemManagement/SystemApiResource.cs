@@ -1,5 +1,4 @@
 // Stand-in for the host's SystemApiResource: a discovered resource and its bag.
-using NationalInstruments.SystemApi;
 
 namespace NationalInstruments.SystemApi.SystemManagement
 {

@@ -3,7 +3,6 @@
 // value as a check box, or show a text. The host evaluates them for the selection; CanExecute and
 // Execute with the selection are the host's way in.
 using System;
-using System.Windows.Input;
 using NationalInstruments.Core;
 using NationalInstruments.Shell;
 using NationalInstruments.SourceModel;
@@ -16,7 +15,7 @@ namespace NationalInstruments.SystemDiagram.Design
     {
         internal ContentCommand(string labelTitle, string uniqueId, Func<ISystemModelContent, ISystemModelContent> contentSelector,
             Action<ISystemModelContent, DocumentEditSite> action, bool disabledWhenOperationInProgress,
-            DynamicPropertySymbol<bool> readOnlySymbol, bool hiddenWhenValueNotFound, string text, double weight)
+            DynamicPropertySymbol<bool> readOnlySymbol, bool hiddenWhenValueNotFound, string text)
         {
             LabelTitle = labelTitle;
             UniqueId = uniqueId;
@@ -26,7 +25,6 @@ namespace NationalInstruments.SystemDiagram.Design
             ReadOnlySymbol = readOnlySymbol;
             HiddenWhenValueNotFound = hiddenWhenValueNotFound;
             Text = text;
-            Weight = weight;
         }
 
         public event EventHandler CanExecuteChanged;
@@ -46,8 +44,6 @@ namespace NationalInstruments.SystemDiagram.Design
         public bool HiddenWhenValueNotFound { get; }
 
         public string Text { get; }
-
-        public double Weight { get; }
 
         /// <summary>Runs the command's action on the content its selector picks from the selection.</summary>
         public void Execute(ISystemModelContent selection, DocumentEditSite site) => Action?.Invoke(ContentSelector(selection), site);
@@ -133,7 +129,7 @@ namespace NationalInstruments.SystemDiagram.Design
             return this;
         }
 
-        public ICommandEx ToCommand() => new ContentCommand(LabelTitle, UniqueId, ContentSelector, _action, _disabledWhenOperationInProgress, null, false, null, 0);
+        public ICommandEx ToCommand() => new ContentCommand(LabelTitle, UniqueId, ContentSelector, _action, _disabledWhenOperationInProgress, null, false, null);
     }
 
     /// <summary>Builds a check box that shows a Boolean symbol of the selected content.</summary>
@@ -154,14 +150,13 @@ namespace NationalInstruments.SystemDiagram.Design
             return this;
         }
 
-        public ICommandEx ToCommand() => new ContentCommand(LabelTitle, UniqueId, ContentSelector, null, false, _symbol, _hiddenWhenValueNotFound, null, 0);
+        public ICommandEx ToCommand() => new ContentCommand(LabelTitle, UniqueId, ContentSelector, null, false, _symbol, _hiddenWhenValueNotFound, null);
     }
 
     /// <summary>Builds a line of text.</summary>
     public class TextCommandBuilder : ContentCommandBuilder<TextCommandBuilder>
     {
         private string _text = string.Empty;
-        private double _weight;
 
         public TextCommandBuilder WithText(string text)
         {
@@ -169,12 +164,9 @@ namespace NationalInstruments.SystemDiagram.Design
             return this;
         }
 
-        public TextCommandBuilder WithWeight(double weight)
-        {
-            _weight = weight;
-            return this;
-        }
+        /// <summary>Sets where the text sits among its group's items; the recorded pane keeps them in the order added.</summary>
+        public TextCommandBuilder WithWeight(double weight) => this;
 
-        public ICommandEx ToCommand() => new ContentCommand(LabelTitle, UniqueId, null, null, false, null, false, _text, _weight);
+        public ICommandEx ToCommand() => new ContentCommand(LabelTitle, UniqueId, null, null, false, null, false, _text);
     }
 }

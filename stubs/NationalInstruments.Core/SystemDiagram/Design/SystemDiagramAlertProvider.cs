@@ -1,5 +1,4 @@
 // Stand-in for the host's SystemDiagramAlertProvider: adds alerts to a new document.
-using NationalInstruments.Composition;
 using NationalInstruments.SourceModel.Envoys;
 
 namespace NationalInstruments.SystemDiagram.Design

@@ -1,6 +1,5 @@
 // Stand-in for the host's PopulateOrRefreshFunctionResult: the bags a populate function read.
 using System.Collections.Generic;
-using System.Linq;
 using NationalInstruments.StandIn;
 using NationalInstruments.SystemApi;
 using Newtonsoft.Json.Linq;
@@ -12,11 +11,8 @@ namespace NationalInstruments.SystemsManagement.Sms
         public PopulateOrRefreshFunctionResult(ErrorCode statusCode, bool success, int? functionsRun, IEnumerable<PropertyBagWithResourceUri> resources)
             : base(success, statusCode, null)
         {
-            FunctionsRun = functionsRun;
             Resources = resources;
         }
-
-        public int? FunctionsRun { get; }
 
         public IEnumerable<PropertyBagWithResourceUri> Resources { get; }
 

@@ -19,7 +19,7 @@ namespace NationalInstruments.SystemsManagement.Sms
         public static SaveResourcesFunctionResult GetSpecificResult(FunctionResult result)
         {
             var details = (JObject.Parse(result.SerializedReturnData)["resourceDetails"] as JArray)?.OfType<JObject>()
-                .Select(d => new ResourceDetail((string)d["uri"], (ErrorCode)(int)d["status"], (string)d["detailedResult"]))
+                .Select(d => new ResourceDetail((ErrorCode)(int)d["status"], (string)d["detailedResult"]))
                 .ToList();
             return new SaveResourcesFunctionResult(result, details);
         }
@@ -27,14 +27,11 @@ namespace NationalInstruments.SystemsManagement.Sms
         /// <summary>The outcome of a save for one resource.</summary>
         public class ResourceDetail
         {
-            public ResourceDetail(string resourceUri, ErrorCode status, string detailedResult)
+            public ResourceDetail(ErrorCode status, string detailedResult)
             {
-                ResourceUri = resourceUri;
                 Status = status;
                 DetailedResult = detailedResult;
             }
-
-            public string ResourceUri { get; }
 
             public ErrorCode Status { get; }
 
