@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
@@ -32,6 +33,11 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             DialogOptions = dialogOptions;
         }
 
+        /// <summary>
+        /// A default set of names for the available systems to save from if no other information is available.
+        /// </summary>
+        public ObservableCollection<string> SystemOptions { get; } = new ObservableCollection<string>();
+
         /// <inheritdoc/>
         public RemoteSystemDialogTypes DialogType => RemoteSystemDialogTypes.ExportConfiguration;
 
@@ -62,6 +68,8 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         public Task InitializeAsync()
         {
             SystemName = DialogOptions.System?.Hostname ?? "localhost";
+            SystemOptions.Clear();
+            SystemOptions.Add(SystemName);
             return Task.CompletedTask;
         }
 
