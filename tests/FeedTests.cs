@@ -135,18 +135,21 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             Assert.Equal(originalFeeds, await model.Session.SoftwareFeedManager.GetSoftwareFeedsAsync());
         }
 
-        [Fact]
-        public async Task FeedsLeftRedirectedToAStoppedFeedHostAreRestored()
+        [Theory]
+        [InlineData("HostProxy")]
+        [InlineData("HostRepository")]
+        public async Task FeedsLeftRedirectedToAStoppedFeedHostAreRestored(string source)
         {
             var model = await OpenOfflineTargetAsync(StartVendorServer(), "dist");
-            var feedManager = model.Session.SoftwareFeedManager;
-            var originalFeeds = (await feedManager.GetSoftwareFeedsAsync()).ToList();
-            await feedManager.SetFeedEnabledAsync("dist", false);
-            await feedManager.AddFeedAsync(new SoftwareFeed("ni-hosted-dist", "http://127.0.0.1:9100/localhost/feeds/dist", true, false));
-
+            var originalFeeds = (await model.Session.SoftwareFeedManager.GetSoftwareFeedsAsync()).ToList();
             await model.InitializeOfflineFeedModelAsync();
+            Assert.True(await model.OfflineFeedModel.EnsureFeedsConnectedAsync(Enum.Parse<FeedConnectionSources>(source), true));
+            _feedHost.StopServer();
 
-            Assert.Equal(originalFeeds, await feedManager.GetSoftwareFeedsAsync());
+            var reopened = await OpenAsync();
+            await reopened.InitializeOfflineFeedModelAsync();
+
+            Assert.Equal(originalFeeds, await reopened.Session.SoftwareFeedManager.GetSoftwareFeedsAsync());
         }
 
         [Fact]
@@ -260,6 +263,14 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
                     ["systemImage"] = new JObject { ["id"] = "image", ["version"] = "24.5.0" },
                 }),
             });
+            return await OpenAsync();
+        }
+
+        /// <summary>
+        /// Opens software management of the target as it now is.
+        /// </summary>
+        private async Task<SoftwareManagementModel> OpenAsync()
+        {
             var access = new SimpleRemoteSystemAccessInformation("offline", "admin", "pw", RemoteSystemAccessIdentifier.NoSystem);
             var session = await new SystemConfigurationSessionFactory().CreateSystemSessionAsync(access);
             var model = SoftwareManagementModel.ForSystem(access, session, new FileRegistry(Path.Combine(_folder, "registry.json")), null, null);

@@ -111,7 +111,10 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
             var replacedFeeds = AllFeeds.Where(f => !f.IsRedirected && !f.CanTargetAccessActiveFeed && f.ExistsInHostRepository).ToList();
             foreach (var replacedFeed in replacedFeeds)
             {
-                await DisableOriginalFeedAsync(replacedFeed.OriginalFeed.Name);
+                // A disabled hosted feed under the original's name tells a later cleanup which original to enable.
+                var originalFeed = replacedFeed.OriginalFeed;
+                await _feedManager.AddFeedAsync(new SoftwareFeed(HostedFeedPrefix + originalFeed.Name, originalFeed.Uri, false, originalFeed.IsTrusted));
+                await DisableOriginalFeedAsync(originalFeed.Name);
             }
             var repositoryUris = feedHost.GenerateLocalRepositoryFeedUris(redirectAddress, feedConfiguration).ToList();
             var hostedFeeds = new List<FeedRedirectPair>();
