@@ -10,6 +10,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using NationalInstruments.Composition;
 using NationalInstruments.StandIn;
+using NationalInstruments.SystemManagement;
 
 namespace Example
 {
@@ -73,6 +74,8 @@ namespace Example
             using var container = Compose(toggles);
             var session = new Session(container, network);
             container.ComposeExportedValue<ICompositionHost>(session.Host);
+            // As the host does when it starts (the toggle for System Configuration leaves the manager out).
+            await (container.GetExportedValueOrDefault<IRemoteSystemsManager>()?.InitializeIfNeededAsync() ?? Task.CompletedTask);
 
             var commands = typeof(Program).Assembly.GetTypes()
                 .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))

@@ -5,6 +5,7 @@ using NationalInstruments.Remote.SystemManagement.Software.Model;
 using NationalInstruments.Restricted.Remote.Resources;
 using NationalInstruments.SystemConfiguration;
 using NationalInstruments.SystemDiagram.Design;
+using NationalInstruments.SystemManagement;
 
 namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
 {
@@ -63,9 +64,10 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             {
                 await _softwareManagementModel.FormatAsync(SystemImage, CreateProgress());
             }
-            catch (SystemConfigurationException ex)
+            catch (Exception ex) when (ex is SystemConfigurationException || ex is RegistrationException)
             {
-                ErrorMessage = ex.FormatUserVisibleMessage();
+                // A registration error comes from registering the target again after the format.
+                ErrorMessage = (ex as SystemConfigurationException)?.FormatUserVisibleMessage() ?? ex.Message;
                 OperationDescription = LocalizedStrings.FormatDialog_FailedDescription;
                 CurrentStep = LocalizedStrings.FormatDialog_FormatFailed_SeeDetails;
                 CloseCommand.Text = LocalizedStrings.Dialog_CloseButton;
