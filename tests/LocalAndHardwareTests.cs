@@ -148,9 +148,13 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             await Assert.ThrowsAsync(expected, () => FileBackedRemoteSystem.FromTechnicalSupportReportAsync(path, new SystemConfigurationSessionFactory()));
         }
 
-        [Fact]
-        public async Task HardwareWithoutAgentIsDiscoveredPlacedAndWarnedAbout()
+        /// <summary>The blank-password warning follows the target's password, and is given once.</summary>
+        [Theory]
+        [InlineData("", 1)]
+        [InlineData("pw", 0)]
+        public async Task HardwareWithoutAgentIsDiscoveredPlacedAndWarnedAbout(string password, int blankPasswordWarnings)
         {
+            StandInNetwork.Current.FindSystem("rt-safe")["password"] = password;
             using var container = TestComposition.Compose();
             var discovery = await SubscribedDiscoveryAsync(container);
             var found = Assert.IsType<AvailableRemoteSystemInfo>(Assert.Single(discovery.DiscoveredHardware));
@@ -186,7 +190,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             var reporter = new RecordingErrorReporter();
             controller.SelfAndDescendantProcesses.ToList().ForEach(p => helper.GetServices<ErrorDetector>(p.Kind).ToList().ForEach(d => d.Check(p, reporter)));
             Assert.Contains(reporter.Warnings, w => w.Message == RemoteSystemErrorProvider.SafeModeWarning && w.Arguments.Contains("switch set"));
-            Assert.Contains(reporter.Warnings, w => w.Message == RemoteSystemErrorProvider.TargetHasBlankPasswordWarning);
+            Assert.Equal(blankPasswordWarnings, reporter.Warnings.Count(w => w.Message == RemoteSystemErrorProvider.TargetHasBlankPasswordWarning));
         }
 
         /// <summary>
@@ -269,7 +273,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
                 ["productName"] = "RT-150", ["productId"] = 1, ["serialNumber"] = "S1", ["deviceClass"] = deviceClass, ["vendorName"] = "V",
                 ["osFamily"] = "NILinuxRT", ["cpuArch"] = "x64", ["operatingSystemArchitecture"] = architecture, ["master"] = "", ["online"] = true,
                 ["saltInstalled"] = false,
-                ["resources"] = JArray.Parse("[{ uri: 'system', properties: { ImageTitle: 'Base System Image', '0x14000000': true, '0x0D15E000': true, '0x0D026000': false } }]"),
+                ["resources"] = JArray.Parse("[{ uri: 'system', properties: { ImageTitle: 'Base System Image', '0x14000000': true, '0x0D15E000': true } }]"),
             };
         }
 

@@ -497,7 +497,7 @@ namespace NationalInstruments.SystemsManagement
             return grains;
         }
 
-        /// <summary>Builds the target's resources: "system" from the base keys, "eth0" from the addresses, then the listed ones.</summary>
+        /// <summary>Builds the target's resources: "system" from the base keys and the password, "eth0" from the addresses, then the listed ones.</summary>
         internal static List<PropertyBagWithResourceUri> Bags(JObject target)
         {
             var system = new JObject(_systemBagKeys.Where(k => target[k.Value] != null).Select(k => new JProperty(k.Key, target[k.Value])));
@@ -524,6 +524,8 @@ namespace NationalInstruments.SystemsManagement
                     bags.Add(((string)resource["uri"], (JObject)resource["properties"]?.DeepClone() ?? new JObject(), services));
                 }
             }
+            // Has administrator password, computed from the password as the grain is_superuser_password_set is.
+            system["0x0D026000"] = !string.IsNullOrEmpty((string)target["password"]);
             return bags.Select(b => new PropertyBagWithResourceUri(PropertyBagJson.FromJson(b.Properties, b.Services), b.Uri)).ToList();
         }
     }
