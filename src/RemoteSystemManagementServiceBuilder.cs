@@ -26,7 +26,6 @@ namespace NationalInstruments.Remote.SystemManagement
             helper.RegisterSystemApiResourceChangeService<HardwareKind>(systemApiService);
             helper.RegisterService<global::NationalInstruments.SystemDiagram.Design.CommandContentService, HardwareKind>(new SystemDiagram.Design.RemoteControllerCommandContentService());
             helper.RegisterService<ErrorDetector, HardwareKind>(new RemoteSystemControllerErrorChecker());
-            helper.RegisterService<ErrorDetector, HardwareKind>(new TargetHasBlankPasswordChecker());
 
             // Network adapters and controllers use separate services that share the same network
             // back-end contract.

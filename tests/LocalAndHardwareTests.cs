@@ -191,6 +191,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             controller.SelfAndDescendantProcesses.ToList().ForEach(p => helper.GetServices<ErrorDetector>(p.Kind).ToList().ForEach(d => d.Check(p, reporter)));
             Assert.Contains(reporter.Warnings, w => w.Message == RemoteSystemErrorProvider.SafeModeWarning && w.Arguments.Contains("switch set"));
             Assert.Equal(blankPasswordWarnings, reporter.Warnings.Count(w => w.Message == RemoteSystemErrorProvider.TargetHasBlankPasswordWarning));
+            Assert.Single(helper.GetServices<ErrorDetector>(controller.Kind), d => d is RemoteSystemControllerErrorChecker || d is TargetHasBlankPasswordChecker);
         }
 
         /// <summary>
