@@ -17,6 +17,7 @@ using NationalInstruments.Remote.SystemManagement;
 using NationalInstruments.Restricted.FeatureToggles;
 using NationalInstruments.Shell;
 using NationalInstruments.SourceModel;
+using NationalInstruments.SystemApi;
 using NationalInstruments.SystemApi.SystemManagement;
 using NationalInstruments.SystemConfiguration;
 using NationalInstruments.SystemDiagram.SourceModel;
@@ -138,20 +139,10 @@ namespace Example
             var target = DialogCommands.Target(session, args[0]);
             var helper = Build<IProcessServiceBuilder>(session);
             PrintRegistrations(helper);
-            var controller = Controller((string)target["id"], session.Host);
+            var (controller, backEnd, creationContext) = PlaceHardware(session, target);
             controller.SetValue(SystemControllerSymbols.IsSystemBootSafeMode, (bool?)target["safeMode"] ?? false);
             controller.SetValue(SystemControllerSymbols.SystemBootDetails, (string)target["bootDetails"]);
-            controller.Add(new SystemModelContent("ethernet", new EthernetConnectorKind()));
-            controller.Add(new SystemModelContent("network controller", new NetworkControllerKind()));
-            var backEnd = new StandInSystemApiBackEnd(target, controller);
-
-            var creationContext = new DiscoveryCreationContext(name => name == NetworkInterfaceCatalogItem.Name ? new NetworkInterfaceKind() : null);
-            var creation = session.Get<IDiscoveryCreationService<INetworkHardwareConfigurationBackEnd>>();
             var context = new DiscoveryModificationContext();
-            foreach (var resource in backEnd.Resources)
-            {
-                creation.CreateContentForResource(backEnd, resource, creationContext);
-            }
             foreach (var (resource, content) in creationContext.Associations)
             {
                 Console.WriteLine($"  resource {resource} is placed at {content}");
@@ -166,6 +157,27 @@ namespace Example
             }
             PrintWrites(context);
             PrintWarnings(session, helper, controller);
+            return Task.CompletedTask;
+        }
+
+        [Command("hardware-set", "<system> alias|address <value> - edits the controller's alias or its adapter's address in the model, hands the change to the plug-in and deploys it")]
+        private static Task HardwareSet(Session session, string[] args)
+        {
+            var target = DialogCommands.Target(session, args[0]);
+            var (_, backEnd, creationContext) = PlaceHardware(session, target);
+            var isAlias = args[1] == "alias";
+            var symbol = isAlias ? DiscoverySymbols.HardwareAlias : DiscoverySymbols.IpAddress;
+            var (resource, content) = creationContext.Associations.First(a => isAlias ? a.Value.Kind is NetworkControllerKind : a.Value.Kind is NetworkInterfaceKind);
+            var change = ResourceChangeDescriptor.CreateBuilder().WithContent(content)
+                .WithMode(isAlias ? ResourceChangeMode.EditorSetting : ResourceChangeMode.DiffProperties)
+                .WithSymbolValueChange(symbol, (string)backEnd.GetBagForResource(resource).GetPropertyOrDefault(isAlias ? AttributeTag.DriverUserAlias0 : NetworkAttribute.TcpIPv4Address0, null), args[2]).Build();
+            ((SystemModelContent)content).SetValue(symbol, args[2]);
+            foreach (var service in Build<IProcessServiceBuilder>(session).GetServices<ResourceChangeService<INetworkHardwareConfigurationBackEnd>>(content.Kind))
+            {
+                Console.WriteLine($"  {service.GetType().Name} applied the change to {resource}: {service.ApplyChangeToResource(backEnd, change, resource, null)}");
+            }
+            backEnd.DeployChanges();
+            Console.WriteLine($"  deployed: {target["hostName"]} at {string.Join(", ", target["ipAddresses"])}");
             return Task.CompletedTask;
         }
 
@@ -201,6 +213,22 @@ namespace Example
                 builder.Build(helper);
             }
             return helper;
+        }
+
+        /// <summary>Places the system's resources under its controller, an ethernet connector and a network controller, as the host's discovery does.</summary>
+        private static (SystemModelContent Controller, StandInSystemApiBackEnd BackEnd, DiscoveryCreationContext CreationContext) PlaceHardware(Session session, JObject target)
+        {
+            var controller = Controller((string)target["id"], session.Host);
+            controller.Add(new SystemModelContent("ethernet", new EthernetConnectorKind()));
+            controller.Add(new SystemModelContent("network controller", new NetworkControllerKind()));
+            var backEnd = new StandInSystemApiBackEnd(target, controller);
+            var creationContext = new DiscoveryCreationContext(name => name == NetworkInterfaceCatalogItem.Name ? new NetworkInterfaceKind() : null);
+            var creation = session.Get<IDiscoveryCreationService<INetworkHardwareConfigurationBackEnd>>();
+            foreach (var resource in backEnd.Resources)
+            {
+                creation.CreateContentForResource(backEnd, resource, creationContext);
+            }
+            return (controller, backEnd, creationContext);
         }
 
         /// <summary>Makes a system's controller as the host's model holds it: the root of its catalog item, in a document.</summary>

@@ -293,7 +293,7 @@ namespace NationalInstruments.SystemsManagement
             return Success(populated);
         }
 
-        private static FunctionResult Save(JObject target, JArray resources)
+        internal static FunctionResult Save(JObject target, JArray resources)
         {
             var uris = Bags(target).Select(b => b.ResourceUri).ToList();
             var details = new JArray();
@@ -310,6 +310,12 @@ namespace NationalInstruments.SystemsManagement
                 {
                     foreach (var property in properties.Properties())
                     {
+                        if (uri == "eth0" && property.Name == "TcpIPv4Address0")
+                        {
+                            // The first address is the one the target is reached at.
+                            target["ipAddresses"] = new JArray(new[] { property.Value }.Concat(Addresses(target).Skip(1).Select(a => (JToken)a)));
+                            continue;
+                        }
                         var isBaseKey = uri == "system" && _systemBagKeys.ContainsKey(property.Name);
                         var holder = isBaseKey ? target : ResourceEntry(target, uri, true).Value<JObject>("properties");
                         holder[isBaseKey ? _systemBagKeys[property.Name] : property.Name] = property.Value;

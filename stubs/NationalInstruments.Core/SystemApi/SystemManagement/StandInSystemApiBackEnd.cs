@@ -2,12 +2,14 @@
 // "thisComputer"): its resources are the bags the systems-management stand-in builds for it, its
 // failed experts come from the key "failedExperts" [{displayName, productVersion}], its platform is
 // the host's (DiscoveryUtilities), and its installed software comes from a query through an
-// ILocalSoftwarePackageAccessor. It serves the System API and the network configuration services.
+// ILocalSoftwarePackageAccessor. It serves the System API and the network configuration services, and
+// deploys the attributes written to its bags to the system.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using NationalInstruments.PackageManagement;
 using NationalInstruments.SourceModel;
+using NationalInstruments.StandIn;
 using NationalInstruments.SystemApi.Hardware;
 using NationalInstruments.SystemManagement;
 using NationalInstruments.SystemsManagement;
@@ -59,5 +61,14 @@ namespace NationalInstruments.SystemApi.SystemManagement
         public IReadOnlyPropertyBag GetBagForResource(IDiscoveryResource resource) => (resource as SystemApiResource)?.Bag;
 
         public PropertyBag GetWritableBagForResource(IDiscoveryResource resource) => ((SystemApiResource)resource).Bag;
+
+        /// <summary>Deploys the attributes written to the resources' bags to the system, as the host does after a change.</summary>
+        public void DeployChanges()
+        {
+            lock (StandInNetwork.Current.Lock)
+            {
+                SystemsManager.Save(_system, PropertyBagJson.ToJson(Resources.Select(r => new PropertyBagWithResourceUri(r.Bag, r.ResourceId)), changedOnly: true));
+            }
+        }
     }
 }
