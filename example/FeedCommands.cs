@@ -162,6 +162,19 @@ namespace Example
             await PrintTargetFeedsAsync();
         }
 
+        /// <summary>Stops what the feed commands started when the example ends, as closing the wizard does.</summary>
+        internal static async Task StopAsync()
+        {
+            if (_model?.NeedsCleanup == true)
+            {
+                await _model.CleanupAsync();
+            }
+            if (_feedHost?.IsWebServerRunning == true)
+            {
+                _feedHost.StopServer();
+            }
+        }
+
         private static async Task PrintTargetFeedsAsync()
         {
             foreach (var feed in await _model.Session.SoftwareFeedManager.GetSoftwareFeedsAsync())

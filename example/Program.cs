@@ -119,6 +119,7 @@ namespace Example
                     Console.WriteLine($"error: {error.GetType().Name}: {error.Message}");
                 }
             }
+            await FeedCommands.StopAsync();
             return 0;
         }
 
