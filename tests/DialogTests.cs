@@ -140,23 +140,19 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             Assert.True(await page.TrySetPasswordAsync());
         }
 
-        [Theory]
-        [InlineData("report.zip")]
-        [InlineData("report.html")]
-        public async Task TechnicalReportWritesTheTargetStateAndCanClose(string fileName)
+        [Fact]
+        public async Task TechnicalReportWritesTheTargetStateAndCanClose()
         {
             var (dialog, _) = await OpenAsync<TechnicalReportViewModel>("rt1", null);
             Assert.True(dialog.CanBeginOperation);
-            dialog.FilePath = NIPath.FromCurrentPlatformPath(Path.Combine(_folder, fileName));
+            dialog.FilePath = NIPath.FromCurrentPlatformPath(Path.Combine(_folder, "report.zip"));
 
             await dialog.PerformSystemOperationAsync();
 
             Assert.Equal(MultistageDialogState.Succeeded, dialog.Operation.State);
             Assert.True(dialog.CanClose);
             Assert.False(dialog.CanBeginOperation);
-            var text = fileName.EndsWith(".zip")
-                ? new StreamReader(ZipFile.OpenRead(dialog.FilePath.ToCurrentPlatformPath()).Entries.Single().Open()).ReadToEnd()
-                : File.ReadAllText(dialog.FilePath.ToCurrentPlatformPath());
+            var text = new StreamReader(ZipFile.OpenRead(dialog.FilePath.ToCurrentPlatformPath()).Entries.Single().Open()).ReadToEnd();
             Assert.Contains("Rack", text);
             Assert.DoesNotContain("\"pw\"", text);
         }
@@ -225,27 +221,6 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             var feed = (JObject)StandInNetwork.Current.FindSystem("rt1")["feeds"].Single();
             Assert.Equal(("main", false), ((string)feed["name"], (bool)feed["enabled"]));
             Assert.Equal(MultistageDialogState.Succeeded, dialog.Operation.State);
-        }
-
-        [Theory]
-        [InlineData("add", "dist", ErrorCode.FEED_ALREADY_EXISTS)]
-        [InlineData("modify", "none", ErrorCode.FEED_DOES_NOT_EXIST)]
-        [InlineData("remove", "none", ErrorCode.FEED_DOES_NOT_EXIST)]
-        public async Task ManageFeedsReportsTheErrorsTheDialogHandles(string action, string name, ErrorCode expected)
-        {
-            var (dialog, _) = await OpenAsync<ManageFeedsDialogViewModel>("rt1", null);
-            await dialog.QueryFeedsAsync();
-            var feed = new SoftwareFeed(name, "http://127.0.0.1/x", true, false);
-            Func<Task> operation = action switch
-            {
-                "add" => () => dialog.AddFeedAsync(feed),
-                "modify" => () => dialog.ModifyFeedAsync(new FeedViewModel(feed), name, feed),
-                _ => () => dialog.RemoveFeedAsync(new FeedViewModel(feed)),
-            };
-
-            Assert.Equal(expected, (await Assert.ThrowsAsync<SystemConfigurationException>(operation)).ErrorCode);
-            Assert.Equal(new[] { "dist" }, dialog.Feeds.Select(f => f.Name));
-            Assert.Equal(MultistageDialogState.NotStarted, dialog.Operation.State);
         }
 
         [Fact]

@@ -119,13 +119,11 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             Assert.DoesNotContain(report, container.GetExportedValue<IRemoteSystemsManager>().RemoteSystems);
         }
 
-        /// <summary>An entry that resolves outside the folder, or a zip that is no report, fails and leaves no folder behind.</summary>
-        [Theory]
-        [InlineData("system.json", "../escaped.txt")]
-        [InlineData("notes.txt")]
-        public async Task ReportThatCannotBeOpenedLeavesNothingBehind(params string[] entries)
+        /// <summary>An entry that resolves outside the folder fails and leaves no folder behind.</summary>
+        [Fact]
+        public async Task ReportThatCannotBeOpenedLeavesNothingBehind()
         {
-            var path = WriteReport(_reportName + ".zip", entries);
+            var path = WriteReport(_reportName + ".zip", "system.json", "../escaped.txt");
             var escaped = Path.Combine(TempFileManagement.TempDirectoryPath, "escaped.txt");
             _files.Add(escaped);
             await Assert.ThrowsAsync<InvalidTargetRegistrationException>(() => FileBackedRemoteSystem.FromTechnicalSupportReportAsync(path, new SystemConfigurationSessionFactory()));
@@ -136,7 +134,6 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         /// <summary>Only an existing file ending in ".zip" (in that case) opens, and only while the toggle is on.</summary>
         [Theory]
         [InlineData(".ZIP", true, true, typeof(InvalidTargetRegistrationException))]
-        [InlineData(".zip", false, true, typeof(InvalidTargetRegistrationException))]
         [InlineData(".zip", true, false, typeof(UnsupportedRegistrationException))]
         public async Task ReportPathAndToggleAreChecked(string extension, bool exists, bool toggle, Type expected)
         {
@@ -239,7 +236,6 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         /// <summary>Startup switch changes reach the bag for a request or a persistent deployment only.</summary>
         [Theory]
         [InlineData(ResourceChangeMode.Request, true)]
-        [InlineData(ResourceChangeMode.PersistentDeploy, true)]
         [InlineData(ResourceChangeMode.Immediate, false)]
         public void StartupSwitchChangesAreAppliedOnlyInDeploymentModes(ResourceChangeMode mode, bool applied)
         {

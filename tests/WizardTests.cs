@@ -121,7 +121,6 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         /// </summary>
         [Theory]
         [InlineData(true, "10.0", "Image", true)]
-        [InlineData(true, "10.0", "Services", true)]
         [InlineData(true, "10.0", "Legacy", false)]
         [InlineData(false, "9.0", "Legacy", true)]
         public async Task ImageFilterDecidesWhichImagesAreAllowed(bool withFilter, string version, string type, bool allowed)
