@@ -27,13 +27,11 @@ namespace NationalInstruments.Shell
     }
 
     /// <summary>
-    /// Records the content added for the selected content, one line per item, indented by scope, and
-    /// the commands added for each message.
+    /// Records the content added for the selected content, one line per item, indented by scope.
     /// </summary>
     public sealed class RecordingCommandPresentationContext : ICommandPresentationContext
     {
         private readonly ISystemModelContent _selection;
-        private readonly Stack<MessageDescriptor> _messages = new Stack<MessageDescriptor>();
         private int _depth;
 
         public RecordingCommandPresentationContext(ISystemModelContent selection = null)
@@ -47,23 +45,11 @@ namespace NationalInstruments.Shell
         /// <summary>Gets the commands added, in order.</summary>
         public List<ICommandEx> Commands { get; } = new List<ICommandEx>();
 
-        /// <summary>Gets the commands added for each message, as the messages pane offers them next to it.</summary>
-        public Dictionary<MessageDescriptor, List<ICommandEx>> CommandsForMessages { get; } = new Dictionary<MessageDescriptor, List<ICommandEx>>();
-
         public IDisposable AddConfigurationPaneContent() => Open("configuration pane");
 
         public IDisposable AddMessagesPaneContent() => Open("messages pane");
 
-        public IDisposable AddGroupForMessage(MessageDescriptor message)
-        {
-            _messages.Push(message);
-            var scope = Open($"for message {message}");
-            return new DisposeAction(() =>
-            {
-                scope.Dispose();
-                _messages.Pop();
-            });
-        }
+        public IDisposable AddGroupForMessage(MessageDescriptor message) => Open($"for message {message}");
 
         public IDisposable AddGroup(ICommandEx group) => Open($"group {Describe(group)}");
 
@@ -76,14 +62,6 @@ namespace NationalInstruments.Shell
         private void Record(ICommandEx command, CommandPresenterFactory visualFactory)
         {
             Commands.Add(command);
-            if (_messages.Count > 0)
-            {
-                if (!CommandsForMessages.TryGetValue(_messages.Peek(), out var commands))
-                {
-                    CommandsForMessages[_messages.Peek()] = commands = new List<ICommandEx>();
-                }
-                commands.Add(command);
-            }
             Lines.Add(new string(' ', 2 * _depth) + Describe(command) + (visualFactory == null ? string.Empty : $" [{visualFactory}]"));
         }
 
