@@ -111,6 +111,7 @@ namespace Example
         private static async Task ExportConfig(Session session, string[] args)
         {
             var dialog = (ExportConfigurationViewModel)await PresenterAsync<ExportConfigurationViewModel>(session, args[0], ConfigurationOptions(session, args[0]));
+            Console.WriteLine($"  system box: {string.Join(", ", dialog.SystemOptions)} (selected {dialog.SystemName})");
             await RunFileOperationAsync(dialog, args[1]);
             Console.WriteLine($"  error: {dialog.ExceptionMessage ?? "none"}");
         }
