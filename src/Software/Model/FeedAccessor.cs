@@ -27,11 +27,6 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
         private readonly ISystemUtilities _systemUtilities;
 
         /// <summary>
-        /// The original feeds disabled by a redirection, enabled again on cleanup.
-        /// </summary>
-        private readonly HashSet<string> _replacedFeedNames = new HashSet<string>();
-
-        /// <summary>
         /// The session and SSH session are those the connectivity checker and feed manager work
         /// through; the feed host passed to the methods is not disposed here.
         /// </summary>
@@ -95,7 +90,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
                 var originalFeed = replacedFeeds[i].OriginalFeed;
                 var hostedFeed = new SoftwareFeed(HostedFeedPrefix + originalFeed.Name, proxyUris[i], true, originalFeed.IsTrusted);
                 await _feedManager.AddFeedAsync(hostedFeed);
-                await DisableOriginalFeedAsync(originalFeed.Name);
+                await _feedManager.SetFeedEnabledAsync(originalFeed.Name, false);
                 redirectedFeeds.Add(new FeedRedirectPair(originalFeed, hostedFeed));
             }
             AllFeeds = AllFeeds.Except(replacedFeeds).Concat(redirectedFeeds).ToList();
@@ -114,7 +109,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
                 // A disabled hosted feed under the original's name tells a later cleanup which original to enable.
                 var originalFeed = replacedFeed.OriginalFeed;
                 await _feedManager.AddFeedAsync(new SoftwareFeed(HostedFeedPrefix + originalFeed.Name, originalFeed.Uri, false, originalFeed.IsTrusted));
-                await DisableOriginalFeedAsync(originalFeed.Name);
+                await _feedManager.SetFeedEnabledAsync(originalFeed.Name, false);
             }
             var repositoryUris = feedHost.GenerateLocalRepositoryFeedUris(redirectAddress, feedConfiguration).ToList();
             var hostedFeeds = new List<FeedRedirectPair>();
@@ -129,27 +124,22 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
         }
 
         /// <summary>
-        /// Removes every hosted feed and enables the originals they replaced again.
+        /// Removes every hosted feed and enables the originals they replaced again: each original
+        /// is named by a hosted feed, "ni-hosted-[name]", left on the target by the redirection.
         /// </summary>
         public async Task CleanupTargetFeedsAsync()
         {
             var feeds = (await _feedManager.GetSoftwareFeedsAsync()).ToList();
+            var replacedFeedNames = new HashSet<string>();
             foreach (var hostedFeed in feeds.Where(f => f.Name.StartsWith(HostedFeedPrefix, StringComparison.Ordinal)))
             {
                 await _feedManager.RemoveFeedAsync(hostedFeed.Name);
-                _replacedFeedNames.Add(hostedFeed.Name.Substring(HostedFeedPrefix.Length));
+                replacedFeedNames.Add(hostedFeed.Name.Substring(HostedFeedPrefix.Length));
             }
-            foreach (var originalFeed in feeds.Where(f => _replacedFeedNames.Contains(f.Name)))
+            foreach (var originalFeed in feeds.Where(f => replacedFeedNames.Contains(f.Name)))
             {
                 await _feedManager.SetFeedEnabledAsync(originalFeed.Name, true);
             }
-            _replacedFeedNames.Clear();
-        }
-
-        private async Task DisableOriginalFeedAsync(string feedName)
-        {
-            await _feedManager.SetFeedEnabledAsync(feedName, false);
-            _replacedFeedNames.Add(feedName);
         }
 
         /// <summary>
