@@ -480,6 +480,8 @@ namespace NationalInstruments.SystemsManagement
 
         private static IEnumerable<JObject> Software(JObject target) => (target["installedSoftware"] as JArray ?? new JArray()).OfType<JObject>();
 
+        private static bool IsPasswordSet(JObject target) => !string.IsNullOrEmpty((string)target["password"]);
+
         private static List<string> Addresses(JObject target) => (target["ipAddresses"] as JArray ?? new JArray()).Select(a => (string)a).ToList();
 
         private static Dictionary<string, object> Grains(JObject target)
@@ -493,7 +495,7 @@ namespace NationalInstruments.SystemsManagement
                 ["localhost"] = (string)target["hostName"],
                 ["computer_desc"] = (string)target["comment"] ?? string.Empty,
                 ["fqdn"] = (string)target["fqdn"] ?? (string)target["hostName"],
-                ["is_superuser_password_set"] = !string.IsNullOrEmpty((string)target["password"]),
+                ["is_superuser_password_set"] = IsPasswordSet(target),
             };
             if (target["systemImage"] is JObject image)
             {
@@ -530,8 +532,8 @@ namespace NationalInstruments.SystemsManagement
                     bags.Add(((string)resource["uri"], (JObject)resource["properties"]?.DeepClone() ?? new JObject(), services));
                 }
             }
-            // Has administrator password, computed from the password as the grain is_superuser_password_set is.
-            system["0x0D026000"] = !string.IsNullOrEmpty((string)target["password"]);
+            // Has administrator password, as the grain is_superuser_password_set.
+            system["0x0D026000"] = IsPasswordSet(target);
             return bags.Select(b => new PropertyBagWithResourceUri(PropertyBagJson.FromJson(b.Properties, b.Services), b.Uri)).ToList();
         }
     }
