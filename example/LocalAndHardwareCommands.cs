@@ -110,13 +110,14 @@ namespace Example
             Console.WriteLine($"  {report.PersistentSystemId}: listed {session.Get<IRemoteSystemsManager>().RemoteSystems.Contains(report)}, folder exists {System.IO.Directory.Exists(report.Directory)}, operation running {DeploymentOperationStatusTracker.Instance.IsOperationInProgress(report.PersistentSystemId)}");
         }
 
-        [Command("discovered-hardware", "- lists the network hardware found without the systems-management service")]
+        [Command("discovered-hardware", "- refreshes the hardware manager and lists the network hardware found without the systems-management service")]
         private static async Task DiscoveredHardware(Session session, string[] args)
         {
             await session.Get<IRemoteSystemsManager>().InitializeIfNeededAsync();
             var discovery = session.Get<INetworkHardwareDiscovery>();
             discovery.UnsubscribeFromDiscoveryEvents();
             discovery.SubscribeToDiscoveryEvents();
+            await session.Get<IReadOnlyLocalHardwareManager>().RefreshAllAsync(false);
             foreach (var hardware in discovery.DiscoveredHardware)
             {
                 Console.WriteLine("  " + hardware);

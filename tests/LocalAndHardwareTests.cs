@@ -210,6 +210,27 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             Assert.Equal(expected.HasValue ? new[] { expected } : new RegistrationState?[0], states);
         }
 
+        /// <summary>
+        /// A refresh of the hardware manager reaches the list: a target that moved is listed once at its
+        /// new address, one that went offline is gone, one that came online is listed.
+        /// </summary>
+        [Fact]
+        public async Task DiscoveryFollowsTheHardwareManagersChanges()
+        {
+            var late = Target("rt-late", "NI-Linux x64", "Embedded controller", "127.0.0.9");
+            late["online"] = false;
+            UseNetwork(Target("rt-moved", "NI-Linux x64", "Embedded controller", "127.0.0.7"), Target("rt-gone", "NI-Linux x64", "Embedded controller", "127.0.0.8"), late);
+            using var container = TestComposition.Compose();
+            var discovery = await SubscribedDiscoveryAsync(container);
+            StandInNetwork.Current.FindSystem("rt-moved")["ipAddresses"] = new JArray("127.0.0.17");
+            StandInNetwork.Current.FindSystem("rt-gone")["online"] = false;
+            StandInNetwork.Current.FindSystem("rt-late")["online"] = true;
+            await container.GetExportedValue<IReadOnlyLocalHardwareManager>().RefreshAllAsync(false);
+            Assert.Equal(
+                new[] { "rt-moved at 127.0.0.17", "rt-late at 127.0.0.9" },
+                discovery.DiscoveredHardware.Cast<AvailableRemoteSystemInfo>().Select(h => $"{h.RemoteSystem.HostName} at {h.NetworkConnectionAddress}"));
+        }
+
         /// <summary>Bad credentials are reported as such; anything else, and a Linux system that has an image, is not found.</summary>
         [Theory]
         [InlineData("127.0.0.6", "pw", null)]
