@@ -67,7 +67,7 @@ namespace Example
             }
 
             await model.FormatAsync(FindComponent(model.CachedAvailableSystemImages.ToList(), args[1]), PrintProgress());
-            Console.WriteLine($"formatted: image {model.InstalledSystemImage}; system now {model.AccessInformation.Identifier}");
+            Console.WriteLine($"formatted: image {model.InstalledSystemImage}; system now {model.AccessInformation.Identifier}, signed in as {model.AccessInformation.UserName} with password \"{model.AccessInformation.Password}\"");
         }
 
         [Command("update-firmware", "<system> <firmware file> - installs the firmware (as the firmware page does)")]

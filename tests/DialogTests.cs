@@ -57,6 +57,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
         [InlineData(RemoteSystemDialogTypes.ManageSoftware, MultistageDialogState.InProgress, MultistageDialogState.Cancelled, true)]
         [InlineData(RemoteSystemDialogTypes.FormatDisk, MultistageDialogState.Succeeded, MultistageDialogState.Succeeded, false)]
         [InlineData(RemoteSystemDialogTypes.TechnicalReport, MultistageDialogState.InProgress, MultistageDialogState.InProgress, false)]
+        [InlineData(RemoteSystemDialogTypes.SetPassword, MultistageDialogState.Cancelled, MultistageDialogState.Cancelled, false)]
         public void LauncherKeepsOnlyHideableDialogsClosedWhileRunning(RemoteSystemDialogTypes type, MultistageDialogState onClose, MultistageDialogState returned, bool kept)
         {
             var launcher = (RemoteSystemDialogLauncher)_container.GetExportedValue<IRemoteSystemDialogLauncher>();

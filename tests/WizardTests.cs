@@ -73,6 +73,7 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             Assert.Contains(nameof(BeginningRegistrationOperationUpdate), steps);
             Assert.Equal("dev-pc", (string)target["master"]);
             Assert.IsType<RegisteredSystemAccessIdentifier>(model.AccessInformation.Identifier);
+            Assert.Equal(("admin", string.Empty), (model.AccessInformation.UserName, model.AccessInformation.Password));
         }
 
         [Fact]

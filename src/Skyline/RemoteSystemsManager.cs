@@ -676,7 +676,13 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
                      return;
                   }
 
-                  _registeredSystems[minionId] = new SkylineRemoteSystem(updatedSystem);
+                  // The stored record is refreshed only from a minion that carries all required
+                  // information; otherwise the last complete record stays.
+                  if (MinionStateSupported(updatedSystem))
+                  {
+                     _registeredSystems[minionId] = new SkylineRemoteSystem(updatedSystem);
+                  }
+
                   // Only a connection change to OnLine or Failed resolves a pending registration;
                   // other property updates just refresh the stored record.
                   if (MinionConnectionChangedToState(updatedSystem, propertiesUpdated, ConnectionState.OnLine, ConnectionState.Failed))

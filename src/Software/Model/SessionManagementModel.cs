@@ -332,9 +332,10 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
 				accessIdentifier = new RegisteredSystemAccessIdentifier(descriptor.PersistentSystemId);
 			}
 
-			// The addresses and credentials are kept, and only the access identifier changes. It
-			// is NoSystem when there is no application integration.
-			AccessInformation = new SimpleRemoteSystemAccessInformation(AccessInformation.Addresses, AccessInformation.UserName, AccessInformation.Password, accessIdentifier);
+			// The addresses are kept; the credentials become the default administrator with the
+			// empty password the format leaves. The access identifier is NoSystem when there is no
+			// application integration.
+			AccessInformation = new SimpleRemoteSystemAccessInformation(AccessInformation.Addresses, "admin", string.Empty, accessIdentifier);
 		}
 
 		/// <summary>

@@ -307,15 +307,16 @@ namespace NationalInstruments.Remote.SystemDiagram.Design
 
         /// <summary>
         /// The presenter is cached before the modal opens so state queries see it while it shows.
-        /// When the result is Cancelled the presenter stays cached, so a hidden dialog can be
-        /// resumed. Any other result, including a null operation, removes and disposes it.
+        /// When the result is Cancelled and the dialog type can be hidden, the presenter stays
+        /// cached, so the hidden dialog can be resumed. Any other result, including a null
+        /// operation, removes and disposes it.
         /// </summary>
         private MultistageDialogOperation ShowSoftwareDialog(SystemManagement.Software.View.RemoteSystemDialogPresenter dialogPresenter)
         {
             AddInProgressDialogPresenter(dialogPresenter);
             var operation = dialogPresenter.ShowModal();
 
-            if (operation?.State != MultistageDialogState.Cancelled)
+            if (operation?.State != MultistageDialogState.Cancelled || !DialogTypesThatCanBeHidden.Includes(dialogPresenter.DialogType))
             {
                 RemoveInProgressDialogPresenter(dialogPresenter);
             }
