@@ -147,10 +147,13 @@ namespace NationalInstruments.Remote.SystemManagement.Tests
             var (dialog, _) = await OpenAsync<TechnicalReportViewModel>("rt1", null);
             Assert.True(dialog.CanBeginOperation);
             dialog.FilePath = NIPath.FromCurrentPlatformPath(Path.Combine(_folder, "report.zip"));
+            var changed = new List<string>();
+            dialog.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
 
             await dialog.PerformSystemOperationAsync();
 
             Assert.Equal(MultistageDialogState.Succeeded, dialog.Operation.State);
+            Assert.Contains(nameof(dialog.Operation), changed);
             Assert.True(dialog.CanClose);
             Assert.False(dialog.CanBeginOperation);
             var text = new StreamReader(ZipFile.OpenRead(dialog.FilePath.ToCurrentPlatformPath()).Entries.Single().Open()).ReadToEnd();

@@ -54,12 +54,13 @@ namespace NationalInstruments.Remote.SystemManagement.Software.View
         {
             if (sender is ScrollViewer scrollViewer)
             {
-                // Keep following new content only while the view is already near the bottom.
-                if (scrollViewer.ScrollableHeight - scrollViewer.VerticalOffset < NearZeroPixelThreshold)
+                // Keep following new content only while the view was near the bottom before the
+                // content grew, so the growth of this change is left out of the gap.
+                if (scrollViewer.ScrollableHeight - e.ExtentHeightChange - scrollViewer.VerticalOffset < NearZeroPixelThreshold)
                 {
-                    // For example, with ScrollableHeight 500 and VerticalOffset 495 the gap is 5,
-                    // below the 10 pixel threshold, so the view follows new content; at offset 480
-                    // it stays put.
+                    // For example, with ScrollableHeight 500 before the growth and VerticalOffset
+                    // 495 the gap is 5, below the 10 pixel threshold, so the view follows new
+                    // content; at offset 480 it stays put.
                     scrollViewer.ScrollToBottom();
                 }
             }

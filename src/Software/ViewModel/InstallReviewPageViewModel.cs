@@ -108,15 +108,16 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             // We have to actually include the user specified software in the preview because
             // they could have selected different versions of things than the model currently has
             // as active.
-            IEnumerable<SoftwareComponent> softwareToRemove = GetSelectedVersionComponents(RemovableSoftware);
+            IEnumerable<SoftwareComponent> softwareToRemove = GetSelectedVersionComponents(RemovableSoftware).ToList();
             SoftwareOperationResult result = await SoftwareManagementModel.QueryCanInstallWithDependenciesAsync(
                 GetSoftwareToAdd(),
                 softwareToRemove.ToList(),
                 IncludeRecommendedPackages);
 
-            // Lazy query over the result. It records the removals the resolver added beyond the
-            // user's own choices, and GetSoftwareToRemove later includes them in the uninstall.
-            _additionalDependenciesToRemove = result.ComponentsToUninstall.Where(x => !softwareToRemove.Contains(x));
+            // Taken once from the result and the selections of this preview. It records the
+            // removals the resolver added beyond the user's own choices, and GetSoftwareToRemove
+            // later includes them in the uninstall.
+            _additionalDependenciesToRemove = result.ComponentsToUninstall.Where(x => !softwareToRemove.Contains(x)).ToList();
 
             return result;
         }

@@ -307,6 +307,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
                 // property must be added to this list or bound controls will not refresh.
                 if (SetPropertyValue(ref _dialogState, value, nameof(DialogState)))
                 {
+                    NotifyPropertyChanged(nameof(Operation));
                     NotifyPropertyChanged(nameof(CanBeginOperation));
                     NotifyPropertyChanged(nameof(CanClose));
                     NotifyPropertyChanged(nameof(ProgressSpinnerState));

@@ -260,6 +260,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
 
             var baseSystemImageChoices = GenerateSystemImageChoices(availableSystemImageSoftware);
 
+            _allBaseSystemImageChoices.Clear();
             _allBaseSystemImageChoices.AddRange(baseSystemImageChoices);
 
             if (SoftwareManagementModel.Session.SupportsLegacyInstallation)
@@ -487,6 +488,8 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         /// </summary>
         private bool ShouldWarnOnNextPage(SoftwareComponent selectedImage) =>
             SoftwareManagementModel.InstalledSystemImage != null ||
+            SoftwareManagementModel.InstalledLegacySoftware != null ||
+            SoftwareManagementModel.HasCustomInstall ||
             SoftwareManagementModel.FormatRequiresBootFlowMigration(selectedImage);
     }
 }
