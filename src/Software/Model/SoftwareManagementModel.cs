@@ -299,9 +299,9 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
 
         public async Task ChangeProgrammingEnvironmentFeedAsync(ProgrammingEnvironment environment)
         {
-            // Other has no feed of its own, so there is nothing to disable or enable for it.
-            // Passing a null environment here would fail.
-            if (CurrentProgrammingEnvironment != ProgrammingEnvironment.OtherProgrammingEnvironment)
+            // Other, like a missing current environment, has no feed of its own, so there is
+            // nothing to disable or enable for it. Passing a null environment here would fail.
+            if (CurrentProgrammingEnvironment != null && CurrentProgrammingEnvironment != ProgrammingEnvironment.OtherProgrammingEnvironment)
             {
                 await Session.SoftwareFeedManager.SetFeedEnabledAsync(CurrentProgrammingEnvironment.SoftwareFeed.Name, false);
             }

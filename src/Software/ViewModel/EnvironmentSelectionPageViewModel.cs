@@ -41,8 +41,10 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             // when transitioning to this page.
             NavigateNextCommand.Text = IsFormatWorkflow ? LocalizedStrings.Dialog_NextButton : LocalizedStrings.Dialog_OkButton;
             NavigateNextCommand.SetCanExecute(canExecute: true, visibility: Visibility.Visible);
-            // Back is only offered in the format workflow, the only case with a page to return to.
-            NavigateBackCommand.SetCanExecute(canExecute: IsFormatWorkflow, visibility: IsFormatWorkflow ? Visibility.Visible : Visibility.Collapsed);
+            // Back is offered in the format workflow and after the system image selection page,
+            // the cases with a page to return to.
+            var canNavigateBack = IsFormatWorkflow || _previousPage == SoftwareDialogPage.SystemImageSelection;
+            NavigateBackCommand.SetCanExecute(canExecute: canNavigateBack, visibility: canNavigateBack ? Visibility.Visible : Visibility.Collapsed);
         }
 
         public override string LearnMoreTopic => "programenv";

@@ -278,14 +278,6 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         {
             var initTask = OfflineFeedModel.InitializeAsync();
 
-            // These values are read right after InitializeAsync starts and before it is awaited,
-            // so they reflect whatever state the model holds at that moment.
-            CeipLogging.LogFeedAccessibilityCheck(
-                OfflineFeedModel.AggregateTargetAccessibility.ToString(),
-                OfflineFeedModel.AggregateHostRepositoryAccessibility.ToString(),
-                OfflineFeedModel.AggregateHostProxyAccessibility.ToString(),
-                OfflineFeedModel.PossibleFeedConnectionSources.ToString());
-
             // The wait is capped at two seconds so that a fast check never flashes a progress
             // screen; only a slower check falls through and gets one.
             await Task.WhenAny(Task.Delay(TimeSpan.FromSeconds(2)), initTask);
@@ -300,6 +292,13 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             // Awaiting the task here rethrows any failure from the model initialization, which the
             // Task.WhenAny above would otherwise have swallowed.
             await initTask;
+
+            // These values are read once the check has finished, so they record its outcome.
+            CeipLogging.LogFeedAccessibilityCheck(
+                OfflineFeedModel.AggregateTargetAccessibility.ToString(),
+                OfflineFeedModel.AggregateHostRepositoryAccessibility.ToString(),
+                OfflineFeedModel.AggregateHostProxyAccessibility.ToString(),
+                OfflineFeedModel.PossibleFeedConnectionSources.ToString());
         }
 
         private BasePageViewModel DetermineAutomaticNextPageFromPossibleSources()

@@ -20,7 +20,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         {
             // Runs the Wine "winepath -u" tool, which prints the Unix path for a Windows path. A
             // null input is passed as an empty argument.
-            var proc = new Process
+            using var proc = new Process
             {
                 StartInfo = new ProcessStartInfo
                 {
