@@ -108,10 +108,10 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             // We have to actually include the user specified software in the preview because
             // they could have selected different versions of things than the model currently has
             // as active.
-            IEnumerable<SoftwareComponent> softwareToRemove = GetSelectedVersionComponents(RemovableSoftware).ToList();
+            List<SoftwareComponent> softwareToRemove = GetSelectedVersionComponents(RemovableSoftware).ToList();
             SoftwareOperationResult result = await SoftwareManagementModel.QueryCanInstallWithDependenciesAsync(
                 GetSoftwareToAdd(),
-                softwareToRemove.ToList(),
+                softwareToRemove,
                 IncludeRecommendedPackages);
 
             // Taken once from the result and the selections of this preview. It records the
