@@ -12,7 +12,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
 {
     /// <summary>
     /// Drives the standalone set-password dialog. DialogState moves from Set to Execute on success
-    /// or to Failed on error.
+    /// or to Failed on an operation error; an entry error leaves it in Set.
     /// </summary>
     internal sealed class SetPasswordDialogViewModel : DisposableNotifyPropertyChangedBase, IRemoteSystemDialogStateProvider
     {
@@ -156,7 +156,10 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
                 result = await SetPasswordViewModel.TrySetPasswordAsync();
             }
             
-            DialogState = result ? MultistageDialogState.Execute : MultistageDialogState.Failed;
+            // An entry the user can correct, shown inline, keeps the dialog in Set; only a failed
+            // operation moves it to Failed.
+            DialogState = result ? MultistageDialogState.Execute
+                : SetPasswordViewModel.OperationException == null ? MultistageDialogState.Set : MultistageDialogState.Failed;
         }
 
         /// <summary>
