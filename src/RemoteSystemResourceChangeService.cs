@@ -76,7 +76,7 @@ namespace NationalInstruments.Remote.SystemManagement
             // comes from the bag.
             var systemInformation = discoveryBackEnd.ResolveResourceToData<RemoteSystemInformation>(backEnd.SystemResource);
 
-            var adminPasswordSet = false;
+            var systemImageSet = false;
             if (!(systemInformation is null))
             {
                 // A null password status leaves the symbol untouched rather than writing false.
@@ -101,15 +101,15 @@ namespace NationalInstruments.Remote.SystemManagement
                     // The short version string is stored, not the full package version.
                     var imageVersion = systemInformation.InstalledSystemImage.PackageVersion.GetShortPackageVersionString();
                     context.SetValue(targetContent, SystemControllerSymbols.SystemImageVersion, imageVersion);
-                    // Despite its name, this flag records that the image name and version came
-                    // from the system information, which blocks the bag fallback below.
-                    adminPasswordSet = true;
+                    // This flag records that the image name and version came from the system
+                    // information, which blocks the bag fallback below.
+                    systemImageSet = true;
                 }
             }
 
             // Runs when there is no system information or it holds no system image. The image
             // title and version attributes reported in the bag are used instead.
-            if (!adminPasswordSet)
+            if (!systemImageSet)
             {
                 // It's possible this was already set/overwritten by the system information if the system is wiped back to the original image
                 // but was on a later version before.
