@@ -341,8 +341,8 @@ namespace NationalInstruments.Remote.SystemManagement
             SysProperty osArchitecture = bag.GetPropertyOrDefault(AttributeTag.OperatingSystemArch, string.Empty);
             SysProperty deviceClass = bag.GetPropertyOrDefault(AttributeTag.SystemDeviceClass, string.Empty);
 
-            if (osArchitecture != (SysProperty)"PharLap" ||
-                deviceClass != (SysProperty)"PXI")
+            if (osArchitecture != "PharLap" ||
+                deviceClass != "PXI")
             {
                 return false;
             }
