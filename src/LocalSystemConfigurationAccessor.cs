@@ -76,10 +76,6 @@ namespace NationalInstruments.Remote.SystemManagement
         /// </summary>
         public async Task<(InstalledSoftwareQueryStatus, IEnumerable<Package>)> GetInstalledSoftwarePackagesAsync()
         {
-            // Reads LocalSystem without using the value, so any side effect of its first access
-            // happens before the query.
-            _ = SimpleRemoteSystemAccessInformation.LocalSystem;
-
             try
             {
                 var result = await _activityManager.RunBackgroundActivityAsync(
