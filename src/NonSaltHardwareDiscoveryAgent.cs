@@ -43,7 +43,7 @@ namespace NationalInstruments.Remote.SystemManagement
         /// <param name="remoteSystemsSupportChecker">Provides a mechanism for checking whether a remote system is supported.</param>
         /// <param name="scheduledActivityManager">Schedules work to be executed on a background thread.</param>
         /// <param name="systemConfigurationSessionFactory">Produces SysConfig sessions.</param>
-        [ImportingConstructorAttribute]
+        [ImportingConstructor]
         public NonSaltHardwareDiscoveryAgent(
             IReadOnlyLocalHardwareManager localHardwareManager,
             IRemoteSystemsManager remoteSystemsManager,
