@@ -118,9 +118,9 @@ namespace NationalInstruments.Remote.SystemDiagram.Design
             // Read after ShowSoftwareDialog returns, so it reflects the user's choice in the
             // closed dialog, even if the presenter has already been removed and its state provider
             // disposed.
-            var serviceAggregator = new FormatDialogOperationResults(viewModel.ChangeBaseSystemImageRequested);
+            var operationResults = new FormatDialogOperationResults(viewModel.ChangeBaseSystemImageRequested);
 
-            dialogOperation.AttachService(serviceAggregator);
+            dialogOperation.AttachService(operationResults);
 
             return dialogOperation;
         }
