@@ -31,7 +31,7 @@ namespace NationalInstruments.Remote.SystemDiagram.Design
         };
         private static void OnViewReport(ICommandParameter parameter, ICompositionHost host, DocumentEditSite site)
         {
-            var header = NationalInstruments.Restricted.Remote.Resources.LocalizedStrings.TechnicalReportFiles;
+            var header = LocalizedStrings.TechnicalReportFiles;
 
             var selectPathDialog = new LongPathOpenFileDialog
             {
@@ -70,7 +70,7 @@ namespace NationalInstruments.Remote.SystemDiagram.Design
             }
             catch (UserVisibleException ex)
             {
-                NIMessageBox.Show(ex.Message, NationalInstruments.Restricted.Remote.Resources.LocalizedStrings.ViewTechnicalSupportReport_Label);
+                NIMessageBox.Show(ex.Message, LocalizedStrings.ViewTechnicalSupportReport_Label);
             }
         }
     }
