@@ -255,7 +255,7 @@ namespace NationalInstruments.Remote.SystemDiagram.Design
             var displayName = DiagramDiscoveryUtilities.GetDiscoveryContentHardwareAlias(content);
             var deploymentManager = content.Curator.Host.GetSharedExportedValue<IDeploymentManager>();
             // ResourceDependencyMode.Move is passed for every startup-flag change set built by
-            // OnEditStartupSettings.
+            // DeployStartupSettingsAsync.
             var deploymentResultTask = deploymentManager.DeployResourceChangesAsync(persistentId, descriptor, ResourceDependencyMode.Move);
 
             // The returned task completes after the progress and result display, including the
