@@ -49,9 +49,9 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
         #region Constructors
 
         [ImportingConstructor]
-        public RemoteSystemApiDiscoveryBackEnd(ISuppressRemoteSystemStateChange stateChangeSuppressor, IMinionManagerProvider systemsManagerProvider, ISmsExecutionModule executionModule)
+        public RemoteSystemApiDiscoveryBackEnd(ISuppressRemoteSystemStateChange stateChangeSuppressor, IMinionManagerProvider minionManagerProvider, ISmsExecutionModule executionModule)
         {
-            _minionManagerProvider = systemsManagerProvider;
+            _minionManagerProvider = minionManagerProvider;
             _executionModule = executionModule;
             _stateChangeSuppressor = stateChangeSuppressor;
         }

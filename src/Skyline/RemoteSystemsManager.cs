@@ -54,9 +54,9 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
       public ObservableCollection<IRemoteSystem> RemoteSystems { get; } = new ObservableCollection<IRemoteSystem>();
 
       [ImportingConstructor]
-      internal RemoteSystemsManager(IMinionManagerProvider systemsManagerProvider, RemoteSystemsSupportChecker remoteSystemsSupportChecker)
+      internal RemoteSystemsManager(IMinionManagerProvider minionManagerProvider, RemoteSystemsSupportChecker remoteSystemsSupportChecker)
       {
-         _minionManagerProvider = systemsManagerProvider;
+         _minionManagerProvider = minionManagerProvider;
          _remoteSystemsSupportChecker = remoteSystemsSupportChecker;
       }
 
