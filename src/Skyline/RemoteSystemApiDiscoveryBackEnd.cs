@@ -242,7 +242,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
             // The minion parameter must not be null here. SearchForResourcesAsync checks it before
             // calling, but the parameter type allows null.
             var bagsWithResourceUri = minion.BagsWithResourceUris ?? Enumerable.Empty<PropertyBagWithResourceUri>();
-            var systemResourceBag = bagsWithResourceUri.FirstOrDefault(r => r.ResourceUri == "system")?.Bag;
+            var systemResourceBag = bagsWithResourceUri.FirstOrDefault(r => r.ResourceUri == MinionManagerConstants.SystemBagResourceUri)?.Bag;
 
             if (systemResourceBag == null)
             {
@@ -251,32 +251,32 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
 
             // Grain values are cast directly, so a grain of an unexpected type throws
             // InvalidCastException. A grain that is absent leaves the existing property untouched.
-            if (minion.Grains.TryGetValue("localhost", out object? hostName))
+            if (minion.Grains.TryGetValue(MinionManagerConstants.HostnameGrainsDataKey, out object? hostName))
             {
                 systemResourceBag.SetProperty(AttributeTag.DriverUserAlias0, (string)hostName);
             }
 
-            if (minion.Grains.TryGetValue("fqdn", out object? hostNameFqdn))
+            if (minion.Grains.TryGetValue(MinionManagerConstants.FullDnsNameGrainsDataKey, out object? hostNameFqdn))
             {
                 systemResourceBag.SetProperty(SystemAttribute.TcpFullDnsName, (string)hostNameFqdn);
             }
 
-            if (minion.Grains.TryGetValue("computer_desc", out object? computerDescription))
+            if (minion.Grains.TryGetValue(MinionManagerConstants.SystemCommentGrainsDataKey, out object? computerDescription))
             {
                 systemResourceBag.SetProperty(AttributeTag.SystemUserComment, (string)computerDescription);
             }
 
-            if (minion.Grains.TryGetValue("nilrt_system_image_name", out object? osImageTitle))
+            if (minion.Grains.TryGetValue(MinionManagerConstants.SystemImageNameGrainsDataKey, out object? osImageTitle))
             {
                 systemResourceBag.SetProperty(SystemAttribute.ImageTitle, (string)osImageTitle);
             }
 
-            if (minion.Grains.TryGetValue("nilrt_system_image_version", out object? osImageVersion))
+            if (minion.Grains.TryGetValue(MinionManagerConstants.SystemImageVersionGrainsDataKey, out object? osImageVersion))
             {
                 systemResourceBag.SetProperty(SystemAttribute.ImageVersion, (string)osImageVersion);
             }
 
-            if (minion.Grains.TryGetValue("is_superuser_password_set", out object? isSuperUserPasswordSet))
+            if (minion.Grains.TryGetValue(MinionManagerConstants.HasAdminPasswordGrainsDataKey, out object? isSuperUserPasswordSet))
             {
                 // This grain is cast to bool, unlike the others, which are cast to string.
                 systemResourceBag.SetProperty(SkylineResourceChangeService.HasAdminPasswordTag, (bool)isSuperUserPasswordSet);

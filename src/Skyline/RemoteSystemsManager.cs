@@ -183,7 +183,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
          return m.ConnectionInformation != null
             && m.Grains != null
             && m.BagsWithResourceUris != null
-            && m.BagsWithResourceUris.Any(b => b.ResourceUri == "system");
+            && m.BagsWithResourceUris.Any(b => b.ResourceUri == MinionManagerConstants.SystemBagResourceUri);
       }
 
       private bool SystemIsSupported(IRemoteSystem system)
@@ -950,19 +950,19 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
       {
          // Only these family and architecture pairs are named; every other combination yields an
          // empty string.
-         if (architecture == "x86_64" || architecture == "x64")
+         if (architecture == MinionManagerConstants.CpuArchitecture64bit32bit || architecture == MinionManagerConstants.CpuArchitecture64bit)
          {
-            if (family == "Windows")
+            if (family == MinionManagerConstants.OperatingSystemFamilyWindows)
             {
                return "Windows x64";
             }
 
-            if (family == "NILinuxRT")
+            if (family == MinionManagerConstants.OperatingSystemFamilyLinuxRealTime)
             {
                return "NI-Linux x64";
             }
          }
-         else if (architecture == "armv7l" && family == "NILinuxRT")
+         else if (architecture == MinionManagerConstants.CpuArchitectureArmV7 && family == MinionManagerConstants.OperatingSystemFamilyLinuxRealTime)
          {
             return "Linux-ARMv7";
          }
@@ -1026,31 +1026,31 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
                throw new InvalidOperationException("The remote system could not be added because it is missing required information.");
             }
 
-            if (system.Grains.TryGetValue("master", out var masterObject)
+            if (system.Grains.TryGetValue(MinionManagerConstants.MasterGrainsDataKey, out var masterObject)
                && masterObject != null)
             {
                RegisteredMaster = GetMasterDisplayName(masterObject);
             }
 
-            if (system.Grains.TryGetValue("os_family", out var family)
-               && system.Grains.TryGetValue("cpuarch", out var architecture))
+            if (system.Grains.TryGetValue(MinionManagerConstants.OperatingSystemFamilyGrainsDataKey, out var family)
+               && system.Grains.TryGetValue(MinionManagerConstants.CpuArchitectureGrainsDataKey, out var architecture))
             {
                // The grains are cast directly, so a non-string os_family, cpuarch, localhost or
                // computer_desc value throws here.
                OperatingSystemArchitecture = ParseOperatingSystemArchitecture((string)family, (string)architecture);
             }
 
-            if (system.Grains.TryGetValue("ipv4", out var values))
+            if (system.Grains.TryGetValue(MinionManagerConstants.Ipv4AddressesGrainsDataKey, out var values))
             {
                IPAddresses = ParseAddresses(((ICollection)values).Cast<string>());
             }
 
-            if (system.Grains.TryGetValue("localhost", out var hostname))
+            if (system.Grains.TryGetValue(MinionManagerConstants.HostnameGrainsDataKey, out var hostname))
             {
                HostName = (string)hostname;
             }
 
-            if (system.Grains.TryGetValue("computer_desc", out var comments))
+            if (system.Grains.TryGetValue(MinionManagerConstants.SystemCommentGrainsDataKey, out var comments))
             {
                UserComment = (string)comments;
             }
@@ -1136,7 +1136,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
 
          private void PopulateSystemApiInformation(IEnumerable<PropertyBagWithResourceUri> bagsWithResourceUris)
          {
-            var systemBag = bagsWithResourceUris.FirstOrDefault(bagWithUri => bagWithUri.ResourceUri == "system");
+            var systemBag = bagsWithResourceUris.FirstOrDefault(bagWithUri => bagWithUri.ResourceUri == MinionManagerConstants.SystemBagResourceUri);
             if (systemBag?.Bag != null)
             {
                var propertyBag = systemBag.Bag;

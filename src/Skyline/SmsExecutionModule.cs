@@ -70,7 +70,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
         {
             var requests = new List<IFunctionRequest>(4);
 
-            bool hasDateTimeTags = resourceTags.ResourceUri == "system" && resourceTags.TagsToPopulate.Any(IsDateTimeTag);
+            bool hasDateTimeTags = resourceTags.ResourceUri == MinionManagerConstants.SystemBagResourceUri && resourceTags.TagsToPopulate.Any(IsDateTimeTag);
             ResourceTags modifiedResourceTags = null;
             if (hasDateTimeTags)
             {
@@ -252,7 +252,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
             var functionRequests = new List<IFunctionRequest>(5);
 
             // Find system resource if it exists.
-            PropertyBagWithResourceUri systemResource = resources.FirstOrDefault(x => x.ResourceUri == "system");
+            PropertyBagWithResourceUri systemResource = resources.FirstOrDefault(x => x.ResourceUri == MinionManagerConstants.SystemBagResourceUri);
             if (systemResource != null)
             {
                 // add special functions for attributes that aren't supported by the standard SMS module.
