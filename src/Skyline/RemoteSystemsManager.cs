@@ -328,8 +328,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
 
          var hostString = isIpAddress ? string.Empty : systemAddress;
          var ipString = ipAddress?.ToString();
-         var credentials = new SystemCredentials(hostString, ipString, userName, password);
-         return credentials;
+         return new SystemCredentials(hostString, ipString, userName, password);
       }
 
       private async Task<IRemoteSystem> GetSystemToRegisterAsync(SystemCredentials credentials)
@@ -932,8 +931,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
          var firstMasterName = masterAddresses.FirstOrDefault(x => !IPAddress.TryParse(x, out var unusedIp));
          if (firstMasterName != null)
          {
-            var shortName = firstMasterName.Split('.').FirstOrDefault();
-            return shortName;
+            return firstMasterName.Split('.').FirstOrDefault();
          }
 
          // If there's no name master it's just the first IP

@@ -15,10 +15,9 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
         public void Build(IProcessServiceBuilderHelper helper)
         {
             // SystemApi Resource Change service setup.
-            SkylineResourceChangeService systemApiResourceChangeService = new SkylineResourceChangeService();
             // The resource change service handles hardware content; the blank password checker is
             // registered as an error detector for the same kind.
-            helper.RegisterSystemApiResourceChangeService<SystemModel.HardwareKind>(systemApiResourceChangeService);
+            helper.RegisterSystemApiResourceChangeService<SystemModel.HardwareKind>(new SkylineResourceChangeService());
 
             helper.RegisterService<ErrorDetector, SystemModel.HardwareKind>(new TargetHasBlankPasswordChecker());
             // Network interface content gets its own network adapter change service.
