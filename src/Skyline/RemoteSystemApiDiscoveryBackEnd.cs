@@ -472,7 +472,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
                 // The rest of the timeout (reboot time) is used for reconnect time
                 double timeAlreadyElapsed = (DateTime.Now - restartStartTime).TotalSeconds;
                 // The remaining time is the restart timeout minus the time RestartSystemAsync
-                // already took. For example, a 300 second timeout with 40 seconds spent leaves 260
+                // already took. For example, a 180 second timeout with 40 seconds spent leaves 140
                 // seconds to reconnect. If the restart call alone used more than the whole
                 // timeout, the span is negative and the CancellationTokenSource constructor throws
                 // ArgumentOutOfRangeException, which is not caught here.

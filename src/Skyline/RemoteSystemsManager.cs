@@ -281,7 +281,7 @@ namespace NationalInstruments.Remote.SystemManagement.Skyline
          var ipSystem = await PingSystemAsync(credentials).ConfigureAwait(false);
 
          // Ping returns an IRemoteSystem not a IRemoteSystemWithExtendedState, so we can't use it in RegisterSystemAsync(systemToRegister,...)
-         // Pass the credentials we used for the Ping instead of TryGetSystemToRegisterAsync because TGTD is sometimes inaccurate.
+         // Pass the credentials we used for the Ping instead of GetSystemToRegisterAsync because TGTD is sometimes inaccurate.
          return await RegisterSystemAsync(ipSystem, credentials, context, shouldRegisterFunction).ConfigureAwait(false);
       }
 
