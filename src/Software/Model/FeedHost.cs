@@ -390,11 +390,11 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
       // Only include the feeds that we will actually use. This means we should only include
       // the programming environment feed for the configured software stack, and this will
       // return only the appropriate feeds for the machine we are on currently.
-      var programmingEnvironmentFeed = feedSubdirectories.Where(feedSubdirectory =>
+      var includedFeedSubdirectories = feedSubdirectories.Where(feedSubdirectory =>
           ShouldIncludeFeed(feedSubdirectory, localFeedConfiguration));
 
       // ToList makes the result a snapshot rather than re-enumerating the locator on each pass.
-      return programmingEnvironmentFeed.Select((d) => new Uri(feedUriBase, d).ToString()).ToList();
+      return includedFeedSubdirectories.Select((d) => new Uri(feedUriBase, d).ToString()).ToList();
     }
 
     private bool ShouldIncludeFeed(string feedSubdirectory, FeedConfiguration feedConfiguration)
@@ -424,20 +424,20 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
     {
       // Each property read creates the folder if needed, so reading PidFilePath or
       // ConfigurationFilePath has that side effect.
-      string executableDirectory = LongPath.Combine(_systemUtilities.TemporaryDirectory, WebServerConfigurationTempFolder);
-      LongPathDirectory.CreateDirectory(executableDirectory);
+      string configurationDirectory = LongPath.Combine(_systemUtilities.TemporaryDirectory, WebServerConfigurationTempFolder);
+      LongPathDirectory.CreateDirectory(configurationDirectory);
 
-      return executableDirectory;
+      return configurationDirectory;
     }
 
     private int FindAvailablePort()
     {
       // Only even ports in range are collected, and the search steps by 2 from MinRecommendedPort,
       // so an odd minimum never hits any in-use port.
-      HashSet<int> validPorts = new HashSet<int>(_systemUtilities.PortsInUse.Where(x => x >= MinRecommendedPort && x <= MaxRecommendedPort && IsEven(x)));
+      HashSet<int> portsInUse = new HashSet<int>(_systemUtilities.PortsInUse.Where(x => x >= MinRecommendedPort && x <= MaxRecommendedPort && IsEven(x)));
       int port = MinRecommendedPort;
 
-      while (validPorts.Contains(port))
+      while (portsInUse.Contains(port))
       {
         port += 2;
       }
