@@ -177,17 +177,17 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
                 throw new FeedHostException(FeedHostReturnCode.PortInUse);
             }
             bool useLocalRepository = source == FeedConnectionSources.HostRepository;
-            var uriTransformers = await RedirectFeedsToHostAddressAsync(serverAddress, source);
+            var remoteFeedUris = await RedirectFeedsToHostAddressAsync(serverAddress, source);
             // IsHostingFeeds is set before the server starts so StopHostingFeedsAsync will undo
             // the redirection if a later step fails and is retried.
             FeedConnectionSource = source;
             IsHostingFeeds = true;
 
-            await _feedHost.StartServerAsync(serverAddress, uriTransformers, useLocalRepository, isInteractive);
-            var targetAccessability = await _feedAccessor.QueryFeedAccessibilityAsync(_feedHost, InstalledFeedConfiguration, CancellationToken.None);
+            await _feedHost.StartServerAsync(serverAddress, remoteFeedUris, useLocalRepository, isInteractive);
+            var targetAccessibility = await _feedAccessor.QueryFeedAccessibilityAsync(_feedHost, InstalledFeedConfiguration, CancellationToken.None);
             // Reports original feed URIs, since active feeds now point at the host.
             InaccessibleFeedUris = _feedAccessor.GetInaccessibleFeeds().Select(f => f.OriginalFeed.Uri).ToList();
-            var allFeedsAccessible = targetAccessability == FeedAccessibility.All;
+            var allFeedsAccessible = targetAccessibility == FeedAccessibility.All;
 
             // Partial success is treated as failure: hosting stops and the device's feeds are
             // restored.
