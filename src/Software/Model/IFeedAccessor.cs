@@ -18,8 +18,8 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
         /// Determines how many of the feeds for the given feed host are accessible.
         /// </summary>
         /// <param name="feedHost">
-        /// The host to connect with to resolve feed location. This will be disposed
-        /// by this object and any references maintained to it will become invalid.
+        /// The host to connect with to resolve feed location. It is not disposed
+        /// by this object, and stays usable after the call.
         /// </param>
         /// <param name="feedConfiguration"> The configuration for connecting to the feeds. </param>
         /// <param name="cancellationToken"> Allows the caller to cancel the operation. </param>
@@ -30,8 +30,8 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
         /// proxied feed resources if necessary.
         /// </summary>
         /// <param name="feedHost">
-        /// The host to connect with to resolve feed location. This will be disposed
-        /// by this object and any references maintained to it will become invalid.
+        /// The host to connect with to resolve feed location. It is not disposed
+        /// by this object, and stays usable after the call.
         /// </param>
         /// <param name="feedConfiguration"> The configuration for connecting to the feeds. </param>
         /// <param name="cancellationToken"> Allows the caller to cancel the operation. </param>

@@ -121,7 +121,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.Model
         IEnumerable<string> EnumerateFilesRecursive(string path, string searchPattern);
 
         /// <summary>
-        /// Determine whether a given folder exists, the <see cref="PathUtils"/> implementation will throw a UnauthorizedAccessException
+        /// Determine whether a given folder exists, an implementation may throw a UnauthorizedAccessException
         /// or SecurityException if we do not have permission to access the folder.
         /// </summary>
         bool DoesDirectoryExist(string path);

@@ -3,7 +3,7 @@ using System;
 namespace NationalInstruments.Remote.SystemManagement.Software.Model
 {
     /// <summary>
-    /// Indicates whether a port is block or already in use.
+    /// Indicates whether a port is blocked or already in use.
     /// </summary>
     [Flags]
     internal enum PortRestrictions

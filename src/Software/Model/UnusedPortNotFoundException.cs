@@ -4,7 +4,7 @@ using System.Runtime.Serialization;
 namespace NationalInstruments.Remote.SystemManagement.Software.Model
 {
     /// <summary>
-    /// Exception class representing error codes returned when attempting to find an unused port in the remote system.
+    /// Exception class representing error codes returned when attempting to find an unused port on the local machine.
     /// </summary>
     [Serializable]
     public sealed class UnusedPortNotFoundException : FeedHostException
