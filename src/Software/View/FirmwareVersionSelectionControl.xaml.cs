@@ -21,11 +21,11 @@ namespace NationalInstruments.Remote.SystemManagement.Software.View
 			// append a duplicate filter each time.
 			if (!_pathSelectorInitialized)
 			{
-				var ShellPathSelector = (Controls.Shell.ShellPathSelector)sender;
+				var pathSelector = (Controls.Shell.ShellPathSelector)sender;
 				// The DataContext is cast directly, so it must be a FirmwareUpdateCommonViewModel
 				// by the time the selector first gets focus, or the cast throws.
-				var viewModel = (FirmwareUpdateCommonViewModel)ShellPathSelector.DataContext;
-				ShellPathSelector.Filters.Add(viewModel.FileFilter);
+				var viewModel = (FirmwareUpdateCommonViewModel)pathSelector.DataContext;
+				pathSelector.Filters.Add(viewModel.FileFilter);
 				_pathSelectorInitialized = true;
 			}
 		}
