@@ -17,10 +17,10 @@ namespace NationalInstruments.Remote.SystemManagement.Software.View
 
             // Resource keys take the form "SoftwareDialogPage." plus the page value, resolved from
             // the container upward.
-            var dialog = (container as FrameworkElement)?.TryFindResource($"SoftwareDialogPage.{pageItem.Page}") as SoftwareDialogPageView;
+            var pageView = (container as FrameworkElement)?.TryFindResource($"SoftwareDialogPage.{pageItem.Page}") as SoftwareDialogPageView;
             // A page resource that is found but lacks the requested template falls back to
             // DefaultTemplate; a missing resource yields null.
-            return dialog != null ? (ForFooter ? dialog.FooterTemplate : dialog.PageTemplate) ?? DefaultTemplate : null;
+            return pageView != null ? (ForFooter ? pageView.FooterTemplate : pageView.PageTemplate) ?? DefaultTemplate : null;
         }
     }
 }
