@@ -124,13 +124,13 @@ namespace NationalInstruments.Remote.SystemManagement.Software.View
 		{
 			var ctx = sender as FrameworkElement;
 			var feedToRemove = (ViewModels.FeedViewModel)ctx.DataContext;
-			var confirmationDialog = NIMessageBox.Show(
+			var confirmationResult = NIMessageBox.Show(
 				this,
 				string.Format(CultureInfo.CurrentCulture, LocalizedStrings.ManageFeedsDialog_RemoveFeedConfirmationDialogText, feedToRemove.Name),
 				Title,
 				NIMessageBoxButton.YesNo,
 				MessageBoxImage.Warning);
-			if (confirmationDialog == NIMessageBoxResult.Yes)
+			if (confirmationResult == NIMessageBoxResult.Yes)
 			{
 				AsyncHelpers.IgnoreAwait(PerformFeedManagementOperationAsync(
 					() => ViewModel.RemoveFeedAsync(feedToRemove)));
