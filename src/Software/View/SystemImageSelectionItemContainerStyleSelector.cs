@@ -17,8 +17,9 @@ namespace NationalInstruments.Remote.SystemManagement.Software.View
         public Style ChoiceStyle { get; set; }
 
         /// <summary>
-        /// Order matters: ZeroFoundChoice is tested before the cast, so it must not reach the cast
-        /// below; any other item that is not a SystemImageChoice throws InvalidCastException.
+        /// Order matters: ZeroFoundChoice has no system image id, so it is tested first to get
+        /// ChoiceStyle rather than a header style; any item that is not a SystemImageChoice throws
+        /// InvalidCastException.
         /// </summary>
         public override Style SelectStyle(object item, DependencyObject container)
         {
