@@ -311,7 +311,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
 
             // None of the possible combinations worked, need to determine where the issue went wrong.
             return OfflineFeedModel.CanTargetAccessAnyFeedUsingHost
-                ? (BasePageViewModel)new InvalidFeedsPageViewModel(PageNavigator, OfflineFeedModel.InaccessibleFeedUris, SoftwareManagementModel.AccessInformation)
+                ? new InvalidFeedsPageViewModel(PageNavigator, OfflineFeedModel.InaccessibleFeedUris, SoftwareManagementModel.AccessInformation)
                 : new OfflineTroubleshootingPageViewModel(PageNavigator);
         }
 

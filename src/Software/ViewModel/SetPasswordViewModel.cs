@@ -137,8 +137,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
                 }
             }
 
-            var setPasswordSucceeded = await TryChangeAdministratorPasswordAsync();
-            return setPasswordSucceeded;
+            return await TryChangeAdministratorPasswordAsync();
         }
 
         private bool ValidateInputs()

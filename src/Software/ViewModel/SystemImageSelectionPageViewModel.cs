@@ -199,8 +199,6 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
 
         private void CheckSshSupport()
         {
-            var session = SoftwareManagementModel.Session;
-
             ShowSshDisabledWarning = false;
             EnableSshCommand.CanExecute = ShowSshDisabledWarning;
         }
@@ -356,7 +354,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             if (firstInstalled == null)
             {
                 var firstSupportedSystemImage = Choices.FirstOrDefault(c => c.IsBaseSystemImage);
-                firstInstalled = firstSupportedSystemImage ?? (SystemImageChoice) _zeroFoundChoice;
+                firstInstalled = firstSupportedSystemImage ?? _zeroFoundChoice;
             }
 
             SelectedChoice = firstInstalled;
