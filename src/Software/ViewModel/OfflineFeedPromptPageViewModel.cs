@@ -283,7 +283,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             await Task.WhenAny(Task.Delay(TimeSpan.FromSeconds(2)), initTask);
 
             // If no progress has been shown, show the default. 
-            if (!initTask.IsCompleted & showProgress)
+            if (!initTask.IsCompleted && showProgress)
             {
                 var progressDescription = FormatDescriptionWithHostname(LocalizedStrings.InstallDialog_FeedVerificationProgressFormat);
                 PageNavigator.ShowProgress(progressDescription, false);
