@@ -96,13 +96,13 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
                     await _softwareManagementModel.InstallUninstallComponentsAsync(_softwareToAdd, _softwareToRemove, _includeRecommendedPackages, CreateProgress());
                 }
 
-                InstallSucceededPageViewModel nextObject = new InstallSucceededPageViewModel(PageNavigator, _softwareManagementModel.Hostname);
-                await nextObject.InitializeAsync();
+                InstallSucceededPageViewModel nextPage = new InstallSucceededPageViewModel(PageNavigator, _softwareManagementModel.Hostname);
+                await nextPage.InitializeAsync();
             }
             catch (SystemConfigurationException ex)
             {
-                InstallFailedPageViewModel nextObject = new InstallFailedPageViewModel(PageNavigator, ex.FormatUserVisibleMessage(), _softwareManagementModel.Hostname);
-                await nextObject.InitializeAsync();
+                InstallFailedPageViewModel nextPage = new InstallFailedPageViewModel(PageNavigator, ex.FormatUserVisibleMessage(), _softwareManagementModel.Hostname);
+                await nextPage.InitializeAsync();
             }
         }
 
