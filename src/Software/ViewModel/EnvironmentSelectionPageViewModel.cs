@@ -26,7 +26,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         private IReadOnlyList<ProgrammingEnvironment> _currentGenVersionChoices;
 
         private ProgrammingEnvironment _currentProgrammingEnvironment;
-        private ProgrammingEnvironmentType _selectedProgrammingEnvironment;
+        private ProgrammingEnvironmentType _selectedProgrammingEnvironmentType;
         private string _selectedCurrentGenVersion;
         private bool _isRuntimeInstalled;
         
@@ -56,10 +56,10 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         
         public ProgrammingEnvironmentType SelectedProgrammingEnvironmentType
         {
-            get => _selectedProgrammingEnvironment;
+            get => _selectedProgrammingEnvironmentType;
             set
             {
-                if (SetPropertyValue(ref _selectedProgrammingEnvironment, value))
+                if (SetPropertyValue(ref _selectedProgrammingEnvironmentType, value))
                 {
                     NotifyPropertyChanged(nameof(ShowChangeEnvironmentWarning));
                 }
