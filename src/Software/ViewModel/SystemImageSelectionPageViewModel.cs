@@ -353,8 +353,8 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
             var firstInstalled = Choices.FirstOrDefault(c => c.IsCurrentlyInstalled);
             if (firstInstalled == null)
             {
-                var firstSupportedSystemImage = Choices.FirstOrDefault(c => c.IsBaseSystemImage);
-                firstInstalled = firstSupportedSystemImage ?? _zeroFoundChoice;
+                var firstBaseSystemImage = Choices.FirstOrDefault(c => c.IsBaseSystemImage);
+                firstInstalled = firstBaseSystemImage ?? _zeroFoundChoice;
             }
 
             SelectedChoice = firstInstalled;
