@@ -3,7 +3,7 @@ using NationalInstruments.SystemDiagram.Design;
 namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
 {
     /// <summary>
-    /// Provides a base class for all ViewModels used in this library.
+    /// Provides the members every page of the software dialogs offers to its dialog.
     /// </summary>
     internal interface IPageViewModel
     {

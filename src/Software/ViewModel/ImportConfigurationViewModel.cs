@@ -76,7 +76,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         }
 
         /// <summary>
-        /// Message to show when backup or restore fails.
+        /// Message to show when the import fails.
         /// </summary>
         public string ExceptionMessage
         {

@@ -96,7 +96,7 @@ namespace NationalInstruments.Remote.SystemManagement.Software.ViewModel
         public MultistageDialogOperation Operation => new MultistageDialogOperation(DialogState);
 
         /// <summary>
-        /// What type of dialog was destroyed.
+        /// What type of dialog this is.
         /// </summary>
         public RemoteSystemDialogTypes DialogType => RemoteSystemDialogTypes.SetPassword;
 
